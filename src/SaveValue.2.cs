@@ -1,0 +1,137 @@
+using System;
+using System.IO;
+
+public class SaveString : SaveValue, IBinarizable
+{
+	public SaveString()
+	{
+        Value = string.Empty;
+	}
+
+    public SaveString(string val)
+    {
+        Value = val;
+    }
+
+    public string Value
+    {
+        get;
+        set;
+    }
+
+    /// <summary>
+    /// A type tag byte precedes the value; ReadBinary expects the tag to be consumed by the caller.
+    /// Null is stored as empty.
+    /// </summary>
+    public void WriteBinary(BinaryWriter writer)
+    {
+        writer.Write((byte)SaveType.String);
+        writer.Write(Value != null ? Value : String.Empty);
+    }
+
+    public void ReadBinary(BinaryReader reader)
+    {
+        Value = reader.ReadString();
+    }
+
+    public static implicit operator SaveString(string val)
+    {
+        return new SaveString(val);
+    }
+
+    /// <summary>
+    /// Throws on a null SaveString.
+    /// </summary>
+    public static implicit operator string(SaveString val)
+    {
+        return val.Value;
+    }
+}
+
+public class SaveNumber : SaveValue, IBinarizable
+{
+	public SaveNumber()
+	{
+	}
+
+	public SaveNumber(double val)
+	{
+		Value = val;
+	}
+
+    public SaveNumber(int val)
+    {
+        Value = val;
+    }
+
+	public SaveNumber(float val)
+	{
+		Value = val;
+	}
+
+	public SaveNumber(long val)
+	{
+		Value = val;
+	}
+
+	/// <summary>
+	/// All numbers are stored as double, so longs beyond 2^53 lose precision and explicit casts
+	/// back truncate.
+	/// </summary>
+	public double Value
+	{
+		get;
+        set;
+    }
+
+    public void WriteBinary(BinaryWriter writer)
+    {
+        writer.Write((byte)SaveType.Number);
+        writer.Write(Value);
+    }
+
+    public void ReadBinary(BinaryReader reader)
+    {
+        Value = reader.ReadDouble();
+    }
+
+    public static implicit operator SaveNumber(double val)
+    {
+        return new SaveNumber(val);
+    }
+
+    public static explicit operator double(SaveNumber val)
+    {
+        return val.Value;
+    }
+
+    public static implicit operator SaveNumber(int val)
+    {
+        return new SaveNumber(val);
+    }
+
+    public static explicit operator int(SaveNumber val)
+    {
+        return (int)val.Value;
+    }
+
+    public static implicit operator SaveNumber(float val)
+    {
+        return new SaveNumber(val);
+    }
+
+    public static explicit operator float(SaveNumber val)
+    {
+        return (float)val.Value;
+    }
+
+    public static implicit operator SaveNumber(long val)
+    {
+        return new SaveNumber(val);
+    }
+
+    public static explicit operator long(SaveNumber val)
+    {
+        return (long)val.Value;
+    }
+}

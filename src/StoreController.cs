@@ -1,0 +1,953 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public class StoreController : MonoBehaviour
+{
+	private const int _labelCurrencyMaxValue = 9999999;
+
+	public UIPageScrollList _list;
+
+	public FilterController _filterController;
+
+	public Action EventGoToLeagueMenu;
+
+	public Action EventGoToEnemySelection;
+
+	public Action EventPlayerStats;
+
+	public SpriteText _softCurrencyLabel;
+
+	public SpriteText _hardCurrencyLabel;
+
+	public UIButton _btnBack;
+
+	public UIButton _btnPlayerStats;
+
+	public PackedSprite _statsPointsBuffer;
+
+	public GameObject _storeNewOfferTag;
+
+	public Transform _storeNewOfferAnchor;
+
+	private ButtonOffer _btnOffer;
+
+	private int _itemSelectedIndex;
+
+	private int _filterSeletedIndex;
+
+	public StoreCategoryDataList _storeCategoryDataList;
+
+	public GameObject _compareWindowPrefab;
+
+	public GameObject _cursorbutton;
+
+	public Material cursorButtonMaterial;
+
+	private bool _compareWindowVisible;
+
+	[TextId]
+	public string _respecTitle;
+
+	[TextId]
+	public string _respecDescription;
+
+	[TextId]
+	public string _respecBtnYes;
+
+	[TextId]
+	public string _respecBtnNo;
+
+	[TextId]
+	public string _purchaseFailTextId;
+
+	[TextId]
+	public string _notEnoughLevel;
+
+	private PlayerProfile _playerProfile;
+
+	private string _initialCategory;
+
+	private string _initialItem;
+
+	private Dictionary<string, int> _categoryIndexes;
+
+	private List<StoreData> _storeItemList;
+
+	private GameObject _compareWindow;
+
+	private BuyHelper _buyHelper;
+
+	private StoreData _storeDataBuffer;
+
+	private bool _success;
+
+	private bool _tournamentFinished;
+
+	private string _cardFeedbackText;
+
+	public string _bankId;
+
+	public string _giftId;
+
+	public GameObject _giftTagPrefab;
+
+	public Collider _storeInputBlocker;
+
+	private bool _showBankPlayHaven;
+
+	public GameObject _righArrow;
+
+	public GameObject _leftArrow;
+
+	public UIButton _btnGGN;
+
+	public GameObject _storeGWalletOfferTag;
+
+	public GameObject _storeSVIPOfferTag;
+
+	public GameObject _storeGVIPOfferTag;
+
+	public GameObject _detailWindowPrefab;
+
+	private int _ggnNotification;
+
+	private bool _hasGifts;
+
+	public UIPageScrollList ListWrapper
+	{
+		get
+		{
+			return _list;
+		}
+	}
+
+	public BuyHelper BuyHelperWrapper
+	{
+		get
+		{
+			return _buyHelper;
+		}
+	}
+
+	public int GGNNotification
+	{
+		get
+		{
+			return _ggnNotification;
+		}
+		set
+		{
+			_ggnNotification = value;
+			GameObject gameObject = _btnGGN.transform.FindChild("ggnNotif").gameObject;
+			if (value <= 0)
+			{
+				gameObject.SetActiveRecursively(false);
+				return;
+			}
+			gameObject.transform.FindChild("notifLabel").gameObject.GetComponent<SpriteText>().Text = value.ToString();
+			gameObject.SetActiveRecursively(true);
+		}
+	}
+
+	public System.Collections.IEnumerator CheckGGN()
+	{
+		return GWalletBehavior.CheckGGN(delegate(int v)
+		{
+			GGNNotification = v;
+		});
+	}
+
+	public void Init(PlayerProfile playerProfile, StoreDatabase storeDatabase, GameObject background, bool tournamentFinished)
+	{
+		_playerProfile = playerProfile;
+		_tournamentFinished = tournamentFinished;
+		// The database is deep-copied because ProcessVisibilityList and ProcessGiftList overwrite
+		// VisibleOnStore, OneTimeConsumable and ids on its entries; working on the copy keeps
+		// those per-player edits out of the shared StoreDatabase.
+		StoreDatabase storeDatabase2 = storeDatabase.DeepCopy();
+		ProcessVisibilityList(storeDatabase2);
+		ProcessGiftList(storeDatabase2);
+		// Subscriptions are listed only while the wallet offers them and the player has not
+		// subscribed. Any other item needs VisibleOnStore, except a wearable flagged
+		// KeepVisibleOnStoreIfOwned, which stays listed while the player owns at least one. The
+		// list is sorted by Order, so each category's items must share a contiguous Order range
+		// for BuildCategoryTable to work.
+		IEnumerable<StoreData> collection = from i in storeDatabase2
+			where (ItemData.GetItemType(i.ItemData) != ItemData.ItemType.Subscription || (!_playerProfile.HasSubscribed(((ItemSubscription)i.ItemData).SubscriptionID) && GWallet.IsSubscriptionAvailable())) && (i.VisibleOnStore || (i.KeepVisibleOnStoreIfOwned && ItemData.GetItemType(i.ItemData) == ItemData.ItemType.Wearable && _playerProfile.PlayerInventory.GetItemAmount(i.ItemData) > 0))
+			orderby i.Order
+			select i;
+		_storeItemList = new List<StoreData>();
+		_storeItemList.AddRange(collection);
+		// Runs after the list is built because it removes set entries from _storeItemList; it
+		// returns without effect if the list is still null.
+		DeactivateItemSets(storeDatabase2);
+		_btnGGN.gameObject.SetActiveRecursively(true);
+		_btnGGN.AddInputDelegate(OnGGNTap);
+		_showBankPlayHaven = true;
+		// Clears any input blocker left enabled by ShowOffers, so the store always opens accepting
+		// input.
+		if ((bool)_storeInputBlocker)
+		{
+			_storeInputBlocker.enabled = false;
+		}
+	}
+
+	public void SetInitialCategory(string category)
+	{
+		_initialCategory = category;
+	}
+
+	public void SetInitialItem(string itemName)
+	{
+		_initialItem = itemName;
+	}
+
+	/// <summary>
+	/// Maps each category to the list index its scroll should jump to: the first item of the
+	/// category, or the equipped item when the category is aligned by equipped. This assumes the
+	/// list is grouped by category; a category that appears in two separate runs is recorded at the
+	/// later run. Entries are overwritten and never removed, so calling it again after equipping
+	/// moves the index to the newly equipped item.
+	/// </summary>
+	private void BuildCategoryTable()
+	{
+		if (_categoryIndexes == null)
+		{
+			_categoryIndexes = new Dictionary<string, int>();
+		}
+		int num = 0;
+		string text = string.Empty;
+		foreach (StoreData storeData in _storeItemList)
+		{
+			if (text != storeData.Category)
+			{
+				text = storeData.Category;
+				_categoryIndexes[text] = num;
+			}
+			if (_playerProfile.IsEquipped(storeData.ItemData))
+			{
+				foreach (StoreCategoryData category in _storeCategoryDataList.Categories)
+				{
+					if (category.CategoryId == storeData.Category && category.IsAlignedByEquipped)
+					{
+						_categoryIndexes[text] = num;
+						break;
+					}
+				}
+			}
+			num++;
+		}
+	}
+
+	public void Awake()
+	{
+		_buyHelper = BuyHelperFactory.Instance.Create(BuyHelper.ScreenID.Store);
+		PlayerStatsChanged();
+		StatPointsChanged();
+		DecideOffer();
+	}
+
+	/// <summary>
+	/// Chooses the offer banner: on wallet-subscription platforms, a gold subscription takes
+	/// precedence over silver, and the generic wallet tag is shown otherwise; elsewhere the plain
+	/// new-offer tag is used. Without both the tag and its anchor nothing is shown.
+	/// </summary>
+	public void DecideOffer()
+	{
+		if (!(_storeNewOfferTag != null) || !(_storeNewOfferAnchor != null))
+		{
+			return;
+		}
+		GameObject gameObject = null;
+		if (GWallet.IsSubscriptionAvailable())
+		{
+			gameObject = _storeGWalletOfferTag;
+			// Only the first child is destroyed, so the anchor is expected to hold at most one
+			// banner from an earlier call, such as the call made after a subscription purchase.
+			if (_storeNewOfferAnchor.GetChildCount() > 0)
+			{
+				Transform child = _storeNewOfferAnchor.GetChild(0);
+				Utils.SetParent(child, null);
+				UnityEngine.Object.Destroy(child.gameObject);
+			}
+			if (_playerProfile.HasSubscribed(".gold"))
+			{
+				gameObject = _storeGVIPOfferTag;
+			}
+			else if (_playerProfile.HasSubscribed(".silver"))
+			{
+				gameObject = _storeSVIPOfferTag;
+			}
+		}
+		else
+		{
+			gameObject = _storeNewOfferTag;
+		}
+		if (gameObject != null)
+		{
+			gameObject = UnityEngine.Object.Instantiate(gameObject) as GameObject;
+			Utils.SetParent(gameObject.transform, _storeNewOfferAnchor);
+			_btnOffer = gameObject.GetComponent<ButtonOffer>();
+			_btnOffer.HitArea.AddInputDelegate(OnOfferTap);
+		}
+	}
+
+	public void Start()
+	{
+		_cursorbutton = CombatController.CreateSprite("XperiaCursor", cursorButtonMaterial);
+		_cursorbutton.layer = 8;
+		if (_storeItemList != null)
+		{
+			BuildCategoryTable();
+			// A mismatch means some configured category has no visible item, or an item uses a
+			// category that is not configured; jumps to a category with no entry are ignored by
+			// CategorySelected.
+			if (_categoryIndexes.Count != _storeCategoryDataList.Categories.Count())
+			{
+				UnityEngine.Debug.LogWarning("_categoryIndexes.Count != _storeCategoryDataList.Categories.Count");
+			}
+			_list.Init(_storeItemList.Count());
+			_filterController.CreateFilters(_storeCategoryDataList.Categories);
+			_list.EventFillData = FillCardData;
+			_list.EventFreeData = FreeCardData;
+			_list.EventItemEnterVisibleArea = ChangeCurrentCategoryName;
+			_filterController.EventFilterSelected = CategorySelected;
+			_filterController.SetCurrentFilterName(_storeCategoryDataList.Categories[0].CategoryName);
+			FlurryManager.Instance.StoreChangeCurrentCategoryName(_storeCategoryDataList.Categories[0].CategoryName);
+			// An initial item takes precedence over an initial category; with neither, the filter
+			// menu is opened.
+			if (!string.IsNullOrEmpty(_initialItem))
+			{
+				ScrollToItem(_initialItem);
+			}
+			else if (!string.IsNullOrEmpty(_initialCategory))
+			{
+				CategorySelected(_initialCategory);
+			}
+			else
+			{
+				_filterController.ShowFilter();
+			}
+			// Subscribed only when the list was built, so BuyResult is never invoked for a store
+			// that skipped Init.
+			_buyHelper.EventBuyProcessCompleted += BuyResult;
+		}
+		GGNNotification = 0;
+		StartCoroutine(CheckGGN());
+	}
+
+	private void StatPointsChanged()
+	{
+		if (_playerProfile != null)
+		{
+			if (_playerProfile.StatPointsBuffer > 0)
+			{
+				_statsPointsBuffer.renderer.enabled = true;
+			}
+			else
+			{
+				_statsPointsBuffer.renderer.enabled = false;
+			}
+		}
+		else
+		{
+			_statsPointsBuffer.renderer.enabled = false;
+		}
+	}
+
+	public void Update()
+	{
+		UIManager.UpdateXPeriaButtonCursor(_cursorbutton);
+		// ScrollPosition runs from 0 at the start to 1 at the end; an arrow is hidden only at the
+		// end it points past.
+		if (_list.ScrollPosition >= 1f)
+		{
+			_righArrow.renderer.enabled = false;
+			_leftArrow.renderer.enabled = true;
+		}
+		else if (_list.ScrollPosition <= 0f)
+		{
+			_righArrow.renderer.enabled = true;
+			_leftArrow.renderer.enabled = false;
+		}
+		else
+		{
+			_righArrow.renderer.enabled = true;
+			_leftArrow.renderer.enabled = true;
+		}
+		if (!UIManager.phoneControllerEnabled)
+		{
+			return;
+		}
+		if (!_filterController.FilterActive)
+		{
+			if (Input.GetKeyUp(KeyCode.LeftArrow))
+			{
+				_itemSelectedIndex--;
+				// Clamped to the range from 0 to the list length minus one before scrolling.
+				if (_itemSelectedIndex <= 0)
+				{
+					_itemSelectedIndex = 0;
+				}
+				_list.ScrollToItemIndex(_itemSelectedIndex, 1f);
+			}
+			else if (Input.GetKeyUp(KeyCode.RightArrow))
+			{
+				_itemSelectedIndex++;
+				if (_itemSelectedIndex >= _storeItemList.Count())
+				{
+					_itemSelectedIndex = _storeItemList.Count() - 1;
+				}
+				_list.ScrollToItemIndex(_itemSelectedIndex, 1f);
+			}
+		}
+		if (Input.GetKeyUp(KeyCode.DownArrow) && !_filterController.FilterActive)
+		{
+			_filterSeletedIndex = 0;
+			_filterController.ShowFilter();
+		}
+		else if (Input.GetKeyUp(KeyCode.DownArrow) && _filterController.FilterActive)
+		{
+			_filterSeletedIndex++;
+			if (_filterSeletedIndex >= _storeCategoryDataList.Categories.GetLength(0))
+			{
+				_filterSeletedIndex = 0;
+			}
+		}
+		else if (Input.GetKeyUp(KeyCode.UpArrow) && _filterController.FilterActive)
+		{
+			_filterSeletedIndex--;
+			// Reaching index 0 already wraps to the last filter, so pressing up never selects the
+			// first filter.
+			if (_filterSeletedIndex <= 0)
+			{
+				_filterSeletedIndex = _filterController._filters.Count() - 1;
+			}
+		}
+		else if ((Input.GetKeyUp("joystick button 3") || Input.GetKeyUp(KeyCode.O)) && _filterController.FilterActive)
+		{
+			_filterController.ShowFilter();
+		}
+	}
+
+	public void PlayerStatsChanged()
+	{
+		if (_playerProfile != null)
+		{
+			if (_softCurrencyLabel != null)
+			{
+				// Balances are capped at 9999999 to fit the label; a balance of 12000000 shows as
+				// 9999999.
+				int num = Mathf.Min(_labelCurrencyMaxValue, _playerProfile.CurrentSoftCurrency);
+				_softCurrencyLabel.Text = num.ToString();
+			}
+			if (_hardCurrencyLabel != null)
+			{
+				int num2 = Mathf.Min(_labelCurrencyMaxValue, _playerProfile.CurrentHardCurrency);
+				_hardCurrencyLabel.Text = num2.ToString();
+			}
+		}
+	}
+
+	private void ChangeCurrentCategoryName(IUIListObject obj, int itemIndex)
+	{
+		StoreData storeData = _storeItemList.ElementAt(itemIndex);
+		_filterController.SetCurrentFilterName(_storeCategoryDataList.GetCategoryName(storeData.Category));
+		// The PlayHaven bank placement is shown only the first time a bank item scrolls into view
+		// per store session.
+		if (_showBankPlayHaven && storeData.Category == _bankId)
+		{
+			_showBankPlayHaven = false;
+			PlayHavenManagerWrapper.Instance.ShowOnBank(true);
+		}
+		FlurryManager.Instance.StoreChangeCurrentCategoryName(_storeCategoryDataList.GetCategoryName(storeData.Category));
+	}
+
+	private void FillCardData(IUIListObject itemObject, int itemIndex)
+	{
+		if (_playerProfile != null)
+		{
+			ItemCardController component = itemObject.gameObject.GetComponent<ItemCardController>();
+			// _success switches cards to their success presentation on the next refresh; Equip,
+			// BuyResult and CancelBuyRespecTome reset it.
+			if (_success)
+			{
+				component.FillDataSuccess(_storeItemList.ElementAt(itemIndex), _playerProfile);
+			}
+			else
+			{
+				component.FillData(_storeItemList.ElementAt(itemIndex), _playerProfile);
+			}
+			component.EventBuy = BuyItem;
+			component.EventNotEnoughCurrency = NotEnoughCurrency;
+			component.EventEquip = Equip;
+			component.EventDetailPopup = DetailPopup;
+		}
+	}
+
+	private void FreeCardData(IUIListObject itemObject, int itemIndex)
+	{
+		ItemCardController component = itemObject.gameObject.GetComponent<ItemCardController>();
+		component.FreeData();
+	}
+
+	private void BuyItem(StoreData storeData)
+	{
+		if (_compareWindowVisible)
+		{
+			WindowManager.Instance.CloseWindow();
+			_compareWindowVisible = false;
+			// Buying from an open detail or compare window: subscriptions report as coming from
+			// the detail popup, so their purchase flow differs from ordinary items.
+			if (ItemData.GetItemType(storeData.ItemData) == ItemData.ItemType.Subscription)
+			{
+				Debug.Log("jdoe subs");
+				_buyHelper._screenId = BuyHelper.ScreenID.DetailPopup;
+			}
+			else
+			{
+				Debug.Log("jdoe iap");
+				_buyHelper._screenId = BuyHelper.ScreenID.Store;
+			}
+		}
+		else
+		{
+			_buyHelper._screenId = BuyHelper.ScreenID.Store;
+		}
+		_storeDataBuffer = null;
+		if (ItemData.GetItemType(storeData.ItemData) == ItemData.ItemType.StatsModifier)
+		{
+			// A respec item is held in _storeDataBuffer until the confirmation popup invokes
+			// ConfirmBuyRespecTome or CancelBuyRespecTome by name, so those method names must stay
+			// unchanged.
+			if (((ItemStatsModifier)storeData.ItemData).RespecPoints)
+			{
+				_storeDataBuffer = storeData;
+				PopupManager.Instance.ShowTwoButtonIconPopup(_respecTitle, _respecDescription, PopupManager.PopupType.BigIcon, _respecBtnYes, "ConfirmBuyRespecTome", this, _respecBtnNo, "CancelBuyRespecTome", this, PopupManager.WindowIconType.StatsReset);
+			}
+			else
+			{
+				_buyHelper.BuyItem(storeData);
+				StatPointsChanged();
+			}
+		}
+		else
+		{
+			_buyHelper.BuyItem(storeData);
+		}
+	}
+
+	private void ConfirmBuyRespecTome()
+	{
+		if (_storeDataBuffer != null)
+		{
+			_buyHelper._screenId = BuyHelper.ScreenID.Store;
+			_buyHelper.BuyItem(_storeDataBuffer, true);
+			Debug.Log("ConfirmBuyItem " + _storeDataBuffer.Id);
+		}
+	}
+
+	private void CancelBuyRespecTome()
+	{
+		WindowManager.Instance.CloseWindow();
+		_success = false;
+		_list.RefreshListItems();
+	}
+
+	private void NotEnoughCurrency(StoreData storeData, ItemCardController.CurrencyType currencyType, float needed)
+	{
+		if (_compareWindowVisible)
+		{
+			WindowManager.Instance.CloseWindow();
+			_compareWindowVisible = false;
+		}
+		_buyHelper._screenId = BuyHelper.ScreenID.Store;
+		_buyHelper.BuyItem(storeData);
+	}
+
+	private void Equip(ItemData itemData)
+	{
+		_success = false;
+		if (_compareWindowVisible)
+		{
+			WindowManager.Instance.CloseWindow();
+			_compareWindowVisible = false;
+		}
+		if (ItemData.GetItemType(itemData) == ItemData.ItemType.Wearable)
+		{
+			_success = true;
+			_playerProfile.EquipItem((ItemEquippable)itemData);
+			// The table is rebuilt so categories aligned by equipped item now jump to the newly
+			// equipped card.
+			BuildCategoryTable();
+			_list.RefreshListItems();
+		}
+	}
+
+	private void DetailPopup(ItemData equippedItem, StoreData storeItemData)
+	{
+		if (!_compareWindowVisible)
+		{
+			if (ItemData.GetItemType(storeItemData.ItemData) == ItemData.ItemType.Subscription)
+			{
+				ItemSubscription itemSubscription = (ItemSubscription)storeItemData.ItemData;
+				_compareWindow = WindowManager.Instance.CreateWindow(_detailWindowPrefab);
+				ItemDetailController component = _compareWindow.GetComponent<ItemDetailController>();
+				component.Init(storeItemData, _playerProfile);
+				component.EventBuy += BuyItem;
+				component.EventCloseCompare = OnCloseCompareWindow;
+			}
+			else
+			{
+				_compareWindow = WindowManager.Instance.CreateWindow(_compareWindowPrefab);
+				ItemCompareController component2 = _compareWindow.GetComponent<ItemCompareController>();
+				component2.Init(equippedItem, storeItemData, _playerProfile);
+				component2.StoreCard.EventBuy += BuyItem;
+				component2.StoreCard.EventNotEnoughCurrency += NotEnoughCurrency;
+				component2.EventCloseCompare = OnCloseCompareWindow;
+			}
+			_compareWindowVisible = true;
+		}
+	}
+
+	public void OnCloseCompareWindow()
+	{
+		if (_compareWindowVisible)
+		{
+			WindowManager.Instance.CloseWindow();
+			_compareWindowVisible = false;
+		}
+	}
+
+	private void QuitNotConfirmed()
+	{
+		PopupManager.Instance.EventPopupConfirmed -= QuitConfirmed;
+		PopupManager.Instance.EventPopupNotConfirmed -= QuitNotConfirmed;
+	}
+
+	private void QuitConfirmed()
+	{
+		PopupManager.Instance.EventPopupConfirmed -= QuitConfirmed;
+		PopupManager.Instance.EventPopupNotConfirmed -= QuitNotConfirmed;
+		AppManager.Instance.Quit();
+	}
+
+	/// <summary>
+	/// The back key closes the innermost layer first: the filter menu, then the compare window, and
+	/// only then leaves the store.
+	/// </summary>
+	public void BackKey()
+	{
+		if (_filterController.FilterActive)
+		{
+			_filterController.ShowFilter();
+		}
+		else if (_compareWindowVisible)
+		{
+			OnCloseCompareWindow();
+		}
+		else
+		{
+			Back();
+		}
+	}
+
+	public void Back()
+	{
+		if (_tournamentFinished)
+		{
+			if (EventGoToLeagueMenu != null)
+			{
+				// The list is cleared before navigating so cards release their data through
+				// FreeCardData before the screen changes.
+				_list.ClearList(true);
+				EventGoToLeagueMenu();
+			}
+		}
+		else if (EventGoToEnemySelection != null)
+		{
+			_list.ClearList(true);
+			EventGoToEnemySelection();
+		}
+	}
+
+	public void PlayerStats()
+	{
+		if (EventPlayerStats != null)
+		{
+			_list.ClearList(true);
+			EventPlayerStats();
+		}
+	}
+
+	public void CategorySelected(string category)
+	{
+		if (_categoryIndexes.ContainsKey(category))
+		{
+			// The comparison ignores case, so any capitalisation of "gift" logs the gift-category
+			// event.
+			if (category.ToLower() == "Gift".ToLower())
+			{
+				FlurryManager.Instance.GiftStoreCategoryEvent(_hasGifts);
+			}
+			_list.ScrollToItemIndex(_categoryIndexes[category], 4f);
+		}
+	}
+
+	public void ScrollToItem(string itemName)
+	{
+		int num = 0;
+		bool flag = false;
+		foreach (StoreData storeItem in _storeItemList)
+		{
+			ItemData itemData = storeItem.ItemData;
+			if ((bool)itemData && itemData.Id == itemName)
+			{
+				flag = true;
+				break;
+			}
+			num++;
+		}
+		if (flag)
+		{
+			_list.ScrollToItemIndex(num, 4f);
+		}
+		else
+		{
+			// An unknown or missing item id scrolls to the first item instead of leaving the list
+			// where it was.
+			_list.ScrollToItemIndex(0, 4f);
+		}
+	}
+
+	public void SellItem(StoreData storeData)
+	{
+		_buyHelper._screenId = BuyHelper.ScreenID.Store;
+		_buyHelper.SellItem(storeData);
+	}
+
+	public void BuyResult(StoreData storeData, BuyHelper.BuyResult result)
+	{
+		_success = false;
+		switch (result)
+		{
+		case BuyHelper.BuyResult.Success:
+			_success = true;
+			if (ItemData.GetItemType(storeData.ItemData) == ItemData.ItemType.StatsModifier)
+			{
+				// After a successful respec purchase the store exits to the player stats screen so
+				// the refunded points can be spent.
+				if (((ItemStatsModifier)storeData.ItemData).RespecPoints)
+				{
+					PlayerStats();
+				}
+			}
+			else if (ItemData.GetItemType(storeData.ItemData) == ItemData.ItemType.Subscription)
+			{
+				// A new subscription changes which banner applies; _success is reset so cards
+				// refresh in the normal state.
+				DecideOffer();
+				_success = false;
+			}
+			StatPointsChanged();
+			BuildCategoryTable();
+			break;
+		case BuyHelper.BuyResult.FailedMinimumLevel:
+			PopupManager.Instance.ShowSimplePopup(_purchaseFailTextId, _notEnoughLevel, PopupManager.PopupType.Small);
+			break;
+		}
+		PlayerStatsChanged();
+		_list.RefreshListItems();
+	}
+
+	public void MoveCardBuyButton(string itemId, float zDistance)
+	{
+		ItemCardController[] componentsInChildren = _list.GetComponentsInChildren<ItemCardController>();
+		for (int i = 0; i < componentsInChildren.Length; i++)
+		{
+			if (componentsInChildren[i].StoreItemData.ItemData.Id == itemId)
+			{
+				UIButton btnBuy = componentsInChildren[i].BtnBuy;
+				btnBuy.transform.localPosition = new Vector3(btnBuy.transform.localPosition.x, btnBuy.transform.localPosition.y, btnBuy.transform.localPosition.z + zDistance);
+				break;
+			}
+		}
+	}
+
+	public void ShowOffers()
+	{
+		TapjoyAndroid.showOffers();
+		if ((bool)_storeInputBlocker)
+		{
+			_storeInputBlocker.enabled = true;
+		}
+		// The blocker absorbs taps for one second while the offer wall opens; OnApplicationPause
+		// also clears it on iPhone.
+		Invoke("DisableStoreInputBlocker", 1f);
+	}
+
+	public void OnGGNTap(ref POINTER_INFO inf)
+	{
+		if (inf.evt == POINTER_INFO.INPUT_EVENT.TAP)
+		{
+			GWalletBehavior.OpenGGN();
+		}
+	}
+
+	public void OnOfferTap(ref POINTER_INFO inf)
+	{
+		if (inf.evt == POINTER_INFO.INPUT_EVENT.TAP)
+		{
+			if (_btnOffer.Link != null && _btnOffer.Link != string.Empty)
+			{
+				FlurryManager.Instance.StoreOfferBannerClick("Store", "URL:" + _btnOffer.Link);
+				Application.OpenURL(_btnOffer.Link);
+			}
+			else if (_btnOffer.PromoItem != null)
+			{
+				FlurryManager.Instance.StoreOfferBannerClick("Store", _btnOffer.PromoItem.Name + "; " + _btnOffer.PromoItem.Id);
+				ScrollToItem(_btnOffer.PromoItem.Id);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Removes purchasable sets for which the player already owns any wearable element, so a partly
+	/// owned set is not offered again.
+	/// </summary>
+	private void DeactivateItemSets(StoreDatabase storeDatabase)
+	{
+		if (_storeItemList == null)
+		{
+			return;
+		}
+		IEnumerable<StoreData> enumerable = from i in storeDatabase
+			where i.VisibleOnStore && ItemData.GetItemType(i.ItemData) == ItemData.ItemType.Set
+			orderby i.Order
+			select i;
+		List<StoreData> list = new List<StoreData>();
+		foreach (StoreData item in enumerable)
+		{
+			ItemSet itemSet = (ItemSet)item.ItemData;
+			bool flag = false;
+			foreach (ItemData element in itemSet.Elements)
+			{
+				if (ItemData.GetItemType(element) == ItemData.ItemType.Wearable && _playerProfile.PlayerInventory.GetItemAmount(element) > 0)
+				{
+					flag = true;
+				}
+			}
+			if (flag)
+			{
+				list.Add(item);
+			}
+		}
+		foreach (StoreData item2 in list)
+		{
+			_storeItemList.Remove(item2);
+		}
+	}
+
+	private void ProcessVisibilityList(StoreDatabase database)
+	{
+		List<TimedItemVisibility> itemVisibilityList = _playerProfile.GetItemVisibilityList();
+		foreach (TimedItemVisibility item in itemVisibilityList)
+		{
+			foreach (StoreData item2 in database)
+			{
+				// A visibility override applies only where both the item id and the store entry id
+				// match.
+				if (item.ItemId == item2.ItemData.Id && item2.Id == item.StoreDataId)
+				{
+					item2.VisibleOnStore = item.Visible;
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Only store entries whose id equals _giftId become gifts. Each is given the gift's id as a
+	/// suffix and shown once, unless it was already taken as a one-time consumable or is a wearable
+	/// the player owns, in which case it is hidden and its gift id restored. The last configured
+	/// category is treated as the gift category for tagging.
+	/// </summary>
+	private void ProcessGiftList(StoreDatabase database)
+	{
+		List<TimedItemGift> giftsList = _playerProfile.GetGiftsList();
+		List<string> listOfOneTimeConsumables = _playerProfile.PlayerInventory.GetListOfOneTimeConsumables();
+		int num = 0;
+		foreach (TimedItemGift item in giftsList)
+		{
+			foreach (StoreData item2 in database)
+			{
+				if (item.ItemId != item2.ItemData.Id || !(item2.Id == _giftId))
+				{
+					continue;
+				}
+				item2.AddIdSuffix(item.Id);
+				string text = item.ItemId + StoreData.OneTimeSeparator + item2.Id;
+				bool flag = false;
+				foreach (string item3 in listOfOneTimeConsumables)
+				{
+					// An owned wearable marks the gift as taken only when the consumable list has
+					// at least one entry, because the check sits inside that loop.
+					if (text == item3 || (ItemData.GetItemType(item2.ItemData) == ItemData.ItemType.Wearable && _playerProfile.PlayerInventory.GetItemAmount(item2.ItemData) > 0))
+					{
+						flag = true;
+					}
+				}
+				item2.VisibleOnStore = !flag;
+				item2.OneTimeConsumable = !flag;
+				if (flag)
+				{
+					item2.RestoreGiftId();
+				}
+				else
+				{
+					num++;
+				}
+			}
+		}
+		_storeCategoryDataList.Categories.Last().TagPrefab = null;
+		if (num <= 0)
+		{
+			return;
+		}
+		_hasGifts = true;
+		_storeCategoryDataList.Categories.Last().TagPrefab = _giftTagPrefab;
+		// While any gift is available, filler items are hidden.
+		foreach (StoreData item4 in database)
+		{
+			if (ItemData.GetItemType(item4.ItemData) == ItemData.ItemType.Filler)
+			{
+				item4.VisibleOnStore = false;
+			}
+		}
+	}
+
+	private void DisableStoreInputBlocker()
+	{
+		if ((bool)_storeInputBlocker)
+		{
+			_storeInputBlocker.enabled = false;
+		}
+	}
+
+	private void OnApplicationPause(bool pause)
+	{
+		if (Application.platform == RuntimePlatform.IPhonePlayer && (bool)_storeInputBlocker)
+		{
+			_storeInputBlocker.enabled = false;
+		}
+		if (!pause)
+		{
+			PlayerStatsChanged();
+		}
+		if (!pause)
+		{
+			StartCoroutine(CheckGGN());
+		}
+	}
+}
