@@ -117,35 +117,35 @@ public class AchievementsManager : MonoBehaviour
         SaveArray achievUnlockeds = (SaveArray)saveObject[SAVE_TAG_ACHIEV_UNLOCKEDS];
         foreach (SaveValue boo in achievUnlockeds)
         {
-            _unlockedAchievs.Add(boo);
+            _unlockedAchievs.Add((bool)boo);
         }
 
         SaveArray weaponWins = (SaveArray)saveObject[SAVE_TAG_WEAPON_USED_WIN];
         foreach (SaveValue boo in weaponWins)
         {
-            _weaponUsedToWin.Add(boo);
+            _weaponUsedToWin.Add((bool)boo);
         }
 
         SaveArray fightStyles = (SaveArray)saveObject[SAVE_TAG_FS_WON_BARABARIAN];
         foreach (SaveValue boo in fightStyles)
         {
-            _fightStyleWonBarbarianAxe.Add(boo);
+            _fightStyleWonBarbarianAxe.Add((bool)boo);
         }
 
         SaveArray fightWins = (SaveArray)saveObject[SAVE_TAG_COMBATS_WON_HELMETS];
         foreach (SaveValue str in fightWins)
         {
-            _combatsWonHelmets.Add(str);
+            _combatsWonHelmets.Add((string)str);
         }
 
-        _combatVictories = saveObject[SAVE_TAG_COMBAT_VICTORIES];
-        _combatInvictusVictories = saveObject[SAVE_TAG_COMBAT_INVICTUS_VICTORIES];
+        _combatVictories = (int)saveObject[SAVE_TAG_COMBAT_VICTORIES];
+        _combatInvictusVictories = (int)saveObject[SAVE_TAG_COMBAT_INVICTUS_VICTORIES];
 
-        _enemyDualWeaponVictories = saveObject[SAVE_TAG_ENEMY_DW_VICTORIES];
-        _enemyPoleArmVictories = saveObject[SAVE_TAG_ENEMY_PA_VICTORIES];
-        _enemySwordAndShieldVictories = saveObject[SAVE_TAG_ENEMY_SS_VICTORIES];
+        _enemyDualWeaponVictories = (int)saveObject[SAVE_TAG_ENEMY_DW_VICTORIES];
+        _enemyPoleArmVictories = (int)saveObject[SAVE_TAG_ENEMY_PA_VICTORIES];
+        _enemySwordAndShieldVictories = (int)saveObject[SAVE_TAG_ENEMY_SS_VICTORIES];
 
-        _totalXp = saveObject[SAVE_TAG_TOTAL_XP];
+        _totalXp = (int)saveObject[SAVE_TAG_TOTAL_XP];
 
         // Re-reports every saved unlock so Game Center matches local progress after a load.
         SyncAchievements();

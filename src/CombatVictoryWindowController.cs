@@ -436,7 +436,7 @@ public class CombatVictoryWindowController : CombatWindowController
 		for(int i = 0; i < tournament.Tiers.Length; i++)
 		{
 			if(tournament.Tiers[i].Combats[0].Status != TournamentData.CombatData.CombatStatus.INVICTUS
-			   && tournament.Tiers[i].Combats[0].Status != TournamentData.CombatData.CombatStatus.UNSCHEDULED)
+			   && tournament.Tiers[i].Combats[0].Status != TournamentData.CombatData.CombatStatus.NONE)
 			{
 				invictus = false;
 				break;

@@ -386,7 +386,7 @@ public class CombatWindowController : MonoBehaviour
 
 	private void HandleBuyResult(StoreData storeData, BuyHelper.BuyResult result)
 	{
-		if (result == BuyHelper.BuyResult.Purchased)
+		if (result == BuyHelper.BuyResult.Success)
 		{
 			_playerProfile.AddPointsStatPoints(_statPointsOffer.StatPoints);
 		}

@@ -195,7 +195,7 @@ public class EliteTournamentController : MonoBehaviour
         // Re-enabled for every result, so a failed buy lets the player tap again.
         _ableToProcessButton = true;
 
-        if(result == BuyHelper.BuyResult.BUY_OK)
+        if(result == BuyHelper.BuyResult.Success)
         {
             // When nothing is subscribed, a successful buy leaves the windows open.
             if(GoToEliteTournament != null)

@@ -419,7 +419,7 @@ public class EnemySelectionController : MonoBehaviour
 
         // setting for first combat of first tier that the player gets 100%, each next combat the player goes up
         if ((tournamentProgression.CurrentCombat == 0) &&
-            (_tier.Combats[0].Status == PveMenuData.ComStatus.Lose))
+            (_tier.Combats[0].Status == TournamentData.CombatData.CombatStatus.DEFEATED))
         {
             _playerProfile.PlayerConfig.Stats.Hp = _playerProfile.PlayerConfig.Stats.BaseHp;
         }

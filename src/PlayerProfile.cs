@@ -252,7 +252,7 @@ public class PlayerProfile
 		int max = _levelTable.Table.Length - 1;
 		int tempXp = _currentXp + xp;
 		int reqXP = 0;
-		while (tempXp > 0)
+		while (tempXp >= 0)
 		{
 			reqXP = _levelTable.Table[_currentLevel].RequiredXP;
 			tempXp = tempXp - reqXP;

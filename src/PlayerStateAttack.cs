@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using ExtensionMethods;
 
 /// <summary>
 /// Runs the player's attack chain: clip stages, delayed damage resolution, combo finishers with

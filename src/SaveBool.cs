@@ -17,7 +17,7 @@ public class SaveBool : SaveValue, IBinarizable
 	{
 		// ReadBinary reads only the bool, so the caller must consume this tag byte before calling
 		// it.
-		writer.Write((byte) ValueTypes.BOOL);
+		writer.Write((byte) SaveValueType.Bool);
 		writer.Write(Value);
 	}
 	

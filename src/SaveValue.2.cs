@@ -25,7 +25,7 @@ public class SaveString : SaveValue, IBinarizable
     /// </summary>
     public void WriteBinary(BinaryWriter writer)
     {
-        writer.Write((byte)SaveType.String);
+        writer.Write((byte)SaveValueType.String);
         writer.Write(Value != null ? Value : String.Empty);
     }
 
@@ -86,7 +86,7 @@ public class SaveNumber : SaveValue, IBinarizable
 
     public void WriteBinary(BinaryWriter writer)
     {
-        writer.Write((byte)SaveType.Number);
+        writer.Write((byte)SaveValueType.Number);
         writer.Write(Value);
     }
 

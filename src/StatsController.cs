@@ -462,7 +462,7 @@ public class StatsController : MonoBehaviour
     {
       switch(result)
       {
-        case BuyHelper.BuyResult.Succeded:
+        case BuyHelper.BuyResult.Success:
           _playerProfile.AddPointsStatPoints(_additionalStats.StatPoints);
           UpdateStatPointsBufferVisual();
           GameManager.Instance.SaveImmediately();

@@ -175,7 +175,7 @@ public class StoreController : MonoBehaviour
 		// list is sorted by Order, so each category's items must share a contiguous Order range
 		// for BuildCategoryTable to work.
 		IEnumerable<StoreData> collection = from i in storeDatabase2
-			where (ItemData.GetItemType(i.ItemData) != ItemData.ItemType.Subscription || (!_playerProfile.HasSubscribed(((ItemSubscription)i.ItemData).SubscriptionID) && GWallet.IsSubscriptionAvailable())) && (i.VisibleOnStore || (i.KeepVisibleOnStoreIfOwned && ItemData.GetItemType(i.ItemData) == ItemData.ItemType.Wearable && _playerProfile.PlayerInventory.GetItemAmount(i.ItemData) > 0))
+			where (ItemData.GetItemType(i.ItemData) != ItemData.ItemType.Subscription || (!_playerProfile.HasSubscribed(((ItemSubscription)i.ItemData).SubscriptionID) && GWallet.IsSubscriptionAvailable())) && (i.VisibleOnStore || (i.KeepVisibleOnStoreIfOwned && ItemData.GetItemType(i.ItemData) == ItemData.ItemType.Equippable && _playerProfile.PlayerInventory.GetItemAmount(i.ItemData) > 0))
 			orderby i.Order
 			select i;
 		_storeItemList = new List<StoreData>();
@@ -575,7 +575,7 @@ public class StoreController : MonoBehaviour
 			WindowManager.Instance.CloseWindow();
 			_compareWindowVisible = false;
 		}
-		if (ItemData.GetItemType(itemData) == ItemData.ItemType.Wearable)
+		if (ItemData.GetItemType(itemData) == ItemData.ItemType.Equippable)
 		{
 			_success = true;
 			_playerProfile.EquipItem((ItemEquippable)itemData);
@@ -834,7 +834,7 @@ public class StoreController : MonoBehaviour
 			bool flag = false;
 			foreach (ItemData element in itemSet.Elements)
 			{
-				if (ItemData.GetItemType(element) == ItemData.ItemType.Wearable && _playerProfile.PlayerInventory.GetItemAmount(element) > 0)
+				if (ItemData.GetItemType(element) == ItemData.ItemType.Equippable && _playerProfile.PlayerInventory.GetItemAmount(element) > 0)
 				{
 					flag = true;
 				}
@@ -893,7 +893,7 @@ public class StoreController : MonoBehaviour
 				{
 					// An owned wearable marks the gift as taken only when the consumable list has
 					// at least one entry, because the check sits inside that loop.
-					if (text == item3 || (ItemData.GetItemType(item2.ItemData) == ItemData.ItemType.Wearable && _playerProfile.PlayerInventory.GetItemAmount(item2.ItemData) > 0))
+					if (text == item3 || (ItemData.GetItemType(item2.ItemData) == ItemData.ItemType.Equippable && _playerProfile.PlayerInventory.GetItemAmount(item2.ItemData) > 0))
 					{
 						flag = true;
 					}

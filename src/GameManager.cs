@@ -1,0 +1,228 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// The program's start and its screen flow. It lives on the object named "GameManager", kept across
+/// scenes; on Awake it loads the data assets, builds the item databases, the managers and the player
+/// profile, and loads the save file or starts a new game.
+/// </summary>
+public class GameManager : MonoBehaviour
+{
+	#region Enums
+	public enum State
+	{
+		RESUME_TOURNAMENT_CHECK,
+		LEAGUE_MENU,
+		ENEMY_SELECT,
+		COMBAT,
+		STORE,
+		PLAYER_STATS
+	}
+	#endregion
+
+	#region Constants
+	private const int SAVE_VERSION = 1;
+	private const string SAVE_FILE = "Save";
+	private const string SAVE_TAG_PLAYER_PROFILE = "PlayerProfile";
+
+	private const string LEVEL_TABLE_PATH = "Data/LevelTable";
+	private const string DEFAULT_ITEMS_TABLE_PATH = "Data/DefaultItemsTable";
+	private const string PLAYER_STATS_TABLE_PATH = "Data/PlayerStatsTable";
+	private const string FANS_BONUS_TABLE_PATH = "Data/FansBonusTable";
+	private const string ITEM_LISTS_FOLDER = "ItemLists";
+	private const string ACHIEVEMENTS_MANAGER_PATH = "Managers/AchievementsManager";
+	#endregion
+
+	#region Fields
+	private static GameManager _instance;
+
+	private LevelTable _levelTable;
+	private DefaultItemsTable _defaultItemsTable;
+	private PlayerStatsTable _playerStatsTable;
+	private FansBonusTable _fansBonusTable;
+
+	private ItemDatabase _itemDatabase;
+	private PlayerProfile _playerProfile;
+	private TimedEventManager _timedEventManager;
+
+	private State _currentState;
+	private State _previousState;
+	#endregion
+
+	#region Events
+	public Action<State> EventBeforeEnterState;
+	public Action<State> EventOnEnterState;
+	#endregion
+
+	#region Properties
+	public static GameManager Instance
+	{
+		get { return _instance; }
+	}
+
+	public PlayerProfile PlayerProfile
+	{
+		get { return _playerProfile; }
+	}
+
+	public ItemDatabase ItemDatabase
+	{
+		get { return _itemDatabase; }
+	}
+
+	public StoreDatabase StoreDatabase
+	{
+		get { return _itemDatabase.StoreDatabase; }
+	}
+
+	public State PreviousState
+	{
+		get { return _previousState; }
+	}
+
+	/// <summary>
+	/// A negative soft balance read from the save restarts from zero.
+	/// </summary>
+	public int SoftCurrencyValueToRestore
+	{
+		get { return 0; }
+	}
+
+	private string SavePath
+	{
+		get { return Path.Combine(Application.persistentDataPath, SAVE_FILE); }
+	}
+	#endregion
+
+	#region Unity
+	void Awake()
+	{
+		_instance = this;
+		DontDestroyOnLoad(gameObject);
+
+		_levelTable = Resources.Load<LevelTable>(LEVEL_TABLE_PATH);
+		_defaultItemsTable = Resources.Load<DefaultItemsTable>(DEFAULT_ITEMS_TABLE_PATH);
+		_playerStatsTable = Resources.Load<PlayerStatsTable>(PLAYER_STATS_TABLE_PATH);
+		_fansBonusTable = Resources.Load<FansBonusTable>(FANS_BONUS_TABLE_PATH);
+
+		_itemDatabase = new ItemDatabase(Resources.LoadAll<ItemDataList>(ITEM_LISTS_FOLDER));
+		ItemEquippable.StatToPower = _playerStatsTable.StatToPower;
+
+		gameObject.AddComponent<AppManager>();
+		_timedEventManager = gameObject.AddComponent<TimedEventManager>();
+		CreateManager(ACHIEVEMENTS_MANAGER_PATH);
+
+		_playerProfile = new PlayerProfile("Player", _levelTable, _defaultItemsTable, _playerStatsTable, _fansBonusTable, _timedEventManager);
+		if (!Load())
+		{
+			StartNewGame();
+		}
+		_playerProfile.Launching();
+	}
+
+	void OnDestroy()
+	{
+		if (_instance == this)
+		{
+			_instance = null;
+		}
+	}
+	#endregion
+
+	#region State flow
+	/// <summary>
+	/// Records the state, loads its scene, then raises EventBeforeEnterState and EventOnEnterState.
+	/// </summary>
+	public void GotoState(State state)
+	{
+		_previousState = _currentState;
+		_currentState = state;
+
+		Application.LoadLevel(state.ToString());
+
+		if (EventBeforeEnterState != null)
+		{
+			EventBeforeEnterState(state);
+		}
+		if (EventOnEnterState != null)
+		{
+			EventOnEnterState(state);
+		}
+	}
+	#endregion
+
+	#region Save/Load
+	/// <summary>
+	/// Writes the whole game to the save file at once; false when the file could not be written.
+	/// </summary>
+	public bool SaveImmediately()
+	{
+		SaveDocument document = new SaveDocument(SAVE_VERSION);
+
+		SaveObject profile = new SaveObject();
+		_playerProfile.Save(profile, document);
+		document.Root[SAVE_TAG_PLAYER_PROFILE] = profile;
+
+		return document.Save(SavePath);
+	}
+
+	public void Save()
+	{
+		SaveImmediately();
+	}
+
+	/// <summary>
+	/// False when there is no save file, or it is damaged, or it holds no profile.
+	/// </summary>
+	private bool Load()
+	{
+		SaveDocument document = SaveDocument.Load(SavePath);
+		if (document == null)
+		{
+			return false;
+		}
+
+		SaveObject profile = document.Root[SAVE_TAG_PLAYER_PROFILE] as SaveObject;
+		if (profile == null)
+		{
+			return false;
+		}
+
+		_playerProfile.Load(profile, document);
+		return true;
+	}
+
+	/// <summary>
+	/// A new player wears the default items at full health and holds the potion stock of the inventory.
+	/// </summary>
+	private void StartNewGame()
+	{
+		_playerProfile.EquipItem(_defaultItemsTable.Armor);
+		_playerProfile.EquipItem(_defaultItemsTable.Helmet);
+		_playerProfile.EquipItem(_defaultItemsTable.Shield);
+		_playerProfile.EquipItem(_defaultItemsTable.Weapon);
+
+		PlayerConfig.PlayerStats stats = _playerProfile.PlayerConfig.Stats;
+		stats.Hp = stats.BaseHp;
+		stats.StartingHp = stats.Hp;
+
+		_playerProfile.PlayerConfig.ItemHealthPotion = _playerProfile.GetItemPotion("HealthPotion");
+		_playerProfile.PlayerConfig.ItemAttackPotion = _playerProfile.GetItemPotion("AttackPotion");
+		_playerProfile.PlayerConfig.ItemStaminaPotion = _playerProfile.GetItemPotion("StaminaPotion");
+	}
+	#endregion
+
+	#region Helpers
+	/// <summary>
+	/// Instantiates a manager's prefab, named after the manager and kept across scenes.
+	/// </summary>
+	private GameObject CreateManager(string prefabPath)
+	{
+		GameObject manager = (GameObject)Instantiate(Resources.Load(prefabPath));
+		manager.name = Path.GetFileName(prefabPath);
+		DontDestroyOnLoad(manager);
+		return manager;
+	}
+	#endregion
+}
