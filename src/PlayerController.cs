@@ -527,7 +527,8 @@ public class PlayerController : MonoBehaviour, IPlayerInput
 			UseStartPotions();
 		}
 
-		if (!IsFightOver())
+		// Battle time leaves out stage cutscenes and the end of the fight.
+		if (!IsFightOver() && _fsm.CurrentState != _stateStageTransition)
 		{
 			_statistics.Update();
 		}
