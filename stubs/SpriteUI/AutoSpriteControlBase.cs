@@ -68,6 +68,7 @@ public class AutoSpriteControlBase : SpriteRoot, IUIObject
 		POINTER_INFO ptr = new POINTER_INFO();
 		ptr.evt = evt;
 		ptr.targetObj = this;
+		ptr.hitInfo.collider = GetComponent<Collider>();
 		if (_inputDelegate != null)
 		{
 			_inputDelegate(ref ptr);

@@ -22,7 +22,9 @@ public class UIPageScrollList : MonoBehaviour
 	private int _count;
 	private float _position;
 	private float _target;
-	private float _scrollTimeLeft;
+	private float _scrollFrom;
+	private float _scrollStart;
+	private float _scrollTime;
 	private bool _dirty;
 	#endregion
 
@@ -82,7 +84,7 @@ public class UIPageScrollList : MonoBehaviour
 			_slots.Clear();
 		}
 		_count = 0;
-		_position = _target = _scrollTimeLeft = 0f;
+		_position = _target = _scrollTime = 0f;
 	}
 
 	/// <summary>Frees and fills again every shown entry at once.</summary>
@@ -103,7 +105,9 @@ public class UIPageScrollList : MonoBehaviour
 	public void ScrollToItemIndex(int index, float time = 0f)
 	{
 		_target = Mathf.Max(0, Mathf.Min(index, LastFirst));
-		_scrollTimeLeft = time;
+		_scrollFrom = _position;
+		_scrollStart = Time.realtimeSinceStartup;
+		_scrollTime = time;
 		if (time <= 0f)
 		{
 			_position = _target;
@@ -113,11 +117,14 @@ public class UIPageScrollList : MonoBehaviour
 
 	private void Update()
 	{
-		if (_scrollTimeLeft > 0f)
+		if (_scrollTime > 0f)
 		{
-			float step = Mathf.Min(Time.deltaTime, _scrollTimeLeft);
-			_position += (_target - _position) * step / _scrollTimeLeft;
-			_scrollTimeLeft -= step;
+			float done = (Time.realtimeSinceStartup - _scrollStart) / _scrollTime;
+			_position = done >= 1f ? _target : _scrollFrom + (_target - _scrollFrom) * done;
+			if (done >= 1f)
+			{
+				_scrollTime = 0f;
+			}
 			_dirty = true;
 		}
 		if (_dirty)

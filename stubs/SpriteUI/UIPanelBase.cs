@@ -1,4 +1,4 @@
-// Part of the plain stand-in for the sprite UI toolkit: panel transitions timed on the engine clock.
+// Part of the plain stand-in for the sprite UI toolkit: panel transitions timed on the engine's unscaled clock.
 using UnityEngine;
 
 public class UIPanelBase : MonoBehaviour
@@ -14,7 +14,7 @@ public class UIPanelBase : MonoBehaviour
 	private PanelDelegate _dismissDelegate;
 	private EZTransition _transition;
 	private bool _dismissing;
-	private float _timeLeft;
+	private float _endTime;
 	#endregion
 
 	#region Properties
@@ -59,7 +59,7 @@ public class UIPanelBase : MonoBehaviour
 	{
 		_transition = transitions.list[(int)mode];
 		_dismissing = mode == UIPanelManager.SHOW_MODE.DismissForward;
-		_timeLeft = _transition.Duration;
+		_endTime = Time.realtimeSinceStartup + _transition.Duration;
 		if (!_dismissing)
 		{
 			gameObject.SetActive(true);
@@ -72,8 +72,7 @@ public class UIPanelBase : MonoBehaviour
 		{
 			return;
 		}
-		_timeLeft -= Time.deltaTime;
-		if (_timeLeft > 0f)
+		if (Time.realtimeSinceStartup < _endTime)
 		{
 			return;
 		}

@@ -13,7 +13,7 @@ public class UIScrollList : MonoBehaviour
 	private ItemSnappedDelegate _itemSnappedDelegate;
 	private int _snappedIndex;
 	private int _targetIndex = -1;
-	private float _scrollTimeLeft;
+	private float _snapTime;
 	#endregion
 
 	#region Properties
@@ -86,7 +86,7 @@ public class UIScrollList : MonoBehaviour
 	public void ScrollToItem(int index, float scrollTime)
 	{
 		_targetIndex = index;
-		_scrollTimeLeft = scrollTime;
+		_snapTime = Time.realtimeSinceStartup + scrollTime;
 		if (scrollTime <= 0f)
 		{
 			Snap();
@@ -109,8 +109,7 @@ public class UIScrollList : MonoBehaviour
 		{
 			return;
 		}
-		_scrollTimeLeft -= Time.deltaTime;
-		if (_scrollTimeLeft <= 0f)
+		if (Time.realtimeSinceStartup >= _snapTime)
 		{
 			Snap();
 		}
