@@ -1,0 +1,5 @@
+/// <summary>
+/// Registered with the machine but never selected by TutorialManager.SelectCombatTutorialState.
+/// </summary>
+public class TutorialStateCombat10 : TutorialManager.TutorialState {
+}
