@@ -240,7 +240,9 @@ public class TutorialStateCombat03 : TutorialManager.TutorialState {
 	{
 		_owner.ResumeCombat();
 		
-		// No further swipes until the parry resolves, so only the taught one reaches the enemy.
+		// Set inside the gesture event, so this very swipe is queued as the parry attack. No
+		// further swipes are heard until the parry resolves.
+		_owner.PlayerControllerWrapper.CanQueueAttack = true;
 		_owner.PlayerControllerWrapper.CanHandleGesture = false;
 		
 		Destroy(_currentTutorialScreen);
