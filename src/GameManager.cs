@@ -152,6 +152,60 @@ public class GameManager : MonoBehaviour
 	}
 	#endregion
 
+	#region Purchases
+	/// <summary>
+	/// Grants a paid product that arrived with no order of its own pending: the store entry whose
+	/// product id, as requested from the store, it is. The loading popup closes and the transaction ends.
+	/// </summary>
+	public void HandleAsyncIAP(string productId)
+	{
+		PopupManager.Instance.ClosePopup();
+		RemotePurchase.Instance.EndTransactions();
+
+		foreach (StoreData storeData in StoreDatabase)
+		{
+			if (storeData.IapCost.IsValid() && storeData.ItemData != null
+				&& (RequestedProductId(storeData.IapCost) == productId || RequestedProductId(storeData.IapCost) == productId + ".monthly"))
+			{
+				switch (ItemData.GetItemType(storeData.ItemData))
+				{
+				case ItemData.ItemType.Currency:
+					ItemCurrency currency = (ItemCurrency)storeData.ItemData;
+					_playerProfile.AddSoftCurrency(currency.SoftCurrency);
+					_playerProfile.AddHardCurrency(currency.HardCurrency, productId);
+					break;
+				case ItemData.ItemType.Subscription:
+					_playerProfile.Subscribe(((ItemSubscription)storeData.ItemData).SubscriptionID);
+					break;
+				default:
+					_playerProfile.AddItem(storeData);
+					break;
+				}
+				SaveImmediately();
+				return;
+			}
+		}
+		Debug.LogWarning("Paid product without a store entry: " + productId);
+	}
+
+	/// <summary>
+	/// The product id the billing store is asked for: the Android id with the language's suffix.
+	/// </summary>
+	private static string RequestedProductId(IAPCost cost)
+	{
+		string iap = cost.IapIdAndroid.ToLower().Trim();
+		if (iap.EndsWith("monthly"))
+		{
+			return iap.Replace("gladiator", "gladiator_cn");
+		}
+		if (GameVersion.curLanguage == GameVersion.Language.Japanese)
+		{
+			return iap + "_ja";
+		}
+		return iap + (GameVersion.curLanguage == GameVersion.Language.Korean ? "_ko" : "_cn");
+	}
+	#endregion
+
 	#region Save/Load
 	/// <summary>
 	/// Writes the whole game to the save file at once; false when the file could not be written.
