@@ -152,12 +152,6 @@ namespace UnityEngine
 			set { _clip = value; }
 		}
 
-		public bool playAutomatically
-		{
-			get { return _playAutomatically; }
-			set { _playAutomatically = value; }
-		}
-
 		public WrapMode wrapMode
 		{
 			get { return _wrapMode; }
@@ -220,8 +214,6 @@ namespace UnityEngine
 			state._fadeOut = -1f;
 			return true;
 		}
-
-		public void CrossFade(string animation) { CrossFade(animation, 0.3f); }
 
 		/// <summary>
 		/// Plays the state; the others of its layer go on playing for fadeLength seconds, then stop.
@@ -328,8 +320,6 @@ namespace UnityEngine
 			_keys = list.ToArray();
 			return index;
 		}
-
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
 
 		/// <summary>
 		/// Hermite interpolation between the keys around time; clamped to the first and last key outside them.

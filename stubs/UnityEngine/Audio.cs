@@ -16,8 +16,6 @@ namespace UnityEngine
 		AudioClip _clip;
 		[SerializeField]
 		bool _loop;
-		[SerializeField]
-		float _volume = 1f;
 		float _playedTime;
 		#endregion
 
@@ -31,12 +29,6 @@ namespace UnityEngine
 		{
 			get { return _loop; }
 			set { _loop = value; }
-		}
-
-		public float volume
-		{
-			get { return _volume; }
-			set { _volume = value; }
 		}
 
 		public bool isPlaying { get; private set; }

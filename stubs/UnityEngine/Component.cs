@@ -11,16 +11,8 @@ namespace UnityEngine
 		public GameObject gameObject { get { return _gameObject; } }
 		public Transform transform { get { return _gameObject?.transform; } }
 
-		public string tag
-		{
-			get { return _gameObject.tag; }
-			set { _gameObject.tag = value; }
-		}
-
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 
 		internal override string GetName() { return _gameObject != null ? _gameObject.name : base.GetName(); }
@@ -32,8 +24,6 @@ namespace UnityEngine
 			else
 				base.SetName(value);
 		}
-
-		public bool CompareTag(string tag) { return _gameObject.CompareTag(tag); }
 		#endregion
 
 		#region Components

@@ -49,6 +49,8 @@ namespace UnityEngine
 			Input._previous = new Input.State();
 			Time.Reset();
 			PlayerPrefs.ClearCache();
+			Shader._globalTextures.Clear();
+			RenderSettings.skybox = null;
 			Random.Reseed();
 			Application.loadedLevelName = "";
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;

@@ -80,12 +80,8 @@ namespace UnityEngine
 		}
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Light light { get { return GetComponent<Light>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-
-		public bool CompareTag(string tag) { return this.tag == tag; }
 		#endregion
 
 		#region Activation
@@ -306,11 +302,6 @@ namespace UnityEngine
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			return EngineHost._sceneObjects.FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
 		}
 		#endregion
 	}

@@ -34,7 +34,6 @@ namespace UnityEngine
 	{
 		#region Fields
 		internal readonly MonoBehaviour _owner;
-		internal readonly IEnumerator _routine;
 		internal readonly string _methodName;
 		readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
 		internal bool _done;
@@ -46,7 +45,6 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
 			_owner = owner;
-			_routine = routine;
 			_methodName = methodName;
 			_stack.Push(routine);
 		}
@@ -253,20 +251,13 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(string methodName)
 		{
-			return StartCoroutine(methodName, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo method = FindMethods(GetType(), methodName).FirstOrDefault(m => typeof(IEnumerator).IsAssignableFrom(m.ReturnType) && m.GetParameters().Length == (value == null ? 0 : 1))
-				?? FindMethods(GetType(), methodName).FirstOrDefault(m => typeof(IEnumerator).IsAssignableFrom(m.ReturnType));
+			MethodInfo method = FindMethods(GetType(), methodName).FirstOrDefault(m => typeof(IEnumerator).IsAssignableFrom(m.ReturnType) && m.GetParameters().Length == 0);
 			if (method == null)
 			{
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
-			object[] args = method.GetParameters().Length == 1 ? new[] { value } : null;
-			return Begin((IEnumerator)Run(method, args), methodName);
+			return Begin((IEnumerator)Run(method, null), methodName);
 		}
 
 		Coroutine Begin(IEnumerator routine, string methodName)
@@ -290,16 +281,6 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName)
 		{
 			StopWhere(c => c._methodName == methodName);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			StopWhere(c => c._routine == routine);
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			StopWhere(c => c == routine);
 		}
 
 		public void StopAllCoroutines()
@@ -350,11 +331,6 @@ namespace UnityEngine
 		{
 			foreach (Invocation invocation in EngineHost._invocations.Where(i => ReferenceEquals(i._owner, this) && i._methodName == methodName))
 				invocation._cancelled = true;
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return EngineHost._invocations.Any(i => ReferenceEquals(i._owner, this) && i._methodName == methodName && !i._cancelled);
 		}
 
 		internal void Fire(string methodName)

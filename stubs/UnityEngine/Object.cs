@@ -130,8 +130,6 @@ namespace UnityEngine
 
 		public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
 
-		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
-
 		public static void DestroyImmediate(Object obj) { DestroyNow(obj); }
 
 		internal static void DestroyNow(Object obj)
@@ -184,11 +182,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			return (T)FindObjectOfType(typeof(T));
 		}
 		#endregion
 	}

@@ -54,11 +54,6 @@ namespace UnityEngine
 			else
 				_textures[propertyName] = texture;
 		}
-
-		public Texture GetTexture(string propertyName)
-		{
-			return propertyName == "_MainTex" ? _mainTexture : _textures.TryGetValue(propertyName, out Texture t) ? t : null;
-		}
 	}
 
 	public class Renderer : Component
@@ -106,12 +101,6 @@ namespace UnityEngine
 				_materials = (Material[])value.Clone();
 				_instanced = true;
 			}
-		}
-
-		public Material sharedMaterial
-		{
-			get { return _materials.Length > 0 ? _materials[0] : null; }
-			set { _materials = new[] { value }; }
 		}
 
 		void MakeInstances()
@@ -195,7 +184,7 @@ namespace UnityEngine
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			Vector3 view = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-			float tan = Mathf.Tan(_fieldOfView * 0.5f * Mathf.Deg2Rad), aspect = (float)Screen.width / Screen.height;
+			float tan = (float)System.Math.Tan(_fieldOfView * 0.5f * Mathf.Deg2Rad), aspect = (float)Screen.width / Screen.height;
 			if (view.z == 0f)
 				return new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
 			return new Vector3((view.x / (view.z * tan * aspect) + 1f) * 0.5f * Screen.width, (view.y / (view.z * tan) + 1f) * 0.5f * Screen.height, view.z);
@@ -203,7 +192,7 @@ namespace UnityEngine
 
 		public Vector3 ScreenToWorldPoint(Vector3 position)
 		{
-			float tan = Mathf.Tan(_fieldOfView * 0.5f * Mathf.Deg2Rad), aspect = (float)Screen.width / Screen.height;
+			float tan = (float)System.Math.Tan(_fieldOfView * 0.5f * Mathf.Deg2Rad), aspect = (float)Screen.width / Screen.height;
 			var view = new Vector3((position.x / Screen.width * 2f - 1f) * tan * aspect * position.z, (position.y / Screen.height * 2f - 1f) * tan * position.z, position.z);
 			return transform.position + transform.rotation * view;
 		}

@@ -234,7 +234,7 @@ namespace UnityEngine
 				{
 					field.SetValue(target, ReadValue(property.Value, field.FieldType));
 				}
-				catch (Exception e) when (e is InvalidOperationException || e is FormatException || e is ArgumentException || e is InvalidCastException)
+				catch (Exception e)
 				{
 					Error(target.GetType().Name + "." + field.Name + ": " + e.Message);
 				}

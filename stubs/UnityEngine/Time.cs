@@ -4,15 +4,17 @@ namespace UnityEngine
 	public static class Time
 	{
 		static float _timeScale = 1f;
+		static double _time;
+		static double _realtime;
 
 		/// <summary>The frame's host delta times timeScale.</summary>
 		public static float deltaTime { get; private set; }
 
 		/// <summary>Scaled time since the start.</summary>
-		public static float time { get; private set; }
+		public static float time { get { return (float)_time; } }
 
 		/// <summary>Unscaled host time since the start (deterministic: the sum of the host deltas).</summary>
-		public static float realtimeSinceStartup { get; private set; }
+		public static float realtimeSinceStartup { get { return (float)_realtime; } }
 
 		public static int frameCount { get; private set; }
 
@@ -25,8 +27,8 @@ namespace UnityEngine
 		internal static void Advance(float hostDelta)
 		{
 			deltaTime = hostDelta * _timeScale;
-			time += deltaTime;
-			realtimeSinceStartup += hostDelta;
+			_time += deltaTime;
+			_realtime += hostDelta;
 		}
 
 		internal static void EndFrame()
@@ -37,8 +39,8 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			deltaTime = 0f;
-			time = 0f;
-			realtimeSinceStartup = 0f;
+			_time = 0;
+			_realtime = 0;
 			frameCount = 0;
 			_timeScale = 1f;
 		}

@@ -184,8 +184,6 @@ namespace UnityEngine
 
 		public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self); }
 
-		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
-
 		public void Rotate(Vector3 eulerAngles, Space relativeTo)
 		{
 			if (relativeTo == Space.Self)
@@ -217,8 +215,6 @@ namespace UnityEngine
 			if (direction != Vector3.zero)
 				rotation = Quaternion.LookRotation(direction, worldUp);
 		}
-
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
 		#endregion
 	}
 }

@@ -26,11 +26,9 @@ namespace UnityEngine
 		/// <summary>Starts the request at once; isDone turns true when it has ended, with error null on success.</summary>
 		public WWW(string url)
 		{
-			this.url = url;
 			Task.Run(() => Fetch(url));
 		}
 
-		public string url { get; }
 		public bool isDone { get { return _isDone; } }
 		public ThreadPriority threadPriority { get; set; } = ThreadPriority.Normal;
 		public string error { get { return _isDone ? _error : null; } }
