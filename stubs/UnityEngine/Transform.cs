@@ -32,7 +32,7 @@ namespace UnityEngine
 			get { return _parent; }
 			set
 			{
-				if (value == _parent)
+				if (ReferenceEquals(value, _parent))
 					return;
 				Vector3 worldPosition = position, worldScale = lossyScale;
 				Quaternion worldRotation = rotation;
