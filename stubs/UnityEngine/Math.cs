@@ -26,6 +26,7 @@ namespace UnityEngine
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static float Lerp(float from, float to, float t) { return from + (to - from) * Clamp01(t); }
 	}
 
