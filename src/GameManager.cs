@@ -32,6 +32,11 @@ public class GameManager : MonoBehaviour
 	private const string FANS_BONUS_TABLE_PATH = "Data/FansBonusTable";
 	private const string ITEM_LISTS_FOLDER = "ItemLists";
 	private const string ACHIEVEMENTS_MANAGER_PATH = "Managers/AchievementsManager";
+	private const string WINDOW_MANAGER_PATH = "Managers/WindowManager";
+	private const string POPUP_MANAGER_PATH = "Managers/PopupManager";
+	private const string BUY_HELPER_FACTORY_PATH = "Managers/BuyHelperFactory";
+	private const string SOUND_MANAGER_PATH = "Managers/SoundManager";
+	private const string TIP_MANAGER_PATH = "Managers/TipManager";
 	#endregion
 
 	#region Fields
@@ -45,6 +50,7 @@ public class GameManager : MonoBehaviour
 	private ItemDatabase _itemDatabase;
 	private PlayerProfile _playerProfile;
 	private TimedEventManager _timedEventManager;
+	private TipManager _tipManager;
 
 	private State _currentState;
 	private State _previousState;
@@ -112,6 +118,11 @@ public class GameManager : MonoBehaviour
 		gameObject.AddComponent<AppManager>();
 		_timedEventManager = gameObject.AddComponent<TimedEventManager>();
 		CreateManager(ACHIEVEMENTS_MANAGER_PATH);
+		CreateManager(WINDOW_MANAGER_PATH);
+		CreateManager(POPUP_MANAGER_PATH);
+		CreateManager(BUY_HELPER_FACTORY_PATH);
+		CreateManager(SOUND_MANAGER_PATH);
+		_tipManager = CreateManager(TIP_MANAGER_PATH).GetComponent<TipManager>();
 
 		_playerProfile = new PlayerProfile("Player", _levelTable, _defaultItemsTable, _playerStatsTable, _fansBonusTable, _timedEventManager);
 		if (!Load())
@@ -119,6 +130,8 @@ public class GameManager : MonoBehaviour
 			StartNewGame();
 		}
 		_playerProfile.Launching();
+
+		BuyHelperFactory.Instance.Init(_playerProfile, StoreDatabase);
 	}
 
 	void OnDestroy()
@@ -132,22 +145,56 @@ public class GameManager : MonoBehaviour
 
 	#region State flow
 	/// <summary>
-	/// Records the state, loads its scene, then raises EventBeforeEnterState and EventOnEnterState.
+	/// Records the state, loads its scene with a loading tip, then raises EventBeforeEnterState and
+	/// EventOnEnterState.
 	/// </summary>
 	public void GotoState(State state)
 	{
+		if (state == State.RESUME_TOURNAMENT_CHECK)
+		{
+			GotoState(State.LEAGUE_MENU);
+			return;
+		}
+
 		_previousState = _currentState;
 		_currentState = state;
 
 		Application.LoadLevel(state.ToString());
+		ShowLoadingTip();
 
 		if (EventBeforeEnterState != null)
 		{
 			EventBeforeEnterState(state);
 		}
+		InitScreen(state);
 		if (EventOnEnterState != null)
 		{
 			EventOnEnterState(state);
+		}
+	}
+
+	/// <summary>
+	/// Hands the screen just loaded what it needs and wires its navigation to the next states.
+	/// </summary>
+	private void InitScreen(State state)
+	{
+		switch (state)
+		{
+		default:
+			break;
+		}
+	}
+
+	/// <summary>
+	/// Fills the loading tip of the scene just loaded, if it has one.
+	/// </summary>
+	private void ShowLoadingTip()
+	{
+		LoadingTip loadingTip = FindObjectOfType(typeof(LoadingTip)) as LoadingTip;
+		if (loadingTip != null)
+		{
+			TipManager.Tip tip = _tipManager.GenerateLoadingTip();
+			loadingTip.SetTip(LocaleManager.GetString(tip.Title), LocaleManager.GetString(tip.Text));
 		}
 	}
 	#endregion
