@@ -78,6 +78,15 @@ public class BuyHelper {
         _yes = yes;
         _no = no;
         _currencyItemList = storeDataList;
+        ListenToRemotePurchase();
+    }
+
+    /// <summary>
+    /// The billing callbacks go to one helper at a time: the newest one, until another asks for a
+    /// payment.
+    /// </summary>
+    private void ListenToRemotePurchase()
+    {
         RemotePurchase.Instance.EventPurchaseSucessfull = RemotePurchaseSucessfull;
         RemotePurchase.Instance.EventPurchaseFail = RemotePurchaseFail;
         RemotePurchase.Instance.EventProductDataReceived = RemoteProductDataReceived;
@@ -278,6 +287,7 @@ public class BuyHelper {
             (Application.platform == RuntimePlatform.Android))
         {
             PopupManager.Instance.ShowLoadingPopup();
+            ListenToRemotePurchase();
             RemotePurchase.Instance.CanMakePaiments();
         }
         else

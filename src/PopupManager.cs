@@ -296,7 +296,7 @@ public class PopupManager : MonoBehaviour
 		StopCoroutine("loadingTimeoutInternal");
 	
 		yield return new WaitForSeconds(0.5f);
-		StartCoroutine(loadingTimeoutInternal());
+		StartCoroutine("loadingTimeoutInternal");
 	}
 	private IEnumerator loadingTimeoutInternal(){
 		yield return new WaitForSeconds(60);

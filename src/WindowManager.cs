@@ -226,9 +226,8 @@ public class WindowManager : UIPanelManager
 	/// </summary>
 	public void CloseAllWindows()
 	{
-		// Only the window queue is cleared here; _listPopupInfo keeps its entries, so the two
-		// lists are no longer aligned after this call.
 		_queueWindows.Clear ();
+		_listPopupInfo.Clear();
 		for(int i=_listWindows.Count-1;i>=0;i--)
 		{
 			if(_listWindows[i].Panel != null )

@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The title screen and the loading tip shown when a screen is entered.
+/// </summary>
+public class ScreenFlowTests : GameTestBase
+{
+	[Fact]
+	public void TitleTapAfterItsIgnoreTimeGoesToTheLeagueMenu()
+	{
+		GameManager game = StartGame();
+		List<GameManager.State> entered = new List<GameManager.State>();
+		game.EventOnEnterState += entered.Add;
+		new GameObject("Title").AddComponent<TapToContinue>();
+
+		EngineHost.SetKey(KeyCode.Space, true);
+		EngineHost.Tick(Frame, 15);
+		Assert.Empty(entered);
+		EngineHost.Tick(Frame, 20);
+
+		Assert.Equal(new[] { GameManager.State.LEAGUE_MENU }, entered);
+	}
+
+	[Fact]
+	public void EnteringAScreenFillsItsLoadingTip()
+	{
+		GameManager game = StartGame();
+		LoadingTip loadingTip = null;
+		EngineHost.RegisterScene("STORE", () =>
+		{
+			loadingTip = new GameObject("LoadingTip").AddComponent<LoadingTip>();
+			loadingTip._tipTitle = new GameObject("Title").AddComponent<SpriteText>();
+			loadingTip._tipText = new GameObject("Text").AddComponent<SpriteText>();
+		});
+
+		game.GotoState(GameManager.State.STORE);
+
+		Assert.StartsWith("Tip", loadingTip._tipTitle.Text);
+		Assert.StartsWith("Tip", loadingTip._tipText.Text);
+	}
+}
