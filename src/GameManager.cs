@@ -54,6 +54,9 @@ public class GameManager : MonoBehaviour
 
 	private State _currentState;
 	private State _previousState;
+
+	private string _storeInitialItem;
+	private string _storeInitialCategory;
 	#endregion
 
 	#region Events
@@ -116,6 +119,7 @@ public class GameManager : MonoBehaviour
 		ItemEquippable.StatToPower = _playerStatsTable.StatToPower;
 
 		gameObject.AddComponent<AppManager>();
+		gameObject.AddComponent<TapjoyManagerWrapper>();
 		_timedEventManager = gameObject.AddComponent<TimedEventManager>();
 		CreateManager(ACHIEVEMENTS_MANAGER_PATH);
 		CreateManager(WINDOW_MANAGER_PATH);
@@ -180,6 +184,9 @@ public class GameManager : MonoBehaviour
 	{
 		switch (state)
 		{
+		case State.STORE:
+			InitStore();
+			break;
 		default:
 			break;
 		}
@@ -196,6 +203,39 @@ public class GameManager : MonoBehaviour
 			TipManager.Tip tip = _tipManager.GenerateLoadingTip();
 			loadingTip.SetTip(LocaleManager.GetString(tip.Title), LocaleManager.GetString(tip.Text));
 		}
+	}
+	#endregion
+
+	#region Store
+	/// <summary>
+	/// Opens the store on an item, else on a category (either may be null).
+	/// </summary>
+	public void GotoStore(string itemId, string categoryId)
+	{
+		_storeInitialItem = itemId;
+		_storeInitialCategory = categoryId;
+		GotoState(State.STORE);
+	}
+
+	private void InitStore()
+	{
+		StoreController store = GameObject.Find("StoreController").GetComponent<StoreController>();
+		// Until the league manager is written the store always goes back to the league menu.
+		store.Init(_playerProfile, StoreDatabase, null, true);
+		if (!string.IsNullOrEmpty(_storeInitialItem))
+		{
+			store.SetInitialItem(_storeInitialItem);
+		}
+		else if (!string.IsNullOrEmpty(_storeInitialCategory))
+		{
+			store.SetInitialCategory(_storeInitialCategory);
+		}
+		_storeInitialItem = null;
+		_storeInitialCategory = null;
+
+		store.EventGoToLeagueMenu = delegate { GotoState(State.LEAGUE_MENU); };
+		store.EventGoToEnemySelection = delegate { GotoState(State.ENEMY_SELECT); };
+		store.EventPlayerStats = delegate { GotoState(State.PLAYER_STATS); };
 	}
 	#endregion
 

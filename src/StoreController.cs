@@ -192,6 +192,9 @@ public class StoreController : MonoBehaviour
 		{
 			_storeInputBlocker.enabled = false;
 		}
+		PlayerStatsChanged();
+		StatPointsChanged();
+		DecideOffer();
 	}
 
 	public void SetInitialCategory(string category)
@@ -244,9 +247,6 @@ public class StoreController : MonoBehaviour
 	public void Awake()
 	{
 		_buyHelper = BuyHelperFactory.Instance.Create(BuyHelper.ScreenID.Store);
-		PlayerStatsChanged();
-		StatPointsChanged();
-		DecideOffer();
 	}
 
 	/// <summary>
