@@ -79,4 +79,24 @@ public class StoreTests : GameTestBase
 		Assert.Equal("5", StoreScene.Store._hardCurrencyLabel.Text);
 		Assert.Equal("BronzeHelmet", Profile.PlayerEquipment.Helmet.Id);
 	}
+
+	[Fact]
+	public void ShortOfGemsTheStoreProposesTheSuggestedPackAndBillingLeavesItUnpaid()
+	{
+		OpenStore(0, 2);
+
+		StoreScene.Card("BronzeHelmet").BtnBuy.Tap();
+		StoreScene.Wait();
+		Assert.Equal("You need 3 more gems. Buy item_GemPack?", StoreScene.Popup._msgLabel.Text);
+		Confirm();
+
+		Assert.Equal("gladiator.gems20_cn", RemotePurchase.Instance.purchasingProduct);
+		Assert.Equal("Loading(Clone)", StoreScene.Window.name);
+		RemotePurchase.TestFailPurchase("purchase.cancelled");
+		StoreScene.Wait();
+
+		Assert.Null(StoreScene.Window);
+		Assert.Equal(2, Profile.CurrentHardCurrency);
+		Assert.False(StoreScene.Shows(StoreScene.Card("BronzeHelmet"), "OwnedMark"));
+	}
 }
