@@ -579,6 +579,7 @@ public class StoreController : MonoBehaviour
 		{
 			_success = true;
 			_playerProfile.EquipItem((ItemEquippable)itemData);
+			GameManager.Instance.SaveImmediately();
 			// The table is rebuilt so categories aligned by equipped item now jump to the newly
 			// equipped card.
 			BuildCategoryTable();

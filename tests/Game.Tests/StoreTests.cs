@@ -22,7 +22,7 @@ public class StoreTests : GameTestBase
 
 	private void OpenStore(int softCurrency, int hardCurrency)
 	{
-		_game = StartGame();
+		_game = _game ?? StartGame();
 		Profile.AddSoftCurrency(softCurrency);
 		Profile.AddHardCurrency(hardCurrency);
 		_game.GotoState(GameManager.State.STORE);
@@ -98,5 +98,29 @@ public class StoreTests : GameTestBase
 		Assert.Null(StoreScene.Window);
 		Assert.Equal(2, Profile.CurrentHardCurrency);
 		Assert.False(StoreScene.Shows(StoreScene.Card("BronzeHelmet"), "OwnedMark"));
+	}
+
+	[Fact]
+	public void ComparedItemIsBoughtFromTheCompareWindowAndAnOwnedOneEquippedAndSaved()
+	{
+		_game = StartGame();
+		Profile.AddItem(_game.ItemDatabase["ChainArmor"]);
+		OpenStore(0, 10);
+
+		StoreScene.Card("BronzeHelmet").transform.Find("DetailButton").GetComponent<UIButton>().Tap();
+		StoreScene.Wait();
+		ItemCompareController compare = StoreScene.Window.GetComponent<ItemCompareController>();
+		Assert.Equal("item_LeatherHelmet", compare._equippedCardPivot.Find("ItemCard(Clone)/Name").GetComponent<SpriteText>().Text);
+		compare.StoreCard.BtnBuy.Tap();
+		StoreScene.Wait();
+		Confirm();
+		Assert.Equal("BronzeHelmet", Profile.PlayerEquipment.Helmet.Id);
+		Assert.True(StoreScene.Shows(StoreScene.Card("BronzeHelmet"), "EquippedMark"));
+
+		StoreScene.Card("ChainArmor").BtnBuy.Tap();
+
+		Assert.True(StoreScene.Shows(StoreScene.Card("ChainArmor"), "EquippedMark"));
+		Assert.Equal(5, Profile.CurrentHardCurrency);
+		Assert.Equal("ChainArmor", RestartGame().PlayerProfile.PlayerEquipment.Armor.Id);
 	}
 }
