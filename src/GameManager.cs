@@ -120,6 +120,7 @@ public class GameManager : MonoBehaviour
 
 		gameObject.AddComponent<AppManager>();
 		gameObject.AddComponent<TapjoyManagerWrapper>();
+		new GameObject("PlayHavenManagerWrapper").AddComponent<PlayHavenManagerWrapper>();
 		_timedEventManager = gameObject.AddComponent<TimedEventManager>();
 		CreateManager(ACHIEVEMENTS_MANAGER_PATH);
 		CreateManager(WINDOW_MANAGER_PATH);

@@ -889,12 +889,10 @@ public class StoreController : MonoBehaviour
 				}
 				item2.AddIdSuffix(item.Id);
 				string text = item.ItemId + StoreData.OneTimeSeparator + item2.Id;
-				bool flag = false;
+				bool flag = ItemData.GetItemType(item2.ItemData) == ItemData.ItemType.Equippable && _playerProfile.PlayerInventory.GetItemAmount(item2.ItemData) > 0;
 				foreach (string item3 in listOfOneTimeConsumables)
 				{
-					// An owned wearable marks the gift as taken only when the consumable list has
-					// at least one entry, because the check sits inside that loop.
-					if (text == item3 || (ItemData.GetItemType(item2.ItemData) == ItemData.ItemType.Equippable && _playerProfile.PlayerInventory.GetItemAmount(item2.ItemData) > 0))
+					if (text == item3)
 					{
 						flag = true;
 					}

@@ -13,6 +13,7 @@ public class StoreTests : GameTestBase
 		StoreScene.Register();
 		RemotePurchase.Instance.EndTransactions();
 		RemotePurchase.Instance.PurchaseRequests.Clear();
+		PlayHaven.PlayHavenManager.RequestedPlacements.Clear();
 	}
 
 	private PlayerProfile Profile
@@ -48,12 +49,13 @@ public class StoreTests : GameTestBase
 		Assert.Equal("120", StoreScene.Store._softCurrencyLabel.Text);
 		Assert.Equal("4", StoreScene.Store._hardCurrencyLabel.Text);
 		FilterController filter = StoreScene.Store._filterController;
-		Assert.Equal(7, filter._filters.Count);
+		Assert.Equal(8, filter._filters.Count);
 
-		filter._filterAnchor.transform.Find("Weapon").GetComponent<StoreFilterHandle>().FilterButton.Tap();
+		filter._filterAnchor.transform.Find("Bank").GetComponent<StoreFilterHandle>().FilterButton.Tap();
 		StoreScene.Wait(4.1f);
 
-		Assert.Equal(new[] { "Gladius", "Mace", "HealthPotion", "AttackPotion" }, StoreScene.ShownItems());
+		Assert.Equal(new[] { "AttackPotion", "StaminaPotion", "RespecTome", "GemPack" }, StoreScene.ShownItems());
+		Assert.Equal(new[] { "bank_launch" }, PlayHaven.PlayHavenManager.RequestedPlacements);
 
 		StoreScene.Store._btnBack.Tap();
 
@@ -122,5 +124,48 @@ public class StoreTests : GameTestBase
 		Assert.True(StoreScene.Shows(StoreScene.Card("ChainArmor"), "EquippedMark"));
 		Assert.Equal(5, Profile.CurrentHardCurrency);
 		Assert.Equal("ChainArmor", RestartGame().PlayerProfile.PlayerEquipment.Armor.Id);
+	}
+
+	[Fact]
+	public void VipJoinedFromTheDetailWindowGoesThroughBillingAndStaysUnsubscribedUnpaid()
+	{
+		OpenStore(0, 0);
+		// The store lists subscriptions only while the wallet offers them (never here), so a card
+		// is given the gold VIP entry as the list would fill it.
+		ItemCardController card = StoreScene.Card("LeatherArmor");
+		card.FillData(_game.StoreDatabase["HardCurrencyGlodVIP_Store"], Profile);
+
+		card.transform.Find("DetailButton").GetComponent<UIButton>().Tap();
+		StoreScene.Wait();
+		StoreScene.Window.GetComponent<ItemDetailController>()._btnJoinGold.Tap();
+		StoreScene.Wait();
+
+		Assert.Equal("gladiator_cn.vip.gold.monthly", RemotePurchase.Instance.purchasingProduct);
+		Assert.False(Profile.HasSubscribed(".gold"));
+	}
+
+	[Fact]
+	public void PaidProductWithoutPendingOrderIsGrantedOnceAndSaved()
+	{
+		OpenStore(0, 1);
+
+		RemotePurchase.TestCompletePurchase("gladiator.gems20_cn");
+
+		Assert.Equal(21, Profile.CurrentHardCurrency);
+		Assert.Equal(21, RestartGame().PlayerProfile.CurrentHardCurrency);
+	}
+
+	[Fact]
+	public void GiftOfAnOwnedItemIsNotOffered()
+	{
+		_game = StartGame();
+		Profile.AddItem(_game.ItemDatabase["Mace"]);
+		_game.GetComponent<TimedEventManager>().UpdateEvents(
+			"GIFT,g1,2000-01-01T00:00:00.0000000Z,2100-01-01T00:00:00.0000000Z,Mace", TimedEventManager.DataType.TXT);
+
+		_game.GotoStore(null, "Gift");
+		StoreScene.Wait(5f);
+
+		Assert.DoesNotContain("Mace", StoreScene.ShownItems());
 	}
 }
