@@ -223,14 +223,9 @@ public class GameManager : MonoBehaviour
 		StoreController store = GameObject.Find("StoreController").GetComponent<StoreController>();
 		// Until the league manager is written the store always goes back to the league menu.
 		store.Init(_playerProfile, StoreDatabase, null, true);
-		if (!string.IsNullOrEmpty(_storeInitialItem))
-		{
-			store.SetInitialItem(_storeInitialItem);
-		}
-		else if (!string.IsNullOrEmpty(_storeInitialCategory))
-		{
-			store.SetInitialCategory(_storeInitialCategory);
-		}
+		// The store's Start prefers the item to the category.
+		store.SetInitialItem(_storeInitialItem);
+		store.SetInitialCategory(_storeInitialCategory);
 		_storeInitialItem = null;
 		_storeInitialCategory = null;
 

@@ -12,7 +12,6 @@ public class StoreTests : GameTestBase
 	{
 		StoreScene.Register();
 		RemotePurchase.Instance.EndTransactions();
-		RemotePurchase.Instance.PurchaseRequests.Clear();
 		PlayHaven.PlayHavenManager.RequestedPlacements.Clear();
 	}
 
@@ -21,14 +20,17 @@ public class StoreTests : GameTestBase
 		get { return _game.PlayerProfile; }
 	}
 
-	private void OpenStore(int softCurrency, int hardCurrency)
+	/// <summary>
+	/// Opens the store (on an item when one is given) and waits until the filter buttons have come
+	/// in one after another and the list has scrolled.
+	/// </summary>
+	private void OpenStore(int softCurrency, int hardCurrency, string itemId = null)
 	{
 		_game = _game ?? StartGame();
 		Profile.AddSoftCurrency(softCurrency);
 		Profile.AddHardCurrency(hardCurrency);
-		_game.GotoState(GameManager.State.STORE);
-		// the filter buttons come in one after another
-		StoreScene.Wait(1f);
+		_game.GotoStore(itemId, null);
+		StoreScene.Wait(4.1f);
 	}
 
 	/// <summary>
@@ -85,7 +87,8 @@ public class StoreTests : GameTestBase
 	[Fact]
 	public void ShortOfGemsTheStoreProposesTheSuggestedPackAndBillingLeavesItUnpaid()
 	{
-		OpenStore(0, 2);
+		OpenStore(0, 2, "BronzeHelmet");
+		Assert.Equal("BronzeHelmet", StoreScene.ShownItems()[0]);
 
 		StoreScene.Card("BronzeHelmet").BtnBuy.Tap();
 		StoreScene.Wait();
