@@ -192,6 +192,9 @@ public class StoreController : MonoBehaviour
 		{
 			_storeInputBlocker.enabled = false;
 		}
+		PlayerStatsChanged();
+		StatPointsChanged();
+		DecideOffer();
 	}
 
 	public void SetInitialCategory(string category)
@@ -244,9 +247,6 @@ public class StoreController : MonoBehaviour
 	public void Awake()
 	{
 		_buyHelper = BuyHelperFactory.Instance.Create(BuyHelper.ScreenID.Store);
-		PlayerStatsChanged();
-		StatPointsChanged();
-		DecideOffer();
 	}
 
 	/// <summary>
@@ -579,6 +579,7 @@ public class StoreController : MonoBehaviour
 		{
 			_success = true;
 			_playerProfile.EquipItem((ItemEquippable)itemData);
+			GameManager.Instance.SaveImmediately();
 			// The table is rebuilt so categories aligned by equipped item now jump to the newly
 			// equipped card.
 			BuildCategoryTable();
@@ -888,12 +889,10 @@ public class StoreController : MonoBehaviour
 				}
 				item2.AddIdSuffix(item.Id);
 				string text = item.ItemId + StoreData.OneTimeSeparator + item2.Id;
-				bool flag = false;
+				bool flag = ItemData.GetItemType(item2.ItemData) == ItemData.ItemType.Equippable && _playerProfile.PlayerInventory.GetItemAmount(item2.ItemData) > 0;
 				foreach (string item3 in listOfOneTimeConsumables)
 				{
-					// An owned wearable marks the gift as taken only when the consumable list has
-					// at least one entry, because the check sits inside that loop.
-					if (text == item3 || (ItemData.GetItemType(item2.ItemData) == ItemData.ItemType.Equippable && _playerProfile.PlayerInventory.GetItemAmount(item2.ItemData) > 0))
+					if (text == item3)
 					{
 						flag = true;
 					}

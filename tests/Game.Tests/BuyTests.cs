@@ -65,7 +65,7 @@ public class BuyTests : GameTestBase
 
 		Assert.Equal(new[] { BuyHelper.BuyResult.Success, BuyHelper.BuyResult.Success, BuyHelper.BuyResult.Success, BuyHelper.BuyResult.Success }, _results);
 		Assert.Equal(1200 - 600 - 50 - 500, Profile.CurrentSoftCurrency);
-		Assert.Equal(7 - 5 + 50, Profile.CurrentHardCurrency);
+		Assert.Equal(7 - 5 + 20, Profile.CurrentHardCurrency);
 		Assert.Equal("BronzeHelmet", Profile.PlayerEquipment.Helmet.Id);
 		Assert.Equal("ChainArmor", Profile.PlayerEquipment.Armor.Id);
 		Assert.Equal(2, Profile.PlayerConfig.ItemHealthPotion.Amount);
@@ -114,7 +114,7 @@ public class BuyTests : GameTestBase
 		Buy("BronzeHelmet");
 		Assert.Contains("item_GemPack", CurrentPopup._msgLabel.Text);
 		Answer(true);
-		Assert.Equal("gladiator.gempack_cn", RemotePurchase.Instance.purchasingProduct);
+		Assert.Equal("gladiator.gems20_cn", RemotePurchase.Instance.purchasingProduct);
 		Assert.True(PopupManager.Instance.Loading);
 
 		EngineHost.Tick(1f, 62);
@@ -135,8 +135,8 @@ public class BuyTests : GameTestBase
 		EngineHost.Tick(Frame, 12);
 
 		Assert.Equal(new[] { BuyHelper.BuyResult.Success }, _results);
-		Assert.Equal(50, Profile.CurrentHardCurrency);
-		Assert.Equal(50, RestartGame().PlayerProfile.CurrentHardCurrency);
+		Assert.Equal(20, Profile.CurrentHardCurrency);
+		Assert.Equal(20, RestartGame().PlayerProfile.CurrentHardCurrency);
 	}
 
 	[Fact]
@@ -152,7 +152,7 @@ public class BuyTests : GameTestBase
 
 		Assert.Equal(new[] { BuyHelper.BuyResult.Success }, _results);
 		Assert.Empty(otherResults);
-		Assert.Equal(50, Profile.CurrentHardCurrency);
+		Assert.Equal(20, Profile.CurrentHardCurrency);
 	}
 
 	[Fact]
