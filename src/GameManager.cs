@@ -37,6 +37,14 @@ public class GameManager : MonoBehaviour
 	private const string BUY_HELPER_FACTORY_PATH = "Managers/BuyHelperFactory";
 	private const string SOUND_MANAGER_PATH = "Managers/SoundManager";
 	private const string TIP_MANAGER_PATH = "Managers/TipManager";
+	private const string ETCETERA_MANAGER_PATH = "Managers/EtceteraManagerWrapper";
+	private const string ETCETERA2_MANAGER_PATH = "Managers/Etcetera2ManagerWrapper";
+	private const string PUSH_NOTIFICATION_MANAGER_PATH = "Managers/PushNotificationManager";
+	private const string PLAYHAVEN_MANAGER_PATH = "Managers/PlayHavenManagerWrapper";
+	private const string AD_MANAGER_PATH = "Managers/AdManager";
+	private const string TAPJOY_MANAGER_PATH = "Managers/TapjoyManagerWrapper";
+	private const string RATE_GAME_KEY = "RateGame";
+	private const int RATE_GAME_RATED = 2;
 	#endregion
 
 	#region Fields
@@ -54,6 +62,7 @@ public class GameManager : MonoBehaviour
 
 	private State _currentState;
 	private State _previousState;
+	private bool _reviewRequestPending;
 	#endregion
 
 	#region Events
@@ -123,6 +132,12 @@ public class GameManager : MonoBehaviour
 		CreateManager(BUY_HELPER_FACTORY_PATH);
 		CreateManager(SOUND_MANAGER_PATH);
 		_tipManager = CreateManager(TIP_MANAGER_PATH).GetComponent<TipManager>();
+		CreateManager(ETCETERA_MANAGER_PATH);
+		CreateManager(ETCETERA2_MANAGER_PATH);
+		CreateManager(PUSH_NOTIFICATION_MANAGER_PATH);
+		CreateManager(PLAYHAVEN_MANAGER_PATH);
+		CreateManager(AD_MANAGER_PATH);
+		CreateManager(TAPJOY_MANAGER_PATH);
 
 		_playerProfile = new PlayerProfile("Player", _levelTable, _defaultItemsTable, _playerStatsTable, _fansBonusTable, _timedEventManager);
 		if (!Load())
@@ -130,8 +145,29 @@ public class GameManager : MonoBehaviour
 			StartNewGame();
 		}
 		_playerProfile.Launching();
+		_reviewRequestPending = _playerProfile.LaunchTime == 0 && PlayerPrefs.GetInt(RATE_GAME_KEY) != RATE_GAME_RATED;
 
 		BuyHelperFactory.Instance.Init(_playerProfile, StoreDatabase);
+		EventOnEnterState += ShowMenuExtras;
+	}
+
+	/// <summary>
+	/// The timed events are fetched from AppManager.UpdateUrl, which the host may set before the first frame.
+	/// </summary>
+	void Start()
+	{
+		_timedEventManager.StartDownloadGameEvents();
+	}
+
+	/// <summary>
+	/// Back in the game, the reminders scheduled when it was paused are no longer needed.
+	/// </summary>
+	void OnApplicationPause(bool pause)
+	{
+		if (!pause)
+		{
+			CLocalNotification.CancelAllLocalNotifications();
+		}
 	}
 
 	void OnDestroy()
@@ -195,6 +231,37 @@ public class GameManager : MonoBehaviour
 		{
 			TipManager.Tip tip = _tipManager.GenerateLoadingTip();
 			loadingTip.SetTip(LocaleManager.GetString(tip.Title), LocaleManager.GetString(tip.Text));
+		}
+	}
+	#endregion
+
+	#region Menu extras
+	/// <summary>
+	/// The fight shows no banner and no popups. Any other screen shows the banner, the rate prompt on
+	/// every seventh launch until the game is rated, and each timed message not displayed before.
+	/// </summary>
+	private void ShowMenuExtras(State state)
+	{
+		if (state == State.COMBAT)
+		{
+			AdManager.Instance.HideAds();
+			return;
+		}
+		AdManager.Instance.ShowAds();
+
+		if (_reviewRequestPending)
+		{
+			_reviewRequestPending = false;
+			EtceteraManagerWrapper.Instance.ShowReviewRequest();
+		}
+
+		foreach (TimedMessage message in _timedEventManager.GetValidMessages())
+		{
+			if (!_timedEventManager.MessageWasDisplayed(message.Id))
+			{
+				PopupManager.Instance.ShowSimplePopup(LocaleManager.GetString(message.Id), LocaleManager.GetString(message.Message), PopupManager.PopupType.Small);
+				_timedEventManager.MarkMessageAsDisplayed(message.Id);
+			}
 		}
 	}
 	#endregion

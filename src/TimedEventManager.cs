@@ -142,7 +142,7 @@ public class TimedEventManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Both dates must be round-trip ("o") strings in the invariant culture.
+    /// Both dates must be round-trip ("o") strings in the invariant culture; they are read as UTC.
     /// </summary>
     private bool TryParseDateRange(string initialDate, string finalDate, out DateTime resultInitial, out DateTime resultFinal)
     {
@@ -151,8 +151,8 @@ public class TimedEventManager : MonoBehaviour
 
         // The non-short-circuit & runs both parses, so both out values are definitely assigned.
         // With && the compiler would reject the method.
-        return (DateTime.TryParseExact(initialDate, format, provider, DateTimeStyles.None, out resultInitial) &
-                DateTime.TryParseExact(finalDate, format, provider, DateTimeStyles.None, out resultFinal));        
+        return (DateTime.TryParseExact(initialDate, format, provider, DateTimeStyles.AdjustToUniversal, out resultInitial) &
+                DateTime.TryParseExact(finalDate, format, provider, DateTimeStyles.AdjustToUniversal, out resultFinal));        
     }
 
     /// <summary>
@@ -187,93 +187,101 @@ public class TimedEventManager : MonoBehaviour
             string line;
             while ((line = reader.ReadLine()) != null)
             {
-                // Line format will be Command Type,Id,Date Ranges...,Arguments
-                string[] lineSplit = line.Split(',');
-
-                // Every line should have at least two arguments [type, id]
-                if (lineSplit.Length >= 2)
+                // A bad line is skipped alone, so the lines after it still count.
+                try
                 {
-                    // The first field will always be the Command Type
-                    TimedEventCommand.CommandType type = (TimedEventCommand.CommandType)Enum.Parse(typeof(TimedEventCommand.CommandType), lineSplit[0]);
+                    // Line format will be Command Type,Id,Date Ranges...,Arguments
+                    string[] lineSplit = line.Split(',');
 
-                    string id = lineSplit[1];
-
-                    switch (type)
+                    // Every line should have at least two arguments [type, id]
+                    if (lineSplit.Length >= 2)
                     {
-                        case TimedEventCommand.CommandType.MESSAGE:
-                            // The field count must match exactly: MESSAGE 5, ITEM_VISIBILITY 7,
-                            // GIFT 5, GLOBAL_MULTIPLYER 6. Lines whose dates are bad are dropped
-                            // without a log.
-                            if (lineSplit.Length == 5)
-                            {
-                                DateTime initialDate, finalDate;
-                                if (TryParseDateRange(lineSplit[2], lineSplit[3], out initialDate, out finalDate))
+                        // The first field will always be the Command Type
+                        TimedEventCommand.CommandType type = (TimedEventCommand.CommandType)Enum.Parse(typeof(TimedEventCommand.CommandType), lineSplit[0]);
+
+                        string id = lineSplit[1];
+
+                        switch (type)
+                        {
+                            case TimedEventCommand.CommandType.MESSAGE:
+                                // The field count must match exactly: MESSAGE 5, ITEM_VISIBILITY 7,
+                                // GIFT 5, GLOBAL_MULTIPLYER 6. Lines whose dates are bad are dropped
+                                // without a log.
+                                if (lineSplit.Length == 5)
                                 {
-                                    // Instantiate a MESSAGE command
-                                    refCommands.Add(new TimedMessage(type, id, initialDate, finalDate, lineSplit[4]));
+                                    DateTime initialDate, finalDate;
+                                    if (TryParseDateRange(lineSplit[2], lineSplit[3], out initialDate, out finalDate))
+                                    {
+                                        // Instantiate a MESSAGE command
+                                        refCommands.Add(new TimedMessage(type, id, initialDate, finalDate, lineSplit[4]));
+                                    }
                                 }
-                            }
-                            else
-                            {
-                                Debug.Log("GameEvents: MESSAGE - Wrong number of arguments (" + lineSplit.Length + ")");
-                            }
-                            break;
-                        case TimedEventCommand.CommandType.ITEM_VISIBILITY:
-                            if (lineSplit.Length == 7)
-                            {
-                                DateTime initialDate, finalDate;
-                                if (TryParseDateRange(lineSplit[2], lineSplit[3], out initialDate, out finalDate))
+                                else
                                 {
-                                    // Instantiate an ITEM_VISIBILITY command
-                                    refCommands.Add(new TimedItemVisibility(type, id,
-                                        initialDate,
-                                        finalDate,
-                                        lineSplit[4], lineSplit[5],
-                                        bool.Parse(lineSplit[6])));
+                                    Debug.Log("GameEvents: MESSAGE - Wrong number of arguments (" + lineSplit.Length + ")");
                                 }
-                            }
-                            else
-                            {
-                                Debug.Log("GameEvents: ITEM_VISIBILITY - Wrong number of arguments (" + lineSplit.Length + ")");
-                            }
-                            break;
-                        case TimedEventCommand.CommandType.GIFT:
-                            if (lineSplit.Length == 5)
-                            {
-                                DateTime initialDate, finalDate;
-                                if (TryParseDateRange(lineSplit[2], lineSplit[3], out initialDate, out finalDate))
+                                break;
+                            case TimedEventCommand.CommandType.ITEM_VISIBILITY:
+                                if (lineSplit.Length == 7)
                                 {
-                                    // Instantiate a GIFT command
-                                    refCommands.Add(new TimedItemGift(type, id,
-                                        initialDate,
-                                        finalDate,
-                                        lineSplit[4]));
+                                    DateTime initialDate, finalDate;
+                                    if (TryParseDateRange(lineSplit[2], lineSplit[3], out initialDate, out finalDate))
+                                    {
+                                        // Instantiate an ITEM_VISIBILITY command
+                                        refCommands.Add(new TimedItemVisibility(type, id,
+                                            initialDate,
+                                            finalDate,
+                                            lineSplit[4], lineSplit[5],
+                                            bool.Parse(lineSplit[6])));
+                                    }
                                 }
-                            }
-                            else
-                            {
-                                Debug.Log("GameEvents: GIFT - Wrong number of arguments! (" + lineSplit.Length + ")");
-                            }
-                            break;
-                        case TimedEventCommand.CommandType.GLOBAL_MULTIPLYER:
-                            if (lineSplit.Length == 6)
-                            {
-                                DateTime initialDate, finalDate;
-                                if (TryParseDateRange(lineSplit[2], lineSplit[3], out initialDate, out finalDate))
+                                else
                                 {
-                                    // Instantiate a GLOBAL_MULTIPLIER command
-                                    refCommands.Add(new TimedGlobalParam(type, id,
-                                        initialDate,
-                                        finalDate,
-                                        lineSplit[4], float.Parse(lineSplit[5])));
+                                    Debug.Log("GameEvents: ITEM_VISIBILITY - Wrong number of arguments (" + lineSplit.Length + ")");
                                 }
-                            }
-                            else
-                            {
-                                Debug.Log("GameEvents: GLOBAL_MULTIPLYER - Wrong number of arguments! (" + lineSplit.Length + ")");
-                            }
-                            break;
+                                break;
+                            case TimedEventCommand.CommandType.GIFT:
+                                if (lineSplit.Length == 5)
+                                {
+                                    DateTime initialDate, finalDate;
+                                    if (TryParseDateRange(lineSplit[2], lineSplit[3], out initialDate, out finalDate))
+                                    {
+                                        // Instantiate a GIFT command
+                                        refCommands.Add(new TimedItemGift(type, id,
+                                            initialDate,
+                                            finalDate,
+                                            lineSplit[4]));
+                                    }
+                                }
+                                else
+                                {
+                                    Debug.Log("GameEvents: GIFT - Wrong number of arguments! (" + lineSplit.Length + ")");
+                                }
+                                break;
+                            case TimedEventCommand.CommandType.GLOBAL_MULTIPLYER:
+                                if (lineSplit.Length == 6)
+                                {
+                                    DateTime initialDate, finalDate;
+                                    if (TryParseDateRange(lineSplit[2], lineSplit[3], out initialDate, out finalDate))
+                                    {
+                                        // Instantiate a GLOBAL_MULTIPLIER command
+                                        refCommands.Add(new TimedGlobalParam(type, id,
+                                            initialDate,
+                                            finalDate,
+                                            lineSplit[4], float.Parse(lineSplit[5])));
+                                    }
+                                }
+                                else
+                                {
+                                    Debug.Log("GameEvents: GLOBAL_MULTIPLYER - Wrong number of arguments! (" + lineSplit.Length + ")");
+                                }
+                                break;
+                        }
                     }
+                }
+                catch (Exception e)
+                {
+                    Debug.Log("GameEvents: skipped line \"" + line + "\": " + e.Message);
                 }
             }
         }

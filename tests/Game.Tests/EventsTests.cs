@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Timed events downloaded at boot from a file:// UpdateUrl, cached, and read by the profile and GameManager.
+/// </summary>
+public class EventsTests : GameTestBase
+{
+	private string EventsFile
+	{
+		get { return Path.Combine(SaveFolder, "server", "gameEvents_dev"); }
+	}
+
+	/// <summary>
+	/// A line "TYPE,id,start,end,args" whose window runs from and to the given hours from now (UTC).
+	/// </summary>
+	private static string Line(string type, string id, double fromHours, double toHours, string args)
+	{
+		return type + "," + id + "," + DateTime.UtcNow.AddHours(fromHours).ToString("o") + "," + DateTime.UtcNow.AddHours(toHours).ToString("o") + "," + args;
+	}
+
+	/// <summary>
+	/// Writes the events file, starts the game with UpdateUrl pointing at its folder, and runs frames
+	/// until the download has been parsed (or gives up after about a second).
+	/// </summary>
+	private GameManager StartGameWithEvents(params string[] lines)
+	{
+		Directory.CreateDirectory(Path.GetDirectoryName(EventsFile));
+		File.WriteAllLines(EventsFile, lines);
+		new GameObject("GameManager").AddComponent<GameManager>();
+		AppManager.Instance._updateUrl = new Uri(Path.GetDirectoryName(EventsFile)).AbsoluteUri;
+		WaitForDownload(() => EngineHost.Tick(Frame));
+		return GameManager.Instance;
+	}
+
+	private static void WaitForDownload(Action start)
+	{
+		bool downloaded = false;
+		GameManager.Instance.GetComponent<TimedEventManager>().EventGameEventsDownloaded += () => downloaded = true;
+		start();
+		for (int i = 0; i < 200 && !downloaded; i++)
+		{
+			Thread.Sleep(5);
+			EngineHost.Tick(Frame);
+		}
+	}
+
+	[Fact]
+	public void GlobalMultiplyerCountsWhileActiveAndComesFromTheCacheOffline()
+	{
+		GameManager game = StartGameWithEvents(
+			Line("GLOBAL_MULTIPLYER", "DoubleXp", -1, 1, "XP,2"),
+			Line("GLOBAL_MULTIPLYER", "TripleSc", -1, 1, "SC,3"),
+			Line("GLOBAL_MULTIPLYER", "OldHc", -3, -1, "HC,4"));
+		Assert.Equal(2f, game.PlayerProfile.GetXpMultiplier());
+		Assert.Equal(3f, game.PlayerProfile.GetScMultiplier());
+		Assert.Equal(1f, game.PlayerProfile.GetHcMultiplier());
+
+		EngineHost.Reset();
+		EngineHost.SetPersistentDataPath(SaveFolder);
+		EngineHost.SetInternetReachability(NetworkReachability.NotReachable);
+		game = StartGame();
+
+		Assert.Equal(2f, game.PlayerProfile.GetXpMultiplier());
+		Assert.Equal(3f, game.PlayerProfile.GetScMultiplier());
+	}
+
+	[Fact]
+	public void VisibilityAndGiftEventsAreListedAndANewGiftIsAnnouncedOnce()
+	{
+		FlurryAgent.Events.Clear();
+		GameManager game = StartGameWithEvents(
+			Line("ITEM_VISIBILITY", "ShowChampion", -1, 1, "ChampionHelmet,Store,true"),
+			Line("GIFT", "Xmas", -1, 1, "Gladius"));
+		WaitForDownload(() => EngineHost.SendApplicationPause(false));
+
+		TimedItemVisibility visibility = Assert.Single(game.PlayerProfile.GetItemVisibilityList());
+		Assert.True(visibility.ItemId == "ChampionHelmet" && visibility.StoreDataId == "Store" && visibility.Visible);
+		Assert.Equal("Gladius", Assert.Single(game.PlayerProfile.GetGiftsList()).ItemId);
+		FlurryAgent.LoggedEvent announced = Assert.Single(FlurryAgent.Events, e => e.Name == "GIFT_AVAILABLE");
+		Assert.Equal("Xmas - Gladius", announced.Parameters["gift"]);
+	}
+
+	[Fact]
+	public void MessageIsShownOnceThenMarkedDisplayed()
+	{
+		GameManager game = StartGameWithEvents(
+			Line("MESSAGE", "Welcome", -1, 1, "WelcomeText"),
+			Line("MESSAGE", "Expired", -3, -1, "ExpiredText"));
+
+		game.GotoState(GameManager.State.LEAGUE_MENU);
+		EngineHost.Tick(Frame, 12);
+		Assert.Equal("WelcomeText", WindowManager.Instance.Window.GetComponent<PopupControl>()._msgLabel.Text);
+		Assert.True(game.GetComponent<TimedEventManager>().MessageWasDisplayed("Welcome"));
+
+		game.GotoState(GameManager.State.STORE);
+		EngineHost.Tick(Frame, 12);
+		Assert.True(WindowManager.Instance.Window == null);
+	}
+
+	[Fact]
+	public void OneBadLineDoesNotDropTheOthers()
+	{
+		GameManager game = StartGameWithEvents(
+			"BONUS,Unknown,whatever",
+			Line("GLOBAL_MULTIPLYER", "BadNumber", -1, 1, "SC,lots"),
+			Line("GLOBAL_MULTIPLYER", "DoubleXp", -1, 1, "XP,2"));
+
+		Assert.Equal(2f, game.PlayerProfile.GetXpMultiplier());
+	}
+
+	[Fact]
+	public void EventWindowsAreUtcWhateverTheDeviceTimeZone()
+	{
+		string timeZone = Environment.GetEnvironmentVariable("TZ");
+		Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+		TimeZoneInfo.ClearCachedData();
+		try
+		{
+			GameManager game = StartGameWithEvents(Line("GLOBAL_MULTIPLYER", "DoubleXp", -1, 1, "XP,2"));
+
+			Assert.Equal(2f, game.PlayerProfile.GetXpMultiplier());
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("TZ", timeZone);
+			TimeZoneInfo.ClearCachedData();
+		}
+	}
+}
