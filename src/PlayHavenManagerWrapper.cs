@@ -122,12 +122,12 @@ public class PlayHavenManagerWrapper : MonoBehaviour {
 		public void EndSession(){
 		}
 		
-		/// <summary>
-		/// The flow argument and _caller are not set here, so clicks from this placement are
-		/// reported under whatever caller is left from earlier.
-		/// </summary>
 		public void ShowMoreGames(string flow){
-			ShowRequest("more_games", true);
+			if(_showOnMoreGames){
+				_caller = "MoreGames";
+				_flow = flow;
+				ShowRequest("more_games", true);
+			}
 		}
 		
 		public void ShowOnLaunch(bool forcedShow){
@@ -193,6 +193,7 @@ public class PlayHavenManagerWrapper : MonoBehaviour {
 		/// forcedShow is accepted but every placement is requested the same way.
 		/// </summary>
 		private void ShowRequest(string placement, bool forcedShow){
+			_receivedLaunch = false;
 			PlayHavenManager.instance.ContentRequest(placement);
 		}
 	
