@@ -96,7 +96,7 @@ public class EventsTests : GameTestBase
 		Assert.Equal("WelcomeText", WindowManager.Instance.Window.GetComponent<PopupControl>()._msgLabel.Text);
 		Assert.True(game.GetComponent<TimedEventManager>().MessageWasDisplayed("Welcome"));
 
-		game.GotoState(GameManager.State.STORE);
+		game.GotoState(GameManager.State.LEAGUE_MENU);
 		EngineHost.Tick(Frame, 12);
 		Assert.True(WindowManager.Instance.Window == null);
 	}
