@@ -42,7 +42,6 @@ public class GameManager : MonoBehaviour
 	private const string PUSH_NOTIFICATION_MANAGER_PATH = "Managers/PushNotificationManager";
 	private const string PLAYHAVEN_MANAGER_PATH = "Managers/PlayHavenManagerWrapper";
 	private const string AD_MANAGER_PATH = "Managers/AdManager";
-	private const string TAPJOY_MANAGER_PATH = "Managers/TapjoyManagerWrapper";
 	private const string RATE_GAME_KEY = "RateGame";
 	private const int RATE_GAME_RATED = 2;
 	#endregion
@@ -63,6 +62,9 @@ public class GameManager : MonoBehaviour
 	private State _currentState;
 	private State _previousState;
 	private bool _reviewRequestPending;
+
+	private string _storeInitialItem;
+	private string _storeInitialCategory;
 	#endregion
 
 	#region Events
@@ -125,6 +127,7 @@ public class GameManager : MonoBehaviour
 		ItemEquippable.StatToPower = _playerStatsTable.StatToPower;
 
 		gameObject.AddComponent<AppManager>();
+		gameObject.AddComponent<TapjoyManagerWrapper>();
 		_timedEventManager = gameObject.AddComponent<TimedEventManager>();
 		CreateManager(ACHIEVEMENTS_MANAGER_PATH);
 		CreateManager(WINDOW_MANAGER_PATH);
@@ -137,7 +140,6 @@ public class GameManager : MonoBehaviour
 		CreateManager(PUSH_NOTIFICATION_MANAGER_PATH);
 		CreateManager(PLAYHAVEN_MANAGER_PATH);
 		CreateManager(AD_MANAGER_PATH);
-		CreateManager(TAPJOY_MANAGER_PATH);
 
 		_playerProfile = new PlayerProfile("Player", _levelTable, _defaultItemsTable, _playerStatsTable, _fansBonusTable, _timedEventManager);
 		if (!Load())
@@ -216,6 +218,9 @@ public class GameManager : MonoBehaviour
 	{
 		switch (state)
 		{
+		case State.STORE:
+			InitStore();
+			break;
 		default:
 			break;
 		}
@@ -263,6 +268,39 @@ public class GameManager : MonoBehaviour
 				_timedEventManager.MarkMessageAsDisplayed(message.Id);
 			}
 		}
+	}
+	#endregion
+
+	#region Store
+	/// <summary>
+	/// Opens the store on an item, else on a category (either may be null).
+	/// </summary>
+	public void GotoStore(string itemId, string categoryId)
+	{
+		_storeInitialItem = itemId;
+		_storeInitialCategory = categoryId;
+		GotoState(State.STORE);
+	}
+
+	private void InitStore()
+	{
+		StoreController store = GameObject.Find("StoreController").GetComponent<StoreController>();
+		// Until the league manager is written the store always goes back to the league menu.
+		store.Init(_playerProfile, StoreDatabase, null, true);
+		if (!string.IsNullOrEmpty(_storeInitialItem))
+		{
+			store.SetInitialItem(_storeInitialItem);
+		}
+		else if (!string.IsNullOrEmpty(_storeInitialCategory))
+		{
+			store.SetInitialCategory(_storeInitialCategory);
+		}
+		_storeInitialItem = null;
+		_storeInitialCategory = null;
+
+		store.EventGoToLeagueMenu = delegate { GotoState(State.LEAGUE_MENU); };
+		store.EventGoToEnemySelection = delegate { GotoState(State.ENEMY_SELECT); };
+		store.EventPlayerStats = delegate { GotoState(State.PLAYER_STATS); };
 	}
 	#endregion
 

@@ -28,14 +28,14 @@ public class ScreenFlowTests : GameTestBase
 	{
 		GameManager game = StartGame();
 		LoadingTip loadingTip = null;
-		EngineHost.RegisterScene("STORE", () =>
+		EngineHost.RegisterScene("PLAYER_STATS", () =>
 		{
 			loadingTip = new GameObject("LoadingTip").AddComponent<LoadingTip>();
 			loadingTip._tipTitle = new GameObject("Title").AddComponent<SpriteText>();
 			loadingTip._tipText = new GameObject("Text").AddComponent<SpriteText>();
 		});
 
-		game.GotoState(GameManager.State.STORE);
+		game.GotoState(GameManager.State.PLAYER_STATS);
 
 		Assert.StartsWith("Tip", loadingTip._tipTitle.Text);
 		Assert.StartsWith("Tip", loadingTip._tipText.Text);
