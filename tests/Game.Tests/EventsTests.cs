@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -69,19 +70,55 @@ public class EventsTests : GameTestBase
 	}
 
 	[Fact]
-	public void VisibilityAndGiftEventsAreListedAndANewGiftIsAnnouncedOnce()
+	public void NewGiftIsAnnouncedOnceAcrossDownloads()
 	{
 		FlurryAgent.Events.Clear();
-		GameManager game = StartGameWithEvents(
-			Line("ITEM_VISIBILITY", "ShowChampion", -1, 1, "ChampionHelmet,Store,true"),
-			Line("GIFT", "Xmas", -1, 1, "Gladius"));
+		StartGameWithEvents(Line("GIFT", "Xmas", -1, 1, "Gladius"));
 		WaitForDownload(() => EngineHost.SendApplicationPause(false));
 
-		TimedItemVisibility visibility = Assert.Single(game.PlayerProfile.GetItemVisibilityList());
-		Assert.True(visibility.ItemId == "ChampionHelmet" && visibility.StoreDataId == "Store" && visibility.Visible);
-		Assert.Equal("Gladius", Assert.Single(game.PlayerProfile.GetGiftsList()).ItemId);
 		FlurryAgent.LoggedEvent announced = Assert.Single(FlurryAgent.Events, e => e.Name == "GIFT_AVAILABLE");
 		Assert.Equal("Xmas - Gladius", announced.Parameters["gift"]);
+	}
+
+	private static ItemCardController GiftCard()
+	{
+		return StoreScene.Store.ListWrapper.GetComponentsInChildren<ItemCardController>()
+			.FirstOrDefault(card => card.StoreItemData != null && card.StoreItemData.Id.StartsWith("Gift"));
+	}
+
+	[Fact]
+	public void VisibilityEventShowsAHiddenStoreItem()
+	{
+		StoreScene.Register();
+		StartGame().GotoStore("ChampionHelmet", null);
+		StoreScene.Wait(4.5f);
+		Assert.DoesNotContain("ChampionHelmet", StoreScene.ShownItems());
+
+		EngineHost.Reset();
+		EngineHost.SetPersistentDataPath(SaveFolder);
+		StoreScene.Register();
+		StartGameWithEvents(Line("ITEM_VISIBILITY", "ShowChampion", -1, 1, "ChampionHelmet,Store,true")).GotoStore("ChampionHelmet", null);
+		StoreScene.Wait(4.5f);
+
+		Assert.Contains("ChampionHelmet", StoreScene.ShownItems());
+	}
+
+	[Fact]
+	public void GiftIsOfferedInTheStoreUntilClaimed()
+	{
+		StoreScene.Register();
+		GameManager game = StartGameWithEvents(Line("GIFT", "Xmas", -1, 1, "HealthPotion"));
+		int potions = game.PlayerProfile.PlayerConfig.ItemHealthPotion.Amount;
+		game.GotoStore(null, "Consumable");
+		StoreScene.Wait(4.5f);
+
+		GiftCard().BtnBuy.Tap();
+		StoreScene.Wait();
+		Assert.Equal(potions + 1, game.PlayerProfile.PlayerConfig.ItemHealthPotion.Amount);
+
+		game.GotoStore(null, "Consumable");
+		StoreScene.Wait(4.5f);
+		Assert.Null(GiftCard());
 	}
 
 	[Fact]
