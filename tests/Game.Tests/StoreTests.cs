@@ -56,7 +56,7 @@ public class StoreTests : GameTestBase
 		filter._filterAnchor.transform.Find("Bank").GetComponent<StoreFilterHandle>().FilterButton.Tap();
 		StoreScene.Wait(4.1f);
 
-		Assert.Equal(new[] { "AttackPotion", "StaminaPotion", "RespecTome", "GemPack" }, StoreScene.ShownItems());
+		Assert.Equal(new[] { "RespecTome", "GemPack", "GemChest", "StarterSet" }, StoreScene.ShownItems());
 		Assert.Equal(new[] { "bank_launch" }, PlayHaven.PlayHavenManager.RequestedPlacements);
 
 		StoreScene.Store._btnBack.Tap();
