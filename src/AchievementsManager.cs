@@ -108,12 +108,16 @@ public class AchievementsManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The lists start empty from Awake and Load only appends to them, so calling Load twice on one
-    /// instance doubles every entry. Index writes such as _weaponUsedToWin[0] need the saved arrays
-    /// to already hold enough entries.
+    /// The saved lists replace the ones sized in Awake. Index writes such as _weaponUsedToWin[0]
+    /// need the saved arrays to hold enough entries.
     /// </summary>
     public void Load(SaveObject saveObject, SaveDocument document)
     {
+        _unlockedAchievs.Clear();
+        _weaponUsedToWin.Clear();
+        _fightStyleWonBarbarianAxe.Clear();
+        _combatsWonHelmets.Clear();
+
         SaveArray achievUnlockeds = (SaveArray)saveObject[SAVE_TAG_ACHIEV_UNLOCKEDS];
         foreach (SaveValue boo in achievUnlockeds)
         {
@@ -160,10 +164,10 @@ public class AchievementsManager : MonoBehaviour
         _specialAttack = new bool[3];
         _lastAttack = new bool[3];
 
-        _unlockedAchievs = new List<bool>();
-        _weaponUsedToWin = new List<bool>();
-        _fightStyleWonBarbarianAxe = new List<bool>();
-        _combatsWonHelmets = new List<string>();
+        _unlockedAchievs = new List<bool>(new bool[_achievementsTable.Length]);
+        _weaponUsedToWin = new List<bool>(new bool[3]);
+        _fightStyleWonBarbarianAxe = new List<bool>(new bool[3]);
+        _combatsWonHelmets = new List<string>(new[] { "", "", "", "", "" });
         _achievementQueue = new List<AchievementData>();
 
         ResetCombatValues();

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Game-center hooks. Every query returns false and every action does nothing.
+/// Game-center hooks. Every query returns false; achievements and scores are handed to GameCenterManager.
 /// </summary>
 public class GameCenterControl : MonoBehaviour
 {
@@ -72,9 +72,11 @@ public class GameCenterControl : MonoBehaviour
 
     public void ReportAchievement(string identifier, float percent)
     {
+        GameCenterManager.reportAchievement(identifier, percent);
     }
 
     public void ReportScore(int score, string leaderBoardId)
     {
+        GameCenterManager.reportScore(score, leaderBoardId);
     }
 }

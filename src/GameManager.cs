@@ -25,6 +25,7 @@ public class GameManager : MonoBehaviour
 	private const int SAVE_VERSION = 1;
 	private const string SAVE_FILE = "Save";
 	private const string SAVE_TAG_PLAYER_PROFILE = "PlayerProfile";
+	private const string SAVE_TAG_ACHIEVEMENTS = "AchievementsManager";
 
 	private const string LEVEL_TABLE_PATH = "Data/LevelTable";
 	private const string DEFAULT_ITEMS_TABLE_PATH = "Data/DefaultItemsTable";
@@ -58,6 +59,7 @@ public class GameManager : MonoBehaviour
 	private PlayerProfile _playerProfile;
 	private TimedEventManager _timedEventManager;
 	private TipManager _tipManager;
+	private AchievementsManager _achievementsManager;
 
 	private State _currentState;
 	private State _previousState;
@@ -129,7 +131,7 @@ public class GameManager : MonoBehaviour
 		gameObject.AddComponent<AppManager>();
 		gameObject.AddComponent<TapjoyManagerWrapper>();
 		_timedEventManager = gameObject.AddComponent<TimedEventManager>();
-		CreateManager(ACHIEVEMENTS_MANAGER_PATH);
+		_achievementsManager = CreateManager(ACHIEVEMENTS_MANAGER_PATH).GetComponent<AchievementsManager>();
 		CreateManager(WINDOW_MANAGER_PATH);
 		CreateManager(POPUP_MANAGER_PATH);
 		CreateManager(BUY_HELPER_FACTORY_PATH);
@@ -365,6 +367,10 @@ public class GameManager : MonoBehaviour
 		_playerProfile.Save(profile, document);
 		document.Root[SAVE_TAG_PLAYER_PROFILE] = profile;
 
+		SaveObject achievements = new SaveObject();
+		_achievementsManager.Save(achievements, document);
+		document.Root[SAVE_TAG_ACHIEVEMENTS] = achievements;
+
 		return document.Save(SavePath);
 	}
 
@@ -391,6 +397,12 @@ public class GameManager : MonoBehaviour
 		}
 
 		_playerProfile.Load(profile, document);
+
+		SaveObject achievements = document.Root[SAVE_TAG_ACHIEVEMENTS] as SaveObject;
+		if (achievements != null)
+		{
+			_achievementsManager.Load(achievements, document);
+		}
 		return true;
 	}
 
