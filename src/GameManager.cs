@@ -42,6 +42,7 @@ public class GameManager : MonoBehaviour
 	private const string PUSH_NOTIFICATION_MANAGER_PATH = "Managers/PushNotificationManager";
 	private const string PLAYHAVEN_MANAGER_PATH = "Managers/PlayHavenManagerWrapper";
 	private const string AD_MANAGER_PATH = "Managers/AdManager";
+	private const string STATS_BACKGROUND_PATH = "Backgrounds/Stats";
 	private const string RATE_GAME_KEY = "RateGame";
 	private const int RATE_GAME_RATED = 2;
 	#endregion
@@ -221,6 +222,9 @@ public class GameManager : MonoBehaviour
 		case State.STORE:
 			InitStore();
 			break;
+		case State.PLAYER_STATS:
+			InitPlayerStats();
+			break;
 		default:
 			break;
 		}
@@ -296,6 +300,21 @@ public class GameManager : MonoBehaviour
 		store.EventGoToLeagueMenu = delegate { GotoState(State.LEAGUE_MENU); };
 		store.EventGoToEnemySelection = delegate { GotoState(State.ENEMY_SELECT); };
 		store.EventPlayerStats = delegate { GotoState(State.PLAYER_STATS); };
+	}
+	#endregion
+
+	#region Player stats
+	private void InitPlayerStats()
+	{
+		StatsController stats = GameObject.Find("StatsController").GetComponent<StatsController>();
+		// Until the league manager is written the screen shows a plain background with no environment
+		// map, and the tournament counts as finished.
+		stats.Init(_playerProfile, Resources.Load<GameObject>(STATS_BACKGROUND_PATH), null, true);
+
+		stats.EventGoToEnemySelection = delegate { GotoState(State.ENEMY_SELECT); };
+		stats.EventGoToLeagueMenu = delegate { GotoState(State.LEAGUE_MENU); };
+		stats.EventOnGoToStore = delegate { GotoState(State.STORE); };
+		stats.EventGoToItemInStore = delegate(string itemId) { GotoStore(itemId, null); };
 	}
 	#endregion
 

@@ -30,6 +30,7 @@ public class ScreenFlowTests : GameTestBase
 		LoadingTip loadingTip = null;
 		EngineHost.RegisterScene("PLAYER_STATS", () =>
 		{
+			StatsScene.Build();
 			loadingTip = new GameObject("LoadingTip").AddComponent<LoadingTip>();
 			loadingTip._tipTitle = new GameObject("Title").AddComponent<SpriteText>();
 			loadingTip._tipText = new GameObject("Text").AddComponent<SpriteText>();
