@@ -541,6 +541,7 @@ public class StoreController : MonoBehaviour
 
 	private void ConfirmBuyRespecTome()
 	{
+		WindowManager.Instance.CloseWindow();
 		if (_storeDataBuffer != null)
 		{
 			_buyHelper._screenId = BuyHelper.ScreenID.Store;

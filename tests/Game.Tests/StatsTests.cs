@@ -70,6 +70,30 @@ public class StatsTests : GameTestBase
 	}
 
 	[Fact]
+	public void ResetOpensTheTomeInTheStoreWhoseBuyReturnsTheSpentPoints()
+	{
+		_game = StartGame();
+		Profile.AddPointsHP(2);
+		Profile.AddPointsAttack(1);
+		Profile.AddHardCurrency(3);
+		OpenStats(0);
+
+		StatsScene.Button("Reset").Tap();
+		StoreScene.Wait(4.1f);
+		Assert.Equal("RespecTome", StoreScene.ShownItems()[0]);
+		StoreScene.Card("RespecTome").BtnBuy.Tap();
+		StoreScene.Wait();
+		StoreScene.Popup._buttonOne.Tap();
+
+		Assert.Equal("PLAYER_STATS", Application.loadedLevelName);
+		Assert.Null(StoreScene.Window);
+		Assert.Equal("3", StatsScene.Ui.LblStatsPoints.Text);
+		Assert.Equal("1350", StatsScene.Ui.LblTotalHealth.Text);
+		Assert.Equal(0, Profile.CurrentHardCurrency);
+		Assert.Equal(3, RestartGame().PlayerProfile.StatPointsBuffer);
+	}
+
+	[Fact]
 	public void BackAfterTheStoreGoesToEnemySelection()
 	{
 		OpenStats(0);
