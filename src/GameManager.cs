@@ -44,6 +44,7 @@ public class GameManager : MonoBehaviour
 	private const string PLAYHAVEN_MANAGER_PATH = "Managers/PlayHavenManagerWrapper";
 	private const string AD_MANAGER_PATH = "Managers/AdManager";
 	private const string STATS_BACKGROUND_PATH = "Backgrounds/Stats";
+	private const string LEAGUES_FOLDER = "Leagues";
 	private const string RATE_GAME_KEY = "RateGame";
 	private const int RATE_GAME_RATED = 2;
 	#endregion
@@ -55,6 +56,7 @@ public class GameManager : MonoBehaviour
 	private DefaultItemsTable _defaultItemsTable;
 	private PlayerStatsTable _playerStatsTable;
 	private FansBonusTable _fansBonusTable;
+	private LeagueData[] _leagues;
 
 	private ItemDatabase _itemDatabase;
 	private PlayerProfile _playerProfile;
@@ -126,6 +128,7 @@ public class GameManager : MonoBehaviour
 		_playerStatsTable = Resources.Load<PlayerStatsTable>(PLAYER_STATS_TABLE_PATH);
 		_fansBonusTable = Resources.Load<FansBonusTable>(FANS_BONUS_TABLE_PATH);
 
+		_leagues = Resources.LoadAll<LeagueData>(LEAGUES_FOLDER);
 		_itemDatabase = new ItemDatabase(Resources.LoadAll<ItemDataList>(ITEM_LISTS_FOLDER));
 		ItemEquippable.StatToPower = _playerStatsTable.StatToPower;
 
@@ -200,7 +203,7 @@ public class GameManager : MonoBehaviour
 		_previousState = _currentState;
 		_currentState = state;
 
-		Application.LoadLevel(state.ToString());
+		Application.LoadLevel(SceneName(state));
 		ShowLoadingTip();
 
 		if (EventBeforeEnterState != null)
@@ -227,9 +230,24 @@ public class GameManager : MonoBehaviour
 		case State.PLAYER_STATS:
 			InitPlayerStats();
 			break;
+		case State.COMBAT:
+			InitCombat();
+			break;
 		default:
 			break;
 		}
+	}
+
+	/// <summary>
+	/// A fight is played in its arena's scene; every other state has a scene of its own name.
+	/// </summary>
+	private string SceneName(State state)
+	{
+		if (state == State.COMBAT)
+		{
+			return CurrentTier().Arena.Scene;
+		}
+		return state.ToString();
 	}
 
 	/// <summary>
@@ -317,6 +335,38 @@ public class GameManager : MonoBehaviour
 		stats.EventGoToLeagueMenu = delegate { GotoState(State.LEAGUE_MENU); };
 		stats.EventOnGoToStore = delegate { GotoState(State.STORE); };
 		stats.EventGoToItemInStore = delegate(string itemId) { GotoStore(itemId, null); };
+	}
+	#endregion
+
+	#region Combat
+	/// <summary>
+	/// Until the league manager is written the fight is the first tier of the first regular
+	/// tournament.
+	/// </summary>
+	private TournamentData CurrentTournament()
+	{
+		return _leagues[0].TournamentSets[0].Tournaments[0];
+	}
+
+	private TournamentData.Tier CurrentTier()
+	{
+		return CurrentTournament().Tiers[0];
+	}
+
+	/// <summary>
+	/// The controller copies its navigation events in its Start, so they are set here, in the frame
+	/// the scene is loaded. A first play of a regular tournament keeps the whole reward (factor 1),
+	/// and until the tutorial manager is wired the store tutorial counts as finished.
+	/// </summary>
+	private void InitCombat()
+	{
+		CombatController combat = GameObject.Find("CombatController").GetComponent<CombatController>();
+		combat.Init(_playerProfile, CurrentTier().Combats[0], CurrentTournament(), new RewardDecayFactor(), true);
+
+		combat.EventOnCombatEnd = delegate { SaveImmediately(); };
+		combat.EventOnGoToEnemySelection = delegate { GotoState(State.ENEMY_SELECT); };
+		combat.EventOnGoToLeagueMenu = delegate { GotoState(State.LEAGUE_MENU); };
+		combat.EventOnGoToStatsMenu = delegate { GotoState(State.PLAYER_STATS); };
 	}
 	#endregion
 
@@ -426,14 +476,16 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A new player wears the default items at full health and holds the potion stock of the inventory.
+	/// A new player owns and wears the default items (the fight's item suggestions expect one owned
+	/// item of each kind), at full health, and holds the potion stock of the inventory.
 	/// </summary>
 	private void StartNewGame()
 	{
-		_playerProfile.EquipItem(_defaultItemsTable.Armor);
-		_playerProfile.EquipItem(_defaultItemsTable.Helmet);
-		_playerProfile.EquipItem(_defaultItemsTable.Shield);
-		_playerProfile.EquipItem(_defaultItemsTable.Weapon);
+		foreach (ItemEquippable item in new ItemEquippable[] { _defaultItemsTable.Armor, _defaultItemsTable.Helmet, _defaultItemsTable.Shield, _defaultItemsTable.Weapon })
+		{
+			_playerProfile.AddItem(item);
+			_playerProfile.EquipItem(item);
+		}
 
 		PlayerConfig.PlayerStats stats = _playerProfile.PlayerConfig.Stats;
 		stats.Hp = stats.BaseHp;

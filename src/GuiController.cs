@@ -1103,8 +1103,8 @@ public class GuiController : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// While the button is pressed it shows its "Inactive" state. On release it goes back to
-	/// "Active".
+	/// While the button is pressed it shows its disabled look. On release it goes back to the
+	/// enabled one.
 	/// </summary>
 	public void SpecialAttackPressed(bool pressed)
 	{
@@ -1112,11 +1112,11 @@ public class GuiController : MonoBehaviour {
 		{
 			if (pressed)
 			{
-				_specialAttackButton.SendMessage("Inactive");
+				_specialAttackButton.setEnableButton(false);
 			}
 			else
 			{
-				_specialAttackButton.SendMessage("Active");
+				_specialAttackButton.setEnableButton(true);
 			}
 		}
 	}

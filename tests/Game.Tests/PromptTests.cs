@@ -112,6 +112,7 @@ public class PromptTests : GameTestBase
 	[Fact]
 	public void BannerShowsOnMenusAndHidesInTheFight()
 	{
+		CombatScene.Register();
 		GameManager game = StartGame();
 
 		game.GotoState(GameManager.State.LEAGUE_MENU);
