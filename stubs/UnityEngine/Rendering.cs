@@ -72,13 +72,18 @@ namespace UnityEngine
 			set { _enabled = value; }
 		}
 
-		/// <summary>This renderer's own copy of its first material, made on first use, as the engine does.</summary>
+		/// <summary>
+		/// This renderer's own copy of its first material, made on first use, as the engine does; a renderer
+		/// with no material gets a new default one.
+		/// </summary>
 		public Material material
 		{
 			get
 			{
 				MakeInstances();
-				return _materials.Length > 0 ? _materials[0] : null;
+				if (_materials.Length == 0 || _materials[0] == null)
+					material = new Material { name = "Default-Material (Instance)" };
+				return _materials[0];
 			}
 			set
 			{

@@ -209,14 +209,14 @@ public static class CombatScene
 		victory._resultVictoryWindowPrefab = Resources.Load<GameObject>("UI/ResultVictoryWindow");
 		victory._resultTournamentWindowPrefab = Resources.Load<GameObject>("UI/ResultTournamentWindow");
 		victory._rewardBoost = Resources.Load<OfferRewardBoost>("Offers/RewardBoost");
-		victory._progressBarSpeed = 2f;
-		victory._softCurrencySpeed = 200f;
+		victory._progressBarSpeed = 600f;
+		victory._softCurrencySpeed = 1000f;
 
 		CombatDefeatWindowController defeat = results.AddComponent<CombatDefeatWindowController>();
 		defeat._resultDefeatWindowPrefab = Resources.Load<GameObject>("UI/ResultDefeatWindow");
 		defeat._itemCardPrefab = Resources.Load<GameObject>("Store/ItemCard");
-		defeat._progressBarSpeed = 2f;
-		defeat._softCurrencySpeed = 200f;
+		defeat._progressBarSpeed = 600f;
+		defeat._softCurrencySpeed = 1000f;
 	}
 	#endregion
 
@@ -262,17 +262,26 @@ public static class CombatScene
 	}
 
 	/// <summary>
-	/// A finger put down on the HUD button at this path under HUDElements, held for the frames, then lifted.
+	/// A finger put down on the HUD button at this path under HUDElements, held until the condition
+	/// holds (at most maxFrames), then lifted.
 	/// </summary>
-	public static void Hold(string button, int frames)
+	public static void Press(string button, Func<bool> until, int maxFrames)
 	{
 		Touch(TouchPhase.Began);
 		Find(Hud + button).GetComponent<UIButton>().Tap();
-		for (int i = 0; i < frames; i++)
+		for (int i = 0; i < maxFrames && !until(); i++)
 		{
 			Touch(TouchPhase.Stationary);
 		}
 		Touch(TouchPhase.Ended);
+	}
+
+	/// <summary>
+	/// A short press: down for one frame.
+	/// </summary>
+	public static void Tap(string button)
+	{
+		Press(button, () => false, 1);
 	}
 	#endregion
 
