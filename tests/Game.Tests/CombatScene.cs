@@ -17,11 +17,11 @@ public static class CombatScene
 
 	#region Scene
 	/// <summary>
-	/// The arena of the league data's first tier.
+	/// An arena's scene (ArenaData._scene); "Arena" is the league data's first tier.
 	/// </summary>
-	public static void Register()
+	public static void Register(string scene = "Arena")
 	{
-		EngineHost.RegisterScene("Arena", Build);
+		EngineHost.RegisterScene(scene, Build);
 	}
 
 	/// <summary>
