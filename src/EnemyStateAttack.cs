@@ -780,8 +780,8 @@ public class EnemyStateAttack : EnemyController.EnemyState
 
 		if (_attackVulnerableDodge)
 		{
-			_owner.StateVulnerable.SetVulnerableCause(CombatEnums.VulnerableCause.Dodge, _playerAvoidancePercentage);
-			_fsm.SetState(_owner.StateVulnerable); // Wont trigger Exit/Enter state nothing is changing.
+			_owner.StateVulnerable.SetVulnerableCause(CombatEnums.VulnerableCause.None, _playerAvoidancePercentage);
+			_fsm.SetState(_owner.StateVulnerable); // Entered at once as the slow-blow window (cause None), so this hit lands in full.
 			return _owner.StateVulnerable.Attacked(playerAttack);
 		}
 		else

@@ -86,7 +86,8 @@ public static class CombatScene
 			"RightButtonSet/buttonSpecialAttack", "buttonPause", "buttonPotionMenu", "PotionObjects/PotionMenu/HealthPotion",
 			"PotionObjects/PotionMenu/BuffPotion", "PotionObjects/PotionMenu/StaminaPotion" })
 		{
-			Make(Hud + path, typeof(UIButton));
+			// The potion use finds its button by the collider the tap hit.
+			Make(Hud + path, typeof(UIButton), typeof(BoxCollider));
 		}
 		Make(Hud + "buttonSkip", typeof(UIButton), typeof(MeshRenderer));
 		Make(Hud + "SkipText", typeof(SpriteText), typeof(MeshRenderer));
