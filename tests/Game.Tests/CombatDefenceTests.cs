@@ -25,7 +25,7 @@ public class CombatDefenceTests : FightTestBase
 	public void SkipButtonOrAnAppResumeEndsTheStageIntro()
 	{
 		StartGameForFight();
-		EnterFight();
+		EnterIntro();
 		EngineHost.Tick(Frame, 3);
 		CombatScene.Tap("buttonSkip");
 		Assert.Equal(1, Starts);
@@ -34,7 +34,7 @@ public class CombatDefenceTests : FightTestBase
 		Assert.Equal("Idle", Player.AnimationUtil.GetCurrentAnim().name);
 
 		// Back from the background during the intro: the intro is cut and the fight waits paused.
-		EnterFight();
+		EnterIntro();
 		EngineHost.Tick(Frame, 3);
 		EngineHost.SendApplicationPause(true);
 		EngineHost.SendApplicationPause(false);
@@ -138,7 +138,6 @@ public class CombatDefenceTests : FightTestBase
 		StartGameForFight();
 		Game.PlayerProfile.AddItem(Game.ItemDatabase["HealthPotion"].StoreData[0]);
 		EnterFight();
-		Assert.True(CombatScene.Until(() => Starts > 0, 60));
 		bool warned = false;
 		Player.EventFullHealthWarning += delegate { warned = true; };
 
@@ -165,7 +164,6 @@ public class CombatDefenceTests : FightTestBase
 		// Drunk on the enemy selection screen: the attack potion of 5 acts from the fight's start.
 		((ItemPotion)config.ItemAttackPotion.ItemData).Used = true;
 		EnterFight();
-		Assert.True(CombatScene.Until(() => Starts > 0, 60));
 		Assert.Equal(5f, Player.AdditionalDamage);
 
 		// The stamina potion halves the drain of blocks.

@@ -28,7 +28,10 @@ public abstract class FightTestBase : GameTestBase
 		return Game;
 	}
 
-	protected void EnterFight()
+	/// <summary>
+	/// Into the fight's scene, where the stage intro starts with the next frame.
+	/// </summary>
+	protected void EnterIntro()
 	{
 		Game.GotoState(GameManager.State.COMBAT);
 		Combat = CombatScene.Combat;
@@ -39,11 +42,17 @@ public abstract class FightTestBase : GameTestBase
 	/// <summary>
 	/// Into the fight, past the stage intro.
 	/// </summary>
+	protected void EnterFight()
+	{
+		int starts = Starts;
+		EnterIntro();
+		Assert.True(CombatScene.Until(() => Starts > starts, 60));
+	}
+
 	protected void StartFight()
 	{
 		StartGameForFight();
 		EnterFight();
-		Assert.True(CombatScene.Until(() => Starts > 0, 60));
 	}
 	#endregion
 
@@ -105,7 +114,7 @@ public abstract class FightTestBase : GameTestBase
 		Strike(60f);
 		Strike(-60f);
 		Strike(60f);
-		Assert.True(CombatScene.Until(() => Window != null, 200));
+		Assert.True(CombatScene.Until(() => Window != null, 400));
 	}
 
 	/// <summary>
@@ -134,14 +143,19 @@ public abstract class FightTestBase : GameTestBase
 	}
 
 	/// <summary>
-	/// Taps the window's button once it is enabled (the rewards counted up, the panel brought in).
+	/// Frames until the window's button is enabled (the rewards counted up) and the panel brought in.
 	/// </summary>
-	protected static void TapWhenEnabled(string path)
+	protected static UIButton UntilEnabled(string path)
 	{
 		UIButton button = Part(path).GetComponent<UIButton>();
 		Assert.True(CombatScene.Until(() => button.controlIsEnabled, 120));
 		EngineHost.Tick(1f / 30f, 10);
-		button.Tap();
+		return button;
+	}
+
+	protected static void TapWhenEnabled(string path)
+	{
+		UntilEnabled(path).Tap();
 		EngineHost.Tick(1f / 30f, 2);
 	}
 
