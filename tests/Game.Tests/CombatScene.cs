@@ -72,6 +72,7 @@ public static class CombatScene
 		{
 			field.SetValue(effects, blank);
 		}
+		effects._enemyBloodPool = effects._playerBloodPool = Resources.Load<GameObject>("Effects/BloodPool");
 
 		GameObject mainCamera = Make("MainCamera", typeof(Camera), typeof(CameraController));
 		mainCamera.tag = "MainCamera";
@@ -162,9 +163,50 @@ public static class CombatScene
 		overlay._leftArrow = Make(path + "LeftArrow", typeof(MeshRenderer));
 		overlay._UIList = Make<UIPageScrollList>(path + "List");
 		overlay._UIList.itemPrefab = Resources.Load<GameObject>("Store/ItemCard");
-		overlay._optionsObject = Make("Options");
-		overlay._optionsObject.SetActive(false);
+		overlay._optionsObject = BuildOptions(overlayObject);
 	}
+
+	/// <summary>
+	/// The options screen the pause overlay opens (inactive until then): its tabs, its list, OK, and
+	/// on the settings panel one toggle button with its labelled image per option (OptionsToggles).
+	/// </summary>
+	private static GameObject BuildOptions(GameObject pauseOverlay)
+	{
+		const string path = "UICamera/Options/";
+		GameObject optionsObject = Make(path.TrimEnd('/'));
+		optionsObject.SetActive(false);
+		OptionsController options = optionsObject.AddComponent<OptionsController>();
+		options._pauseOverlay = pauseOverlay;
+		options._settingList = Make(path + "List", typeof(UIScrollList));
+		options._settingsButton = Make<UIRadioBtn>(path + "Tabs/SettingsTab");
+		options._helpButton = Make<UIRadioBtn>(path + "Tabs/HelpTab");
+		options._comboButton = Make<UIRadioBtn>(path + "Tabs/ComboTab");
+		options._creditsButton = Make<UIRadioBtn>(path + "Tabs/CreditsTab");
+		options._aboutButton = Make<UIRadioBtn>(path + "Tabs/AboutTab");
+		options._okButton = Make<UIButton>(path + "Ok");
+		options._settingsPannelContent = Make(path + "Settings", typeof(UIListItemContainer));
+		options._helpPannelContent = Make(path + "Help", typeof(UIListItemContainer));
+		options._comboContent = Make(path + "Combo", typeof(UIListItemContainer));
+		options._creditsPannelContent = Make(path + "Credits", typeof(UIListItemContainer));
+		options._aboutPannelContent = Make(path + "About", typeof(UIListItemContainer));
+		foreach (string toggle in OptionsToggles.Concat(new[] { "content", "community", "friends" }))
+		{
+			typeof(OptionsController).GetField("_" + toggle + "Button").SetValue(options, Make<UIButton>(path + "Settings/" + toggle, typeof(MeshRenderer)));
+			FieldInfo image = typeof(OptionsController).GetField("_" + toggle + "Image");
+			if (image != null)
+			{
+				image.SetValue(options, Make<PackedSprite>(path + "Settings/" + toggle + "Image"));
+				Make(path + "Settings/" + toggle + "Image/Label", typeof(SpriteText));
+			}
+		}
+		TextIds(options);
+		return optionsObject;
+	}
+
+	/// <summary>
+	/// The on/off options, as the OptionsController fields _(name)Button and _(name)Image call them.
+	/// </summary>
+	public static readonly string[] OptionsToggles = { "bgMusic", "crowd", "sound", "intermission", "game", "violence" };
 
 	private static void WireInput(InputController input)
 	{

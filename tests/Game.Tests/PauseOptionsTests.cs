@@ -1,0 +1,155 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The pause menu (issue 5): restart, surrender, tournament quit and the mini-store; and the options
+/// screen it opens (OptionsController), whose toggles are kept in SettingsManager.
+/// </summary>
+public class PauseOptionsTests : FightTestBase
+{
+	private const string Overlay = "UICamera/PauseOverlay/";
+
+	public PauseOptionsTests()
+	{
+		CPushNotification.Enabled = true;
+		CLocalNotification.Enabled = true;
+	}
+
+	/// <summary>
+	/// Taps a button of the pause overlay or of the options screen by its name.
+	/// </summary>
+	private static void TapUi(string button)
+	{
+		CombatScene.Find("UICamera").GetComponentsInChildren<AutoSpriteControlBase>().First(control => control.name == button).Tap();
+		EngineHost.Tick(1f / 30f, 2);
+	}
+
+	private static string OptionLabel(string toggle)
+	{
+		return CombatScene.Find("UICamera").GetComponentsInChildren<SpriteText>().First(text => text.transform.parent.name == toggle + "Image").Text;
+	}
+
+	/// <summary>
+	/// Pause, the options, these toggles, OK, and the fight resumed.
+	/// </summary>
+	private void ToggleOptions(params string[] toggles)
+	{
+		CombatScene.Tap("buttonPause");
+		TapUi("Settings");
+		foreach (string toggle in toggles)
+		{
+			TapUi(toggle);
+		}
+		TapUi("Ok");
+		CombatScene.Tap("buttonPause");
+		EngineHost.Tick(Frame, 5);
+	}
+
+	[Fact]
+	public void RestartFromThePauseEndsTheFightAsALossAndReplaysIt()
+	{
+		StartFight();
+		Assert.True(CombatScene.Until(() => Stats.Hp < 1350f, 90));
+		CombatScene.Tap("buttonPause");
+		TapUi("Restart");
+		Answer(true);
+
+		Assert.True(CombatScene.Until(() => Starts == 2, 120));
+		Assert.Equal("False False False", CombatEnd);
+		Assert.Equal(1350f, Stats.Hp);
+		Assert.True(Combat.IsNotPaused());
+		Assert.False(CombatScene.Find(Overlay.TrimEnd('/')).activeSelf);
+	}
+
+	[Fact]
+	public void SurrenderGoesToTheEnemySelectionAndQuitToTheLeagueMenu()
+	{
+		StartFight();
+		CombatScene.Tap("buttonPause");
+		TapUi("Surrender");
+		Answer(true);
+		Assert.Equal("False False False", CombatEnd);
+		Assert.Equal(GameManager.State.ENEMY_SELECT, Entered);
+
+		EnterFight();
+		CombatScene.Tap("buttonPause");
+		TapUi("QuitTournament");
+		Answer(true);
+		Assert.Equal("False False True", CombatEnd);
+		Assert.Equal(GameManager.State.LEAGUE_MENU, Entered);
+	}
+
+	[Fact]
+	public void TheMiniStoreSellsAPotionToTheFight()
+	{
+		StartGameForFight();
+		Game.PlayerProfile.AddSoftCurrency(100);
+		EnterFight();
+		Assert.Equal(0, Player.PotionSystemWrapper.HealthPotionQuantity);
+		CombatScene.Tap("buttonPause");
+		EngineHost.Tick(Frame, 2);
+		ItemCardController card = CombatScene.Find(Overlay + "List").GetComponentsInChildren<ItemCardController>()
+			.First(c => c.StoreItemData.ItemData.Id == "HealthPotion");
+		card.BtnBuy.Tap();
+		Answer(true);
+
+		Assert.Equal(50, Game.PlayerProfile.CurrentSoftCurrency);
+		Assert.Equal(1, Player.PotionSystemWrapper.HealthPotionQuantity);
+		Assert.Equal("1", CombatScene.Find(CombatScene.Hud + "PotionObjects/PotionMenu/HealthImage/Count").GetComponent<SpriteText>().Text);
+		Assert.Equal("50", CombatScene.Find(Overlay + "SoftCurrency").GetComponent<SpriteText>().Text);
+	}
+
+	[Fact]
+	public void EachOptionToggleIsKeptAcrossARestart()
+	{
+		StartFight();
+		CombatScene.Tap("buttonPause");
+		TapUi("Settings");
+		Assert.True(CombatScene.Find("UICamera/Options").activeSelf);
+		Assert.False(CombatScene.Find(Overlay.TrimEnd('/')).activeSelf);
+		foreach (string toggle in CombatScene.OptionsToggles)
+		{
+			TapUi(toggle);
+			Assert.Equal("_offTextId", OptionLabel(toggle));
+		}
+		SettingsManager settings = SettingsManager.Instance;
+		Assert.False(settings.BGMEnabled || settings.CrowdFeedback || settings.SFXEnabled || settings.BuyingConfirmation
+			|| settings.PushNotificationsEnabled || settings.ViolenceEnabled);
+		Assert.False(CPushNotification.Enabled);
+		Assert.False(CLocalNotification.Enabled);
+
+		// Pushes back on registers again.
+		TapUi("game");
+		Assert.True(CPushNotification.Enabled);
+		Assert.True(CLocalNotification.Enabled);
+		TapUi("Ok");
+		Assert.True(CombatScene.Find(Overlay.TrimEnd('/')).activeSelf);
+
+		RestartGame();
+		Assert.False(settings.BGMEnabled || settings.CrowdFeedback || settings.SFXEnabled || settings.BuyingConfirmation || settings.ViolenceEnabled);
+		Assert.True(settings.PushNotificationsEnabled);
+	}
+
+	[Fact]
+	public void WithSoundEffectsAndViolenceOffTheFightIsSilentAndBloodless()
+	{
+		StartFight();
+		ToggleOptions("sound", "violence");
+		Lose();
+		Assert.False(EnemySwingWasHeard());
+		Assert.Null(GameObject.Find("BloodPool(Clone)"));
+
+		TapWhenEnabled("buttonMoreGamesAnchor/buttonRestartBattle");
+		Assert.True(CombatScene.Until(() => Starts == 2, 120));
+		ToggleOptions("sound", "violence");
+		Lose();
+		Assert.True(EnemySwingWasHeard());
+		Assert.NotNull(GameObject.Find("BloodPool(Clone)"));
+	}
+
+	private static bool EnemySwingWasHeard()
+	{
+		return SoundManager.Instance.GetComponents<AudioSource>().Any(channel => channel.clip.name == "EnemySwing");
+	}
+}
