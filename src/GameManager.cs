@@ -26,6 +26,7 @@ public class GameManager : MonoBehaviour
 	private const string SAVE_FILE = "Save";
 	private const string SAVE_TAG_PLAYER_PROFILE = "PlayerProfile";
 	private const string SAVE_TAG_ACHIEVEMENTS = "AchievementsManager";
+	private const string SAVE_TAG_LEAGUE_MANAGER = "LeagueManager";
 
 	private const string LEVEL_TABLE_PATH = "Data/LevelTable";
 	private const string DEFAULT_ITEMS_TABLE_PATH = "Data/DefaultItemsTable";
@@ -33,6 +34,7 @@ public class GameManager : MonoBehaviour
 	private const string FANS_BONUS_TABLE_PATH = "Data/FansBonusTable";
 	private const string ITEM_LISTS_FOLDER = "ItemLists";
 	private const string ACHIEVEMENTS_MANAGER_PATH = "Managers/AchievementsManager";
+	private const string LEAGUE_MANAGER_PATH = "Managers/LeagueManager";
 	private const string WINDOW_MANAGER_PATH = "Managers/WindowManager";
 	private const string POPUP_MANAGER_PATH = "Managers/PopupManager";
 	private const string BUY_HELPER_FACTORY_PATH = "Managers/BuyHelperFactory";
@@ -43,8 +45,6 @@ public class GameManager : MonoBehaviour
 	private const string PUSH_NOTIFICATION_MANAGER_PATH = "Managers/PushNotificationManager";
 	private const string PLAYHAVEN_MANAGER_PATH = "Managers/PlayHavenManagerWrapper";
 	private const string AD_MANAGER_PATH = "Managers/AdManager";
-	private const string STATS_BACKGROUND_PATH = "Backgrounds/Stats";
-	private const string LEAGUES_FOLDER = "Leagues";
 	private const string RATE_GAME_KEY = "RateGame";
 	private const int RATE_GAME_RATED = 2;
 	#endregion
@@ -56,13 +56,13 @@ public class GameManager : MonoBehaviour
 	private DefaultItemsTable _defaultItemsTable;
 	private PlayerStatsTable _playerStatsTable;
 	private FansBonusTable _fansBonusTable;
-	private LeagueData[] _leagues;
 
 	private ItemDatabase _itemDatabase;
 	private PlayerProfile _playerProfile;
 	private TimedEventManager _timedEventManager;
 	private TipManager _tipManager;
 	private AchievementsManager _achievementsManager;
+	private LeagueManager _leagueManager;
 
 	private State _currentState;
 	private State _previousState;
@@ -128,14 +128,15 @@ public class GameManager : MonoBehaviour
 		_playerStatsTable = Resources.Load<PlayerStatsTable>(PLAYER_STATS_TABLE_PATH);
 		_fansBonusTable = Resources.Load<FansBonusTable>(FANS_BONUS_TABLE_PATH);
 
-		_leagues = Resources.LoadAll<LeagueData>(LEAGUES_FOLDER);
 		_itemDatabase = new ItemDatabase(Resources.LoadAll<ItemDataList>(ITEM_LISTS_FOLDER));
 		ItemEquippable.StatToPower = _playerStatsTable.StatToPower;
 
 		gameObject.AddComponent<AppManager>();
 		gameObject.AddComponent<TapjoyManagerWrapper>();
 		_timedEventManager = gameObject.AddComponent<TimedEventManager>();
+		_leagueManager = CreateManager(LEAGUE_MANAGER_PATH).GetComponent<LeagueManager>();
 		_achievementsManager = CreateManager(ACHIEVEMENTS_MANAGER_PATH).GetComponent<AchievementsManager>();
+		_achievementsManager._leagueManager = _leagueManager;
 		CreateManager(WINDOW_MANAGER_PATH);
 		CreateManager(POPUP_MANAGER_PATH);
 		CreateManager(BUY_HELPER_FACTORY_PATH);
@@ -190,13 +191,14 @@ public class GameManager : MonoBehaviour
 	#region State flow
 	/// <summary>
 	/// Records the state, loads its scene with a loading tip, then raises EventBeforeEnterState and
-	/// EventOnEnterState.
+	/// EventOnEnterState. RESUME_TOURNAMENT_CHECK goes on to the unfinished tournament's enemy
+	/// selection, else to the league menu.
 	/// </summary>
 	public void GotoState(State state)
 	{
 		if (state == State.RESUME_TOURNAMENT_CHECK)
 		{
-			GotoState(State.LEAGUE_MENU);
+			GotoState(_leagueManager.IsUnfinishedTournament() ? State.ENEMY_SELECT : State.LEAGUE_MENU);
 			return;
 		}
 
@@ -224,6 +226,12 @@ public class GameManager : MonoBehaviour
 	{
 		switch (state)
 		{
+		case State.LEAGUE_MENU:
+			InitLeagueMenu();
+			break;
+		case State.ENEMY_SELECT:
+			InitEnemySelection();
+			break;
 		case State.STORE:
 			InitStore();
 			break;
@@ -245,7 +253,7 @@ public class GameManager : MonoBehaviour
 	{
 		if (state == State.COMBAT)
 		{
-			return CurrentTier().Arena.Scene;
+			return _leagueManager.GetCurrentTier().Arena.Scene;
 		}
 		return state.ToString();
 	}
@@ -309,8 +317,7 @@ public class GameManager : MonoBehaviour
 	private void InitStore()
 	{
 		StoreController store = GameObject.Find("StoreController").GetComponent<StoreController>();
-		// Until the league manager is written the store always goes back to the league menu.
-		store.Init(_playerProfile, StoreDatabase, null, true);
+		store.Init(_playerProfile, StoreDatabase, null, _leagueManager.TournamentEnded());
 		// The store's Start prefers the item to the category.
 		store.SetInitialItem(_storeInitialItem);
 		store.SetInitialCategory(_storeInitialCategory);
@@ -327,9 +334,8 @@ public class GameManager : MonoBehaviour
 	private void InitPlayerStats()
 	{
 		StatsController stats = GameObject.Find("StatsController").GetComponent<StatsController>();
-		// Until the league manager is written the screen shows a plain background with no environment
-		// map, and the tournament counts as finished.
-		stats.Init(_playerProfile, Resources.Load<GameObject>(STATS_BACKGROUND_PATH), null, true);
+		LeagueData league = _leagueManager.GetCurrentLeague();
+		stats.Init(_playerProfile, league.StatsMenuBackground, league.LeagueEnvironmentMap, _leagueManager.TournamentEnded());
 
 		stats.EventGoToEnemySelection = delegate { GotoState(State.ENEMY_SELECT); };
 		stats.EventGoToLeagueMenu = delegate { GotoState(State.LEAGUE_MENU); };
@@ -338,32 +344,75 @@ public class GameManager : MonoBehaviour
 	}
 	#endregion
 
+	#region League menu
+	/// <summary>
+	/// Back at the league menu the tournament just won no longer counts as ended.
+	/// </summary>
+	private void InitLeagueMenu()
+	{
+		_leagueManager.ResetTournamentEnd();
+		LeagueMenuController menu = GameObject.Find("LeagueMenuController").GetComponent<LeagueMenuController>();
+		menu.Init(_leagueManager.GetLeagues(), _leagueManager.CurrentLeagueIndex, _playerProfile);
+		menu.OnTournamentSelectionDelegate = delegate(int tournament, int league, int set)
+		{
+			_leagueManager.OnTournamentSelection(tournament, league, set);
+			GotoState(State.ENEMY_SELECT);
+		};
+	}
+	#endregion
+
+	#region Enemy selection
+	/// <summary>
+	/// The current tier's enemy. Leaving for the league menu (confirmed by the player) ends the run.
+	/// </summary>
+	private void InitEnemySelection()
+	{
+		EnemySelectionController selection = GameObject.Find("EnemySelectionController").GetComponent<EnemySelectionController>();
+		selection.Init(_playerProfile, _leagueManager.GetCurrentTier(), _leagueManager.GetTournamentProgression());
+
+		selection.EventOnCombatSelected = delegate(int combat)
+		{
+			_leagueManager.OnCombatSelected(combat);
+			GotoState(State.COMBAT);
+		};
+		selection.EventGoToLeagueMenu = delegate
+		{
+			_leagueManager.ResetCurrentTournament();
+			SaveImmediately();
+			GotoState(State.LEAGUE_MENU);
+		};
+		selection.EventGoToItemInStore = delegate(string itemId) { GotoStore(itemId, null); };
+		selection.EventGoToCategoryInStore = delegate(string categoryId) { GotoStore(null, categoryId); };
+	}
+	#endregion
+
 	#region Combat
 	/// <summary>
-	/// Until the league manager is written the fight is the first tier of the first regular
-	/// tournament.
-	/// </summary>
-	private TournamentData CurrentTournament()
-	{
-		return _leagues[0].TournamentSets[0].Tournaments[0];
-	}
-
-	private TournamentData.Tier CurrentTier()
-	{
-		return CurrentTournament().Tiers[0];
-	}
-
-	/// <summary>
 	/// The controller copies its navigation events in its Start, so they are set here, in the frame
-	/// the scene is loaded. A first play of a regular tournament keeps the whole reward (factor 1),
-	/// and until the tutorial manager is wired the store tutorial counts as finished.
+	/// the scene is loaded. The end of a fight goes to the league manager (a quit ends the run) and
+	/// is saved. Until the tutorial manager is wired the store tutorial counts as finished.
 	/// </summary>
 	private void InitCombat()
 	{
 		CombatController combat = GameObject.Find("CombatController").GetComponent<CombatController>();
-		combat.Init(_playerProfile, CurrentTier().Combats[0], CurrentTournament(), new RewardDecayFactor(), true);
+		combat.Init(_playerProfile, _leagueManager.GetCombatData(), _leagueManager.GetCurrentTournament(), _leagueManager.GetRewardFactor(), true);
 
-		combat.EventOnCombatEnd = delegate { SaveImmediately(); };
+		combat.EventOnCombatEnd = delegate(bool victory, bool invictus, bool quitTournament)
+		{
+			if (quitTournament)
+			{
+				_leagueManager.ResetCurrentTournament();
+			}
+			else if (victory)
+			{
+				_leagueManager.CombatVictory(invictus);
+			}
+			else
+			{
+				_leagueManager.CombatDefeat();
+			}
+			SaveImmediately();
+		};
 		combat.EventOnGoToEnemySelection = delegate { GotoState(State.ENEMY_SELECT); };
 		combat.EventOnGoToLeagueMenu = delegate { GotoState(State.LEAGUE_MENU); };
 		combat.EventOnGoToStatsMenu = delegate { GotoState(State.PLAYER_STATS); };
@@ -440,6 +489,10 @@ public class GameManager : MonoBehaviour
 		_achievementsManager.Save(achievements, document);
 		document.Root[SAVE_TAG_ACHIEVEMENTS] = achievements;
 
+		SaveObject leagues = new SaveObject();
+		_leagueManager.Save(leagues, document);
+		document.Root[SAVE_TAG_LEAGUE_MANAGER] = leagues;
+
 		return document.Save(SavePath);
 	}
 
@@ -471,6 +524,12 @@ public class GameManager : MonoBehaviour
 		if (achievements != null)
 		{
 			_achievementsManager.Load(achievements, document);
+		}
+
+		SaveObject leagues = document.Root[SAVE_TAG_LEAGUE_MANAGER] as SaveObject;
+		if (leagues != null)
+		{
+			_leagueManager.Load(leagues, document);
 		}
 		return true;
 	}

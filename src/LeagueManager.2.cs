@@ -1,10 +1,30 @@
 using UnityEngine;
 
 /// <summary>
-/// The rest of LeagueManager: reading back the unfinished tournament that Save writes.
+/// The rest of LeagueManager: a new game's progress and reading back the unfinished tournament
+/// that Save writes.
 /// </summary>
 public partial class LeagueManager
 {
+    /// <summary>
+    /// A new game has played no combat yet and finds locked every tournament whose data locks it
+    /// for a first play; a save read later overrides both.
+    /// </summary>
+    void Awake()
+    {
+        _combatPlayedKey = new SaveObject();
+        foreach (LeagueData league in _leagues)
+        {
+            foreach (LeagueData.TournamentSet set in league.TournamentSets)
+            {
+                foreach (TournamentData tournament in set.Tournaments)
+                {
+                    tournament.Locked = tournament.FirstPlayLocked;
+                }
+            }
+        }
+    }
+
     /// <summary>
     /// Restores the current league, set, tournament, tier, invictus flag and the status of combat
     /// 0 of each tier. Fails on indexes outside the data or a tier count that does not match.

@@ -319,8 +319,7 @@ public partial class LeagueManager : MonoBehaviour
 
     /// <summary>
     /// Records the combat as played before anything else, so GetRewardFactor must be read before
-    /// this call for the same combat. After it, the combat counts as a replay. _combatPlayedKey
-    /// must already be loaded.
+    /// this call for the same combat. After it, the combat counts as a replay.
     /// </summary>
     public void CombatVictory(bool invictus)
     {

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 /// <summary>
 /// Ordered list of save values. It is written as a type byte and a count, then each value with its
@@ -49,7 +50,7 @@ public class SaveArray : SaveValue, IEnumerable<SaveValue>, IBinarizable
     public void WriteBinary(BinaryWriter writer)
     {
         writer.Write((byte)SaveValueType.Array);
-        writer.Write(_items.Count);
+        writer.Write(_items.OfType<IBinarizable>().Count());
         foreach (var item in _items)
         {
             IBinarizable o = item as IBinarizable;

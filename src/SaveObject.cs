@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 /// <summary>
 /// String-keyed map of save values. It is written as a type byte and a count, then key and value
@@ -53,7 +54,7 @@ public class SaveObject : SaveValue, IEnumerable<KeyValuePair<string, SaveValue>
     {
         writer.Write((byte)SaveValueType.Object);
 
-        writer.Write(_items.Count);
+        writer.Write(_items.Values.OfType<IBinarizable>().Count());
 
         foreach (var pair in _items)
         {

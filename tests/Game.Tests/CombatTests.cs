@@ -15,6 +15,7 @@ public class CombatTests : GameTestBase
 	private GameManager StartFight()
 	{
 		CombatScene.Register();
+		EnemySelectionScene.Register();
 		GameManager game = StartGame();
 		game.GotoState(GameManager.State.COMBAT);
 		_combat = CombatScene.Combat;

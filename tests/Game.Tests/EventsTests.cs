@@ -124,6 +124,7 @@ public class EventsTests : GameTestBase
 	[Fact]
 	public void MessageIsShownOnceThenMarkedDisplayed()
 	{
+		LeagueScene.Register();
 		GameManager game = StartGameWithEvents(
 			Line("MESSAGE", "Welcome", -1, 1, "WelcomeText"),
 			Line("MESSAGE", "Expired", -3, -1, "ExpiredText"));

@@ -61,6 +61,7 @@ public class PromptTests : GameTestBase
 	public void RateAnswerGrantsFiveHardCurrencyOnceAndSaves()
 	{
 		GameManager game = NextSeventhLaunch(StartGame());
+		LeagueScene.Register();
 		int hardCurrency = game.PlayerProfile.CurrentHardCurrency;
 
 		game.GotoState(GameManager.State.LEAGUE_MENU);
@@ -73,6 +74,7 @@ public class PromptTests : GameTestBase
 		game = RestartGame();
 		Assert.Equal(hardCurrency + 5, game.PlayerProfile.CurrentHardCurrency);
 		game = NextSeventhLaunch(game);
+		LeagueScene.Register();
 		game.GotoState(GameManager.State.LEAGUE_MENU);
 		EngineHost.Tick(Frame, 12);
 		Assert.True(WindowManager.Instance.Window == null);
@@ -113,6 +115,7 @@ public class PromptTests : GameTestBase
 	public void BannerShowsOnMenusAndHidesInTheFight()
 	{
 		CombatScene.Register();
+		LeagueScene.Register();
 		GameManager game = StartGame();
 
 		game.GotoState(GameManager.State.LEAGUE_MENU);

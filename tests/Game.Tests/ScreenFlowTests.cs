@@ -10,6 +10,7 @@ public class ScreenFlowTests : GameTestBase
 	[Fact]
 	public void TitleTapAfterItsIgnoreTimeGoesToTheLeagueMenu()
 	{
+		LeagueScene.Register();
 		GameManager game = StartGame();
 		List<GameManager.State> entered = new List<GameManager.State>();
 		game.EventOnEnterState += entered.Add;

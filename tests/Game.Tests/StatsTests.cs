@@ -12,6 +12,7 @@ public class StatsTests : GameTestBase
 	{
 		StatsScene.Register();
 		StoreScene.Register();
+		EnemySelectionScene.Register();
 		RemotePurchase.Instance.EndTransactions();
 	}
 

@@ -11,6 +11,7 @@ public class StoreTests : GameTestBase
 	public StoreTests()
 	{
 		StoreScene.Register();
+		EnemySelectionScene.Register();
 		RemotePurchase.Instance.EndTransactions();
 		PlayHaven.PlayHavenManager.RequestedPlacements.Clear();
 	}
@@ -61,7 +62,7 @@ public class StoreTests : GameTestBase
 
 		StoreScene.Store._btnBack.Tap();
 
-		Assert.Equal("LEAGUE_MENU", Application.loadedLevelName);
+		Assert.Equal("ENEMY_SELECT", Application.loadedLevelName);
 		Assert.Equal(GameManager.State.STORE, _game.PreviousState);
 	}
 
