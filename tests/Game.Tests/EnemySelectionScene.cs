@@ -34,6 +34,10 @@ public static class EnemySelectionScene
 		EnemySelectionController selection = Make("EnemySelectionController").AddComponent<EnemySelectionController>();
 		selection._itemsToFade = Make(Hud.TrimEnd('/'));
 		selection._directionalLight = Make("Light", typeof(Light));
+		selection._directionalLight.tag = "MainLight";
+		SceneSettings settings = Make("SceneSettings").AddComponent<SceneSettings>();
+		settings._directionalLightIntensity = 1f;
+		settings._environmentMap = Resources.Load<LeagueData>("Leagues/League").LeagueEnvironmentMap;
 		selection._txtHealthIndicator = Label("Health");
 		selection._txtEnemySelection = Label("Title");
 		selection._txtEnemyName = Label("EnemyName");
@@ -68,7 +72,9 @@ public static class EnemySelectionScene
 		LifeBar lifeBar = selection._lifeBarPlayerObject.AddComponent<LifeBar>();
 		lifeBar._yellowBar = Make(Hud + "LifeBar/Back", typeof(UIProgressBar));
 		lifeBar._textFeedBack = lifeBar._bigTextFeedBack = Resources.Load<GameObject>("UI/BarNumber");
-		selection._potionTextFeedback = Make(Hud + "PotionFeedback", typeof(AnimationUtil), typeof(Animation), typeof(SpriteText), typeof(MeshRenderer)).AddComponent<TextFeedback>();
+		GameObject feedback = Make(Hud + "PotionFeedback", typeof(AnimationUtil), typeof(SpriteText), typeof(MeshRenderer));
+		feedback.AddComponent<Animation>().clip = Resources.Load<AnimationClip>("Anims/UI/TextPop");
+		selection._potionTextFeedback = feedback.AddComponent<TextFeedback>();
 
 		selection._threat = new[] { Threat("threat_Deadly", 1f), Threat("threat_Even", 2f), Threat("threat_Easy", 1000f) };
 		selection._healthIndicatorLabel = "HealthIndicator";

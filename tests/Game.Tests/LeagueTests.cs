@@ -1,0 +1,325 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Leagues, tournaments and enemy selection through GameManager's screen flow. The league's regular
+/// set holds the tournament of two tiers (Thrax, then Varro), open, and two one-tier tournaments locked
+/// for a first play; the elite set one tournament whose entry costs 10 gems.
+/// </summary>
+public class LeagueTests : GameTestBase
+{
+	private GameManager _game;
+
+	public LeagueTests()
+	{
+		RegisterScenes();
+	}
+
+	private static void RegisterScenes()
+	{
+		LeagueScene.Register();
+		EnemySelectionScene.Register();
+		CombatScene.Register();
+		StoreScene.Register();
+		StatsScene.Register();
+	}
+
+	private LeagueManager Leagues
+	{
+		get { return GameObject.Find("LeagueManager").GetComponent<LeagueManager>(); }
+	}
+
+	private static GameObject Window
+	{
+		get { return WindowManager.Instance.Window; }
+	}
+
+	private void OpenLeagueMenu()
+	{
+		_game = _game ?? StartGame();
+		_game.GotoState(GameManager.State.LEAGUE_MENU);
+		EngineHost.Tick(Frame);
+	}
+
+	/// <summary>
+	/// The fight button takes taps once the screen's 2.85 s delay has passed; the enemy taunts, then
+	/// the fight's scene is loaded.
+	/// </summary>
+	private void SelectEnemy()
+	{
+		StoreScene.Wait(3f);
+		EnemySelectionScene.Button("Select").Tap();
+		Assert.True(CombatScene.Until(() => Application.loadedLevelName == "Arena", 60));
+		EngineHost.Tick(Frame);
+	}
+
+	private TournamentData Tournament(int set, int index)
+	{
+		return Leagues.GetLeagues()[0].TournamentSets[set].Tournaments[index];
+	}
+
+	/// <summary>
+	/// Blocks the enemy's whole combo, then strikes right, left, right: the three-hit finisher ends it.
+	/// </summary>
+	private static void WinFight()
+	{
+		CombatController combat = CombatScene.Combat;
+		bool lastBlocked = false;
+		Assert.True(CombatScene.Until(() => combat.PlayerControllerWrapper != null && combat.GuiControllerWrapper.GetVisible(), 90));
+		combat.PlayerControllerWrapper.EventLastAttackBlockSuccessful += delegate { lastBlocked = true; };
+		CombatScene.Press("LeftButtonSet/buttonBlock", () => lastBlocked, 150);
+		foreach (float dx in new[] { 60f, -60f, 60f })
+		{
+			float hp = combat.EnemyControllerWrapper.CurrentHitPoints;
+			CombatScene.Swipe(dx, 0f);
+			Assert.True(CombatScene.Until(() => combat.EnemyControllerWrapper.CurrentHitPoints < hp, 15));
+		}
+		Assert.True(CombatScene.Until(() => Window != null, 300));
+	}
+
+	/// <summary>
+	/// The enemy's first combo is not blocked.
+	/// </summary>
+	private static void LoseFight()
+	{
+		Assert.True(CombatScene.Until(() => Window != null, 300));
+		Assert.Equal("ResultDefeatWindow(Clone)", Window.name);
+	}
+
+	/// <summary>
+	/// Taps a result window's button once the rewards are counted up.
+	/// </summary>
+	private static void TapWhenEnabled(string button)
+	{
+		UIButton control = Window.transform.Find(button).GetComponent<UIButton>();
+		Assert.True(CombatScene.Until(() => control.controlIsEnabled, 90));
+		control.Tap();
+	}
+
+	/// <summary>
+	/// Answers yes to the popup on top, once it has come in.
+	/// </summary>
+	private static void ConfirmPopup()
+	{
+		StoreScene.Wait();
+		StoreScene.Popup._buttonOne.Tap();
+		StoreScene.Wait();
+	}
+
+	[Fact]
+	public void StartingATournamentShowsTheFirstTiersEnemyThenItsFight()
+	{
+		OpenLeagueMenu();
+
+		LeagueScene.Button(0, 0).Tap();
+
+		Assert.Equal("ENEMY_SELECT", Application.loadedLevelName);
+		EngineHost.Tick(Frame);
+		Assert.Equal("enemy_Thrax", EnemySelectionScene.Text("EnemyName"));
+		Assert.Equal("rank_Novice", EnemySelectionScene.Text("EnemyRank"));
+		Assert.Equal("threat_Easy", EnemySelectionScene.Text("Threat"));
+		Assert.Equal("Fight 1 of 2", EnemySelectionScene.Text("Progression"));
+		Assert.Equal("1350/1350", EnemySelectionScene.Text("Health"));
+		Assert.Equal("0", EnemySelectionScene.Text("HealthPotion/Count"));
+		Assert.False(EnemySelectionScene.Button("HealthPotion/Empty").IsHidden());
+		Assert.True(Leagues.IsUnfinishedTournament());
+
+		SelectEnemy();
+		Assert.Equal("enemy_Thrax", CombatScene.Combat.EnemyControllerWrapper.EnemyDataWrapper.EnemyStats.NameTextId);
+	}
+
+	[Fact]
+	public void LeagueMenuShowsEachTournamentLockedOpenWonOrInvictus()
+	{
+		OpenLeagueMenu();
+		Assert.Equal(new[] { "Open", "Locked", "Locked", "Open" }, new[] { LeagueScene.Shows(0, 0), LeagueScene.Shows(0, 1), LeagueScene.Shows(0, 2), LeagueScene.Shows(1, 0) });
+
+		// The first tournament won with no fight lost, the second after a loss.
+		Leagues.OnTournamentSelection(0, 0, 0);
+		Leagues.CombatVictory(true);
+		Leagues.CombatVictory(true);
+		Leagues.OnTournamentSelection(1, 0, 0);
+		Leagues.CombatDefeat();
+		Leagues.CombatVictory(false);
+		_game.SaveImmediately();
+		_game = RestartGame();
+		RegisterScenes();
+		OpenLeagueMenu();
+
+		Assert.Equal(new[] { "Invictus", "Won", "Open", "Open" }, new[] { LeagueScene.Shows(0, 0), LeagueScene.Shows(0, 1), LeagueScene.Shows(0, 2), LeagueScene.Shows(1, 0) });
+		Assert.False(LeagueScene.Button(0, 1).IsHidden());
+	}
+
+	[Fact]
+	public void WinningEveryTierWinsTheTournamentInvictusPaysItsRewardAndUnlocksTheNextOnes()
+	{
+		OpenLeagueMenu();
+		PlayerProfile profile = _game.PlayerProfile;
+		LeagueScene.Button(0, 0).Tap();
+		SelectEnemy();
+		WinFight();
+		TapWhenEnabled("buttonBackAnchor/buttonBack");
+
+		Assert.Equal("ENEMY_SELECT", Application.loadedLevelName);
+		EngineHost.Tick(Frame);
+		Assert.Equal("enemy_Varro", EnemySelectionScene.Text("EnemyName"));
+		Assert.Equal("threat_Deadly", EnemySelectionScene.Text("Threat"));
+		Assert.Equal("Fight 2 of 2", EnemySelectionScene.Text("Progression"));
+		int softCurrency = profile.CurrentSoftCurrency;
+
+		SelectEnemy();
+		WinFight();
+		// 80 SC and 0.7 of them from the crowd, then the tournament's 200.
+		Assert.Equal(softCurrency + 136 + 200, profile.CurrentSoftCurrency);
+		Assert.True(Tournament(0, 0).Won && Tournament(0, 0).Invictus);
+		Assert.False(Tournament(0, 1).Locked || Tournament(0, 2).Locked);
+		Assert.False(Leagues.IsUnfinishedTournament());
+
+		// The tournament's window, then the level reached, then the stats screen, whose Back leads to the league menu.
+		TapWhenEnabled("buttonBackAnchor/buttonBack");
+		Assert.Equal("ResultTournamentWindow(Clone)", Window.name);
+		TapWhenEnabled("buttonBackAnchor/buttonBack");
+		TapWhenEnabled("AnchorRight/buttonBack");
+		Assert.Equal("PLAYER_STATS", Application.loadedLevelName);
+		StatsScene.Button("Back").Tap();
+		EngineHost.Tick(Frame);
+		Assert.Equal(new[] { "Invictus", "Open", "Open" }, new[] { LeagueScene.Shows(0, 0), LeagueScene.Shows(0, 1), LeagueScene.Shows(0, 2) });
+	}
+
+	[Fact]
+	public void LosingGoesBackToTheSameTiersEnemyAtFullHealthAndTheLossIsSaved()
+	{
+		OpenLeagueMenu();
+		PlayerProfile profile = _game.PlayerProfile;
+		LeagueScene.Button(0, 0).Tap();
+		SelectEnemy();
+		LoseFight();
+		Assert.Equal(0f, profile.PlayerConfig.Stats.Hp);
+
+		TapWhenEnabled("buttonBackAnchor/buttonBack");
+		Assert.Equal("ENEMY_SELECT", Application.loadedLevelName);
+		EngineHost.Tick(Frame);
+		Assert.Equal("Fight 1 of 2", EnemySelectionScene.Text("Progression"));
+		Assert.Equal("1350/1350", EnemySelectionScene.Text("Health"));
+		Assert.Equal(1350f, profile.PlayerConfig.Stats.StartingHp);
+		Assert.False(Leagues.CurrentInvictus);
+
+		RestartGame();
+		Assert.False(Leagues.CurrentInvictus);
+		Assert.Equal(TournamentData.CombatData.CombatStatus.DEFEATED, Leagues.GetCurrentTier().Combats[0].Status);
+	}
+
+	[Fact]
+	public void QuittingFromTheEnemySelectionThePauseMenuOrTheDefeatWindowEndsTheRun()
+	{
+		OpenLeagueMenu();
+		LeagueScene.Button(0, 0).Tap();
+		EngineHost.Tick(Frame);
+		EnemySelectionScene.Button("QuitTournament").Tap();
+		ConfirmPopup();
+		Assert.Equal("LEAGUE_MENU", Application.loadedLevelName);
+		Assert.False(Leagues.IsUnfinishedTournament());
+
+		EngineHost.Tick(Frame);
+		LeagueScene.Button(0, 0).Tap();
+		SelectEnemy();
+		Assert.True(CombatScene.Until(() => CombatScene.Combat.GuiControllerWrapper.GetVisible(), 90));
+		CombatScene.Tap("buttonPause");
+		CombatScene.Find("UICamera/PauseOverlay/QuitTournament").GetComponent<UIButton>().Tap();
+		ConfirmPopup();
+		Assert.Equal("LEAGUE_MENU", Application.loadedLevelName);
+		Assert.False(Leagues.IsUnfinishedTournament());
+
+		EngineHost.Tick(Frame);
+		LeagueScene.Button(0, 0).Tap();
+		SelectEnemy();
+		LoseFight();
+		TapWhenEnabled("buttonMoreGamesAnchor/buttonQuitTournament");
+		ConfirmPopup();
+		Assert.Equal("LEAGUE_MENU", Application.loadedLevelName);
+		Assert.False(Leagues.IsUnfinishedTournament());
+		RestartGame();
+		Assert.False(Leagues.IsUnfinishedTournament());
+	}
+
+	[Fact]
+	public void TitleTapResumesTheUnfinishedTournamentAtItsTier()
+	{
+		OpenLeagueMenu();
+		LeagueScene.Button(0, 0).Tap();
+		SelectEnemy();
+		WinFight();
+
+		RestartGame();
+		RegisterScenes();
+		new GameObject("Title").AddComponent<TapToContinue>();
+		EngineHost.SetKey(KeyCode.Space, true);
+		Assert.True(CombatScene.Until(() => Application.loadedLevelName == "ENEMY_SELECT", 60));
+		EngineHost.SetKey(KeyCode.Space, false);
+		EngineHost.Tick(Frame);
+
+		Assert.Equal("enemy_Varro", EnemySelectionScene.Text("EnemyName"));
+		Assert.Equal("Fight 2 of 2", EnemySelectionScene.Text("Progression"));
+		Assert.True(Leagues.CurrentInvictus);
+		Assert.Equal(0, Leagues.CurrentTournamentIndex);
+	}
+
+	[Fact]
+	public void EliteEntryIsBoughtWithGemsAndRefusedWithoutThem()
+	{
+		OpenLeagueMenu();
+		PlayerProfile profile = _game.PlayerProfile;
+		LeagueScene.Button(1, 0).Tap();
+		StoreScene.Wait();
+		EliteTournamentController elite = Window.GetComponent<EliteTournamentController>();
+		Assert.Equal("Enter for 10 gems", elite._txtEnterEliteText.GetComponent<SpriteText>().Text);
+
+		elite._enterButton.GetComponent<UIButton>().Tap();
+		StoreScene.Wait();
+		Assert.Equal("You need 10 more gems. Buy item_GemPack?", StoreScene.Popup._msgLabel.Text);
+		StoreScene.Popup._buttonTwo.Tap();
+		StoreScene.Wait();
+		Assert.Equal("LEAGUE_MENU", Application.loadedLevelName);
+		Assert.False(Leagues.IsUnfinishedTournament());
+
+		profile.AddHardCurrency(12);
+		elite._enterButton.GetComponent<UIButton>().Tap();
+		ConfirmPopup();
+
+		Assert.Equal("ENEMY_SELECT", Application.loadedLevelName);
+		Assert.Equal(2, profile.CurrentHardCurrency);
+		Assert.Equal(1, Leagues.CurrentTournamentSetIndex);
+		EngineHost.Tick(Frame);
+		Assert.Equal("enemy_Varro", EnemySelectionScene.Text("EnemyName"));
+		Assert.Equal("Fight 1 of 1", EnemySelectionScene.Text("Progression"));
+	}
+
+	[Fact]
+	public void PotionBoughtFromTheEnemySelectionIsDrunkThereAndBuffsTheFight()
+	{
+		OpenLeagueMenu();
+		PlayerProfile profile = _game.PlayerProfile;
+		profile.AddSoftCurrency(100);
+		LeagueScene.Button(0, 0).Tap();
+		EngineHost.Tick(Frame);
+
+		EnemySelectionScene.Button("AttackPotion/Empty").Tap();
+		Assert.Equal("STORE", Application.loadedLevelName);
+		StoreScene.Wait(4.1f);
+		StoreScene.Card("AttackPotion").BtnBuy.Tap();
+		ConfirmPopup();
+		StoreScene.Store._btnBack.Tap();
+
+		Assert.Equal("ENEMY_SELECT", Application.loadedLevelName);
+		EngineHost.Tick(Frame);
+		Assert.Equal("1", EnemySelectionScene.Text("AttackPotion/Count"));
+		EnemySelectionScene.Button("AttackPotion/Button").Tap();
+		Assert.Equal("0", EnemySelectionScene.Text("AttackPotion/Count"));
+		Assert.True(profile.AttackPotionUsed);
+
+		SelectEnemy();
+		Assert.True(CombatScene.Until(() => CombatScene.Combat.GuiControllerWrapper.GetVisible(), 90));
+		Assert.Equal(5f, CombatScene.Combat.PlayerControllerWrapper.AdditionalDamage);
+		Assert.Equal(0, profile.PlayerConfig.ItemAttackPotion.Amount);
+	}
+}
