@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -303,9 +304,11 @@ public class LeagueTests : GameTestBase
 		LeagueScene.Button(0, 0).Tap();
 		EngineHost.Tick(Frame);
 
+		// The empty slot opens the store on the potions.
 		EnemySelectionScene.Button("AttackPotion/Empty").Tap();
 		Assert.Equal("STORE", Application.loadedLevelName);
 		StoreScene.Wait(4.1f);
+		Assert.Equal(new[] { "HealthPotion", "AttackPotion", "StaminaPotion" }, StoreScene.ShownItems().Take(3));
 		StoreScene.Card("AttackPotion").BtnBuy.Tap();
 		ConfirmPopup();
 		StoreScene.Store._btnBack.Tap();
@@ -317,9 +320,53 @@ public class LeagueTests : GameTestBase
 		Assert.Equal("0", EnemySelectionScene.Text("AttackPotion/Count"));
 		Assert.True(profile.AttackPotionUsed);
 
+		// The drunk potion's buff stays through a visit to the store.
+		EnemySelectionScene.Button("Store").Tap();
+		Assert.Equal("STORE", Application.loadedLevelName);
+		StoreScene.Store._btnBack.Tap();
+		EngineHost.Tick(Frame);
+		Assert.True(EnemySelectionScene.Find(EnemySelectionScene.Hud + "AttackBuff").renderer.enabled);
+
 		SelectEnemy();
 		Assert.True(CombatScene.Until(() => CombatScene.Combat.GuiControllerWrapper.GetVisible(), 90));
 		Assert.Equal(5f, CombatScene.Combat.PlayerControllerWrapper.AdditionalDamage);
 		Assert.Equal(0, profile.PlayerConfig.ItemAttackPotion.Amount);
+	}
+
+	[Fact]
+	public void ReplayingAFightPaysTheDecayedRewardAlsoAfterARestart()
+	{
+		OpenLeagueMenu();
+		LeagueScene.Button(0, 0).Tap();
+		SelectEnemy();
+		WinFight();
+		Assert.Equal(102, _game.PlayerProfile.CurrentSoftCurrency);
+
+		_game = RestartGame();
+		RegisterScenes();
+		OpenLeagueMenu();
+		LeagueScene.Button(0, 0).Tap();
+		SelectEnemy();
+		WinFight();
+		// Half of 60 SC, and 0.7 of it from the crowd.
+		Assert.Equal(102 + 51, _game.PlayerProfile.CurrentSoftCurrency);
+	}
+
+	[Fact]
+	public void SaveEntriesLeftEmptyAreSkippedAndTheRestStillReads()
+	{
+		SaveDocument document = new SaveDocument(1);
+		SaveArray array = new SaveArray();
+		array.Add(null);
+		array.Add(3);
+		document.Root["Empty"] = null;
+		document.Root["Array"] = array;
+
+		SaveDocument read = SaveDocument.FromRawBytes(document.ToRawBytes());
+
+		SaveArray readArray = (SaveArray)read.Root["Array"];
+		Assert.Equal(1, readArray.Count);
+		Assert.Equal(3, (int)readArray[0]);
+		Assert.False(read.Root.Has("Empty"));
 	}
 }
