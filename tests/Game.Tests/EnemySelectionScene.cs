@@ -119,11 +119,6 @@ public static class EnemySelectionScene
 	#endregion
 
 	#region Looks and taps
-	public static EnemySelectionController Selection
-	{
-		get { return GameObject.Find("EnemySelectionController").GetComponent<EnemySelectionController>(); }
-	}
-
 	public static string Text(string label)
 	{
 		return Find(Hud + label).GetComponent<SpriteText>().Text;

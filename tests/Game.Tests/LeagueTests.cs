@@ -54,6 +54,14 @@ public class LeagueTests : GameTestBase
 		EngineHost.Tick(Frame);
 	}
 
+	/// <summary>
+	/// What the league menu shows for the three regular tournaments and the elite one.
+	/// </summary>
+	private static string[] ShownTournaments()
+	{
+		return new[] { LeagueScene.Shows(0, 0), LeagueScene.Shows(0, 1), LeagueScene.Shows(0, 2), LeagueScene.Shows(1, 0) };
+	}
+
 	private TournamentData Tournament(int set, int index)
 	{
 		return Leagues.GetLeagues()[0].TournamentSets[set].Tournaments[index];
@@ -133,7 +141,9 @@ public class LeagueTests : GameTestBase
 	public void LeagueMenuShowsEachTournamentLockedOpenWonOrInvictus()
 	{
 		OpenLeagueMenu();
-		Assert.Equal(new[] { "Open", "Locked", "Locked", "Open" }, new[] { LeagueScene.Shows(0, 0), LeagueScene.Shows(0, 1), LeagueScene.Shows(0, 2), LeagueScene.Shows(1, 0) });
+		Assert.Equal(new[] { "Open", "Locked", "Locked", "Open" }, ShownTournaments());
+		LeagueScene.Button(0, 1).Tap();
+		Assert.False(Leagues.IsUnfinishedTournament());
 
 		// The first tournament won with no fight lost, the second after a loss.
 		Leagues.OnTournamentSelection(0, 0, 0);
@@ -147,8 +157,7 @@ public class LeagueTests : GameTestBase
 		RegisterScenes();
 		OpenLeagueMenu();
 
-		Assert.Equal(new[] { "Invictus", "Won", "Open", "Open" }, new[] { LeagueScene.Shows(0, 0), LeagueScene.Shows(0, 1), LeagueScene.Shows(0, 2), LeagueScene.Shows(1, 0) });
-		Assert.False(LeagueScene.Button(0, 1).IsHidden());
+		Assert.Equal(new[] { "Invictus", "Won", "Open", "Open" }, ShownTournaments());
 	}
 
 	[Fact]
@@ -184,7 +193,7 @@ public class LeagueTests : GameTestBase
 		Assert.Equal("PLAYER_STATS", Application.loadedLevelName);
 		StatsScene.Button("Back").Tap();
 		EngineHost.Tick(Frame);
-		Assert.Equal(new[] { "Invictus", "Open", "Open" }, new[] { LeagueScene.Shows(0, 0), LeagueScene.Shows(0, 1), LeagueScene.Shows(0, 2) });
+		Assert.Equal(new[] { "Invictus", "Open", "Open", "Open" }, ShownTournaments());
 	}
 
 	[Fact]
