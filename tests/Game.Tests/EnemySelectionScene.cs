@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// The ENEMY_SELECT scene as the tests build it (scenes are not written): the cameras ("MainCamera" with
-/// its camera controller and selection camera, "UICamera" tagged), the light, and "EnemySelectionController"
-/// with its labels, potion slots, buttons, pulse indicator, life bar, buff icons and inactive options panel.
+/// its camera controller and selection camera, "UICamera" tagged), the light tagged "MainLight" with the
+/// arena's SceneSettings, and "EnemySelectionController" with its labels, potion slots, buttons, pulse
+/// indicator, life bar, buff icons and inactive options panel. Hud is the path prefix of the screen's parts.
 /// </summary>
 public static class EnemySelectionScene
 {
