@@ -196,16 +196,20 @@ public class CombatDefenceTests : FightTestBase
 	[Fact]
 	public void TheEnemyChangesStageWhenItsHitPointsCrossTheThresholdAndTheIntroPlaysAgain()
 	{
-		StartFight();
+		StartGameForFight();
+		// An attack potion drunk before the fight: hits of 20.
+		((ItemPotion)Game.PlayerProfile.PlayerConfig.ItemAttackPotion.ItemData).Used = true;
+		EnterFight();
 		int stage = 0;
 		Enemy.EventStageChanged += delegate(int changed, EnemyData.EnemyStageVariationData data) { stage = changed; };
 		BlockTheCombo();
-		Strike(60f);
-		Strike(-60f);
+		CombatScene.Tap("RightButtonSet/buttonSpecialAttack");
+		Assert.True(CombatScene.Until(() => EnemyHp == 30f, 60));
+		EngineHost.Tick(Frame, 30);
 		Assert.Equal(0, stage);
-		// Right, left, left is no finisher: 45 of 60 lost passes stage 1's 0.6.
-		Strike(-60f);
-		Assert.Equal(15f, EnemyHp);
+		// 50 of 60 lost passes stage 1's 0.8.
+		Strike(60f);
+		Assert.Equal(10f, EnemyHp);
 		Assert.Equal(1, stage);
 		Assert.True(Combat._stageTransition);
 		Assert.True(CombatScene.Until(() => Player.AnimationUtil.GetCurrentAnim().name == "StageIntro", 5));

@@ -3,7 +3,8 @@ using Xunit;
 
 /// <summary>
 /// The windows after a fight (issue 5): the victory's count-up, level-up, tournament end and reward
-/// boost; the defeat's restart, continue, tournament quit and suggested item. A first win pays 68 XP
+/// boost; the defeat's restart, tournament quit and suggested item. (LeagueTests play Continue after
+/// a win and a defeat, and the quits' end of the run.) A first win pays 68 XP
 /// and 102 SC (40 and 60 of the fight, 28 and 42 from the crowd); a loss pays 20 and 30.
 /// </summary>
 public class CombatResultTests : FightTestBase
@@ -42,23 +43,25 @@ public class CombatResultTests : FightTestBase
 	}
 
 	[Fact]
-	public void AFinishedTournamentShowsItsWindowThenTheLeagueMenu()
+	public void WinningTheLastTierShowsTheTournamentsWindowThenTheLeagueMenu()
 	{
 		StartGameForFight();
-		// Level 3 with 10 XP: this win and the tournament's 100 XP stay below level 4's 220.
+		// Level 3 with 10 XP: the last win and the tournament's 100 XP stay below level 4's 220.
 		Profile.AddXP(260);
+		// The first tournament's first tier (Thrax) already won: the fight is the last tier's (Varro).
+		LeagueManager leagues = GameObject.Find("LeagueManager").GetComponent<LeagueManager>();
+		leagues.OnTournamentSelection(0, 0, 0);
+		leagues.CombatVictory(true);
 		EnterFight();
-		// As the league manager does at the fight's end: the only tier's fight is finished.
-		TournamentData.CombatData fight = Resources.Load<TournamentData>("Leagues/Tournament").Tiers[0].Combats[0];
-		Combat.EventOnCombatEnd += delegate { fight.Status = TournamentData.CombatData.CombatStatus.FINISHED; };
 		Win();
 		Assert.Equal("True True False", CombatEnd);
-		Assert.Equal(10 + 68 + 100, Profile.CurrentXp);
-		Assert.Equal(102 + 200, Profile.CurrentSoftCurrency);
+		// 50 XP and 80 SC with the crowd's 0.7, then the tournament's 100 and 200.
+		Assert.Equal(10 + 85 + 100, Profile.CurrentXp);
+		Assert.Equal(136 + 200, Profile.CurrentSoftCurrency);
 
 		TapWhenEnabled("buttonBackAnchor/buttonBack");
 		Assert.Equal("ResultTournamentWindow(Clone)", Window.name);
-		Assert.Equal("_winnerTextId", Text("iconWinner/iconWinner/winTitle"));
+		Assert.Equal("_invictusTextId", Text("iconWinner/iconWinner/winTitle"));
 		UntilEnabled("buttonBackAnchor/buttonBack");
 		Assert.Equal("+100", Text("FinalPrizeLabel/CardXP/PrizeNumberLabel"));
 		Assert.Equal("+200", Text("FinalPrizeLabel/CardSC/PrizeNumberLabel"));
@@ -92,7 +95,7 @@ public class CombatResultTests : FightTestBase
 	}
 
 	[Fact]
-	public void DefeatRestartReplaysTheFightAndContinueGoesToTheEnemySelection()
+	public void DefeatRestartReplaysTheFight()
 	{
 		StartFight();
 		Lose();
@@ -100,13 +103,10 @@ public class CombatResultTests : FightTestBase
 		TapWhenEnabled("buttonMoreGamesAnchor/buttonRestartBattle");
 		Assert.Null(Window);
 		Assert.True(CombatScene.Until(() => Starts == 2, 120));
+		Assert.Equal(GameManager.State.COMBAT, Entered);
 		Assert.Equal(1350f, Stats.Hp);
 		Assert.Equal(60f, EnemyHp);
-
-		Lose();
-		TapWhenEnabled("buttonBackAnchor/buttonBack");
-		Assert.Equal(GameManager.State.ENEMY_SELECT, Entered);
-		Assert.Equal(40, Profile.CurrentXp);
+		Assert.Equal(20, Profile.CurrentXp);
 	}
 
 	[Fact]

@@ -17,12 +17,15 @@ public abstract class FightTestBase : GameTestBase
 
 	#region Start
 	/// <summary>
-	/// The game with the arena and the stats screen registered; EnterFight goes to the fight.
+	/// The game with the arena and the screens a fight leads to registered; EnterFight goes to the
+	/// fight (the league's first tier, as no tournament is chosen).
 	/// </summary>
 	protected GameManager StartGameForFight()
 	{
 		CombatScene.Register();
 		StatsScene.Register();
+		EnemySelectionScene.Register();
+		LeagueScene.Register();
 		Game = StartGame();
 		Game.EventOnEnterState += delegate(GameManager.State state) { Entered = state; };
 		return Game;

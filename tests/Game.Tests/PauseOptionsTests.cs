@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The pause menu (issue 5): restart, surrender, tournament quit and the mini-store; and the options
-/// screen it opens (OptionsController), whose toggles are kept in SettingsManager.
+/// The pause menu (issue 5): restart, surrender and the mini-store (LeagueTests quit the tournament
+/// from it); and the options screen it opens (OptionsController), whose toggles SettingsManager keeps.
 /// </summary>
 public class PauseOptionsTests : FightTestBase
 {
@@ -63,21 +63,16 @@ public class PauseOptionsTests : FightTestBase
 	}
 
 	[Fact]
-	public void SurrenderGoesToTheEnemySelectionAndQuitToTheLeagueMenu()
+	public void SurrenderEndsTheFightAsALossAndGoesToTheEnemySelection()
 	{
 		StartFight();
+		LeagueManager leagues = GameObject.Find("LeagueManager").GetComponent<LeagueManager>();
 		CombatScene.Tap("buttonPause");
 		TapUi("Surrender");
 		Answer(true);
 		Assert.Equal("False False False", CombatEnd);
 		Assert.Equal(GameManager.State.ENEMY_SELECT, Entered);
-
-		EnterFight();
-		CombatScene.Tap("buttonPause");
-		TapUi("QuitTournament");
-		Answer(true);
-		Assert.Equal("False False True", CombatEnd);
-		Assert.Equal(GameManager.State.LEAGUE_MENU, Entered);
+		Assert.Equal(TournamentData.CombatData.CombatStatus.DEFEATED, leagues.GetCurrentTier().Combats[0].Status);
 	}
 
 	[Fact]
