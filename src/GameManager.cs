@@ -27,6 +27,7 @@ public class GameManager : MonoBehaviour
 	private const string SAVE_TAG_PLAYER_PROFILE = "PlayerProfile";
 	private const string SAVE_TAG_ACHIEVEMENTS = "AchievementsManager";
 	private const string SAVE_TAG_LEAGUE_MANAGER = "LeagueManager";
+	private const string SAVE_TAG_TUTORIAL_MANAGER = "TutorialManager";
 
 	private const string LEVEL_TABLE_PATH = "Data/LevelTable";
 	private const string DEFAULT_ITEMS_TABLE_PATH = "Data/DefaultItemsTable";
@@ -35,6 +36,7 @@ public class GameManager : MonoBehaviour
 	private const string ITEM_LISTS_FOLDER = "ItemLists";
 	private const string ACHIEVEMENTS_MANAGER_PATH = "Managers/AchievementsManager";
 	private const string LEAGUE_MANAGER_PATH = "Managers/LeagueManager";
+	private const string TUTORIAL_MANAGER_PATH = "Managers/TutorialManager";
 	private const string WINDOW_MANAGER_PATH = "Managers/WindowManager";
 	private const string POPUP_MANAGER_PATH = "Managers/PopupManager";
 	private const string BUY_HELPER_FACTORY_PATH = "Managers/BuyHelperFactory";
@@ -63,6 +65,7 @@ public class GameManager : MonoBehaviour
 	private TipManager _tipManager;
 	private AchievementsManager _achievementsManager;
 	private LeagueManager _leagueManager;
+	private TutorialManager _tutorialManager;
 
 	private State _currentState;
 	private State _previousState;
@@ -137,6 +140,7 @@ public class GameManager : MonoBehaviour
 		_leagueManager = CreateManager(LEAGUE_MANAGER_PATH).GetComponent<LeagueManager>();
 		_achievementsManager = CreateManager(ACHIEVEMENTS_MANAGER_PATH).GetComponent<AchievementsManager>();
 		_achievementsManager._leagueManager = _leagueManager;
+		_tutorialManager = CreateManager(TUTORIAL_MANAGER_PATH).GetComponent<TutorialManager>();
 		CreateManager(WINDOW_MANAGER_PATH);
 		CreateManager(POPUP_MANAGER_PATH);
 		CreateManager(BUY_HELPER_FACTORY_PATH);
@@ -153,6 +157,7 @@ public class GameManager : MonoBehaviour
 		{
 			StartNewGame();
 		}
+		_tutorialManager.Init(_playerProfile.PlayerInventory);
 		_playerProfile.Launching();
 		_reviewRequestPending = _playerProfile.LaunchTime == 0 && PlayerPrefs.GetInt(RATE_GAME_KEY) != RATE_GAME_RATED;
 
@@ -389,13 +394,13 @@ public class GameManager : MonoBehaviour
 	#region Combat
 	/// <summary>
 	/// The controller copies its navigation events in its Start, so they are set here, in the frame
-	/// the scene is loaded. The end of a fight goes to the league manager (a quit ends the run) and
-	/// is saved. Until the tutorial manager is wired the store tutorial counts as finished.
+	/// the scene is loaded. The end of a fight goes to the league manager (a quit ends the run), then
+	/// to the tutorial manager, and is saved.
 	/// </summary>
 	private void InitCombat()
 	{
 		CombatController combat = GameObject.Find("CombatController").GetComponent<CombatController>();
-		combat.Init(_playerProfile, _leagueManager.GetCombatData(), _leagueManager.GetCurrentTournament(), _leagueManager.GetRewardFactor(), true);
+		combat.Init(_playerProfile, _leagueManager.GetCombatData(), _leagueManager.GetCurrentTournament(), _leagueManager.GetRewardFactor(), _tutorialManager.FinishedStoreTutorialAtCombat);
 
 		combat.EventOnCombatEnd = delegate(bool victory, bool invictus, bool quitTournament)
 		{
@@ -411,6 +416,7 @@ public class GameManager : MonoBehaviour
 			{
 				_leagueManager.CombatDefeat();
 			}
+			_tutorialManager.CombatEnd(victory, invictus);
 			SaveImmediately();
 		};
 		combat.EventOnGoToEnemySelection = delegate { GotoState(State.ENEMY_SELECT); };
@@ -493,6 +499,10 @@ public class GameManager : MonoBehaviour
 		_leagueManager.Save(leagues, document);
 		document.Root[SAVE_TAG_LEAGUE_MANAGER] = leagues;
 
+		SaveObject tutorial = new SaveObject();
+		_tutorialManager.Save(tutorial, document);
+		document.Root[SAVE_TAG_TUTORIAL_MANAGER] = tutorial;
+
 		return document.Save(SavePath);
 	}
 
@@ -531,12 +541,19 @@ public class GameManager : MonoBehaviour
 		{
 			_leagueManager.Load(leagues, document);
 		}
+
+		SaveObject tutorial = document.Root[SAVE_TAG_TUTORIAL_MANAGER] as SaveObject;
+		if (tutorial != null)
+		{
+			_tutorialManager.Load(tutorial, document);
+		}
 		return true;
 	}
 
 	/// <summary>
 	/// A new player owns and wears the default items (the fight's item suggestions expect one owned
-	/// item of each kind), at full health, and holds the potion stock of the inventory.
+	/// item of each kind), at full health, and holds the potion stock of the inventory. Its tutorial
+	/// progress is that of a first play, with no tutorial finished.
 	/// </summary>
 	private void StartNewGame()
 	{
@@ -553,6 +570,12 @@ public class GameManager : MonoBehaviour
 		_playerProfile.PlayerConfig.ItemHealthPotion = _playerProfile.GetItemPotion("HealthPotion");
 		_playerProfile.PlayerConfig.ItemAttackPotion = _playerProfile.GetItemPotion("AttackPotion");
 		_playerProfile.PlayerConfig.ItemStaminaPotion = _playerProfile.GetItemPotion("StaminaPotion");
+
+		SaveObject tutorial = new SaveObject();
+		tutorial["FirstPlay"] = true;
+		tutorial["FinishedCombatBeforeStoreTutorial"] = false;
+		tutorial["FinishedStoreTutorial"] = false;
+		_tutorialManager.Load(tutorial, null);
 	}
 	#endregion
 

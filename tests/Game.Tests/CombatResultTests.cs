@@ -48,10 +48,8 @@ public class CombatResultTests : FightTestBase
 		StartGameForFight();
 		// Level 3 with 10 XP: the last win and the tournament's 100 XP stay below level 4's 220.
 		Profile.AddXP(260);
-		// The first tournament's first tier (Thrax) already won: the fight is the last tier's (Varro).
-		LeagueManager leagues = GameObject.Find("LeagueManager").GetComponent<LeagueManager>();
-		leagues.OnTournamentSelection(0, 0, 0);
-		leagues.CombatVictory(true);
+		// The tournament's first tier (Thrax) already won: the fight is the last tier's (Varro).
+		Leagues.CombatVictory(true);
 		EnterFight();
 		Win();
 		Assert.Equal("True True False", CombatEnd);

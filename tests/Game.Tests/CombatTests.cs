@@ -3,8 +3,8 @@ using Xunit;
 
 /// <summary>
 /// A fight through GameManager and the engine's frames: start, attack, win, lose, pause. The fight
-/// is the league data's first combat: Thrax, 60 HP, one combo of three attacks (450, 450, 675); the
-/// player has 1350 HP and hits for 15.
+/// is the first combat of the Thrax and Varro tournament: Thrax, 60 HP, one combo of three attacks
+/// (450, 450, 675); the player has 1350 HP and hits for 15.
 /// </summary>
 public class CombatTests : GameTestBase
 {
@@ -17,6 +17,8 @@ public class CombatTests : GameTestBase
 		CombatScene.Register();
 		EnemySelectionScene.Register();
 		GameManager game = StartGame();
+		// The regular set's second tournament, as the league menu chooses it.
+		GameObject.Find("LeagueManager").GetComponent<LeagueManager>().OnTournamentSelection(1, 0, 0);
 		game.GotoState(GameManager.State.COMBAT);
 		_combat = CombatScene.Combat;
 		_combat.EventStartCombat += delegate { _started = true; };

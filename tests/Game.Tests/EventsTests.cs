@@ -90,7 +90,7 @@ public class EventsTests : GameTestBase
 	public void VisibilityEventShowsAHiddenStoreItem()
 	{
 		StoreScene.Register();
-		StartGame().GotoStore("ChampionHelmet", null);
+		StoreTutorial.Skip(StartGame()).GotoStore("ChampionHelmet", null);
 		StoreScene.Wait(4.5f);
 		Assert.DoesNotContain("ChampionHelmet", StoreScene.ShownItems());
 

@@ -3,9 +3,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// What the fight tests of issue 5 share: the league's first fight (Thrax, 60 HP, one combo of
-/// three attacks: Right 450, Left 450, Down 675; the player has 1350 HP, 70 stamina and hits for
-/// 15) entered through GameManager, the moves that play it, and the windows and popups after it.
+/// What the fight tests of issue 5 share: the Thrax and Varro tournament's first fight (Thrax, 60
+/// HP, one combo of three attacks: Right 450, Left 450, Down 675; the player has 1350 HP, 70
+/// stamina and hits for 15) entered through GameManager, the moves that play it, and the windows and popups after it.
 /// </summary>
 public abstract class FightTestBase : GameTestBase
 {
@@ -17,10 +17,11 @@ public abstract class FightTestBase : GameTestBase
 
 	#region Start
 	/// <summary>
-	/// The game with the arena and the screens a fight leads to registered; EnterFight goes to the
-	/// fight (the league's first tier, as no tournament is chosen).
+	/// The game with the arena and the screens a fight leads to registered, and a tournament of the
+	/// regular set chosen as the league menu does (by default Thrax then Varro; the first is the
+	/// tutorials'); EnterFight goes to the fight of its current tier.
 	/// </summary>
-	protected GameManager StartGameForFight()
+	protected GameManager StartGameForFight(int tournament = 1)
 	{
 		CombatScene.Register();
 		StatsScene.Register();
@@ -28,7 +29,13 @@ public abstract class FightTestBase : GameTestBase
 		LeagueScene.Register();
 		Game = StartGame();
 		Game.EventOnEnterState += delegate(GameManager.State state) { Entered = state; };
+		Leagues.OnTournamentSelection(tournament, 0, 0);
 		return Game;
+	}
+
+	protected static LeagueManager Leagues
+	{
+		get { return GameObject.Find("LeagueManager").GetComponent<LeagueManager>(); }
 	}
 
 	/// <summary>

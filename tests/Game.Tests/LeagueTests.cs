@@ -3,9 +3,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Leagues, tournaments and enemy selection through GameManager's screen flow. The league's regular
-/// set holds the tournament of two tiers (Thrax, then Varro), open, and two one-tier tournaments locked
-/// for a first play; the elite set one tournament whose entry costs 10 gems.
+/// Leagues, tournaments and enemy selection through GameManager's screen flow, for a player past the
+/// store tutorial. The league's regular set holds the tutorials' tournament (five tiers) and the
+/// tournament of two tiers (Thrax, then Varro), both open, and two one-tier tournaments locked for a
+/// first play; the elite set one tournament whose entry costs 10 gems.
 /// </summary>
 public class LeagueTests : GameTestBase
 {
@@ -37,7 +38,7 @@ public class LeagueTests : GameTestBase
 
 	private void OpenLeagueMenu()
 	{
-		_game = _game ?? StartGame();
+		_game = _game ?? StoreTutorial.Skip(StartGame());
 		_game.GotoState(GameManager.State.LEAGUE_MENU);
 		EngineHost.Tick(Frame);
 	}
@@ -55,11 +56,11 @@ public class LeagueTests : GameTestBase
 	}
 
 	/// <summary>
-	/// What the league menu shows for the three regular tournaments and the elite one.
+	/// What the league menu shows for the four regular tournaments and the elite one.
 	/// </summary>
 	private static string[] ShownTournaments()
 	{
-		return new[] { LeagueScene.Shows(0, 0), LeagueScene.Shows(0, 1), LeagueScene.Shows(0, 2), LeagueScene.Shows(1, 0) };
+		return new[] { LeagueScene.Shows(0, 0), LeagueScene.Shows(0, 1), LeagueScene.Shows(0, 2), LeagueScene.Shows(0, 3), LeagueScene.Shows(1, 0) };
 	}
 
 	private TournamentData Tournament(int set, int index)
@@ -120,7 +121,7 @@ public class LeagueTests : GameTestBase
 	{
 		OpenLeagueMenu();
 
-		LeagueScene.Button(0, 0).Tap();
+		LeagueScene.Button(0, 1).Tap();
 
 		Assert.Equal("ENEMY_SELECT", Application.loadedLevelName);
 		EngineHost.Tick(Frame);
@@ -141,31 +142,35 @@ public class LeagueTests : GameTestBase
 	public void LeagueMenuShowsEachTournamentLockedOpenWonOrInvictus()
 	{
 		OpenLeagueMenu();
-		Assert.Equal(new[] { "Open", "Locked", "Locked", "Open" }, ShownTournaments());
-		LeagueScene.Button(0, 1).Tap();
+		Assert.Equal(new[] { "Open", "Open", "Locked", "Locked", "Open" }, ShownTournaments());
+		LeagueScene.Button(0, 2).Tap();
 		Assert.False(Leagues.IsUnfinishedTournament());
 
-		// The first tournament won with no fight lost, the second after a loss.
+		// The first tournament won with no fight lost unlocks its group of four, the second is won
+		// after a loss.
 		Leagues.OnTournamentSelection(0, 0, 0);
-		Leagues.CombatVictory(true);
-		Leagues.CombatVictory(true);
+		for (int tier = 0; tier < 5; tier++)
+		{
+			Leagues.CombatVictory(true);
+		}
 		Leagues.OnTournamentSelection(1, 0, 0);
 		Leagues.CombatDefeat();
+		Leagues.CombatVictory(false);
 		Leagues.CombatVictory(false);
 		_game.SaveImmediately();
 		_game = RestartGame();
 		RegisterScenes();
 		OpenLeagueMenu();
 
-		Assert.Equal(new[] { "Invictus", "Won", "Open", "Open" }, ShownTournaments());
+		Assert.Equal(new[] { "Invictus", "Won", "Open", "Open", "Open" }, ShownTournaments());
 	}
 
 	[Fact]
-	public void WinningEveryTierWinsTheTournamentInvictusPaysItsRewardAndUnlocksTheNextOnes()
+	public void WinningEveryTierWinsTheTournamentInvictusAndPaysItsReward()
 	{
 		OpenLeagueMenu();
 		PlayerProfile profile = _game.PlayerProfile;
-		LeagueScene.Button(0, 0).Tap();
+		LeagueScene.Button(0, 1).Tap();
 		SelectEnemy();
 		WinFight();
 		TapWhenEnabled("buttonBackAnchor/buttonBack");
@@ -181,8 +186,9 @@ public class LeagueTests : GameTestBase
 		WinFight();
 		// 80 SC and 0.7 of them from the crowd, then the tournament's 200.
 		Assert.Equal(softCurrency + 136 + 200, profile.CurrentSoftCurrency);
-		Assert.True(Tournament(0, 0).Won && Tournament(0, 0).Invictus);
-		Assert.False(Tournament(0, 1).Locked || Tournament(0, 2).Locked);
+		Assert.True(Tournament(0, 1).Won && Tournament(0, 1).Invictus);
+		// Past the first of its group, a tournament unlocks the next group only with the other two won.
+		Assert.True(Tournament(0, 2).Locked && Tournament(0, 3).Locked);
 		Assert.False(Leagues.IsUnfinishedTournament());
 
 		// The tournament's window, then the level reached, then the stats screen, whose Back leads to the league menu.
@@ -193,7 +199,7 @@ public class LeagueTests : GameTestBase
 		Assert.Equal("PLAYER_STATS", Application.loadedLevelName);
 		StatsScene.Button("Back").Tap();
 		EngineHost.Tick(Frame);
-		Assert.Equal(new[] { "Invictus", "Open", "Open", "Open" }, ShownTournaments());
+		Assert.Equal(new[] { "Open", "Invictus", "Locked", "Locked", "Open" }, ShownTournaments());
 	}
 
 	[Fact]
@@ -201,7 +207,7 @@ public class LeagueTests : GameTestBase
 	{
 		OpenLeagueMenu();
 		PlayerProfile profile = _game.PlayerProfile;
-		LeagueScene.Button(0, 0).Tap();
+		LeagueScene.Button(0, 1).Tap();
 		SelectEnemy();
 		LoseFight();
 		Assert.Equal(0f, profile.PlayerConfig.Stats.Hp);
@@ -223,7 +229,7 @@ public class LeagueTests : GameTestBase
 	public void QuittingFromTheEnemySelectionThePauseMenuOrTheDefeatWindowEndsTheRun()
 	{
 		OpenLeagueMenu();
-		LeagueScene.Button(0, 0).Tap();
+		LeagueScene.Button(0, 1).Tap();
 		EngineHost.Tick(Frame);
 		EnemySelectionScene.Button("QuitTournament").Tap();
 		ConfirmPopup();
@@ -231,7 +237,7 @@ public class LeagueTests : GameTestBase
 		Assert.False(Leagues.IsUnfinishedTournament());
 
 		EngineHost.Tick(Frame);
-		LeagueScene.Button(0, 0).Tap();
+		LeagueScene.Button(0, 1).Tap();
 		SelectEnemy();
 		Assert.True(CombatScene.Until(() => CombatScene.Combat.GuiControllerWrapper.GetVisible(), 90));
 		CombatScene.Tap("buttonPause");
@@ -241,7 +247,7 @@ public class LeagueTests : GameTestBase
 		Assert.False(Leagues.IsUnfinishedTournament());
 
 		EngineHost.Tick(Frame);
-		LeagueScene.Button(0, 0).Tap();
+		LeagueScene.Button(0, 1).Tap();
 		SelectEnemy();
 		LoseFight();
 		TapWhenEnabled("buttonMoreGamesAnchor/buttonQuitTournament");
@@ -256,7 +262,7 @@ public class LeagueTests : GameTestBase
 	public void TitleTapResumesTheUnfinishedTournamentAtItsTier()
 	{
 		OpenLeagueMenu();
-		LeagueScene.Button(0, 0).Tap();
+		LeagueScene.Button(0, 1).Tap();
 		SelectEnemy();
 		WinFight();
 
@@ -271,7 +277,7 @@ public class LeagueTests : GameTestBase
 		Assert.Equal("enemy_Varro", EnemySelectionScene.Text("EnemyName"));
 		Assert.Equal("Fight 2 of 2", EnemySelectionScene.Text("Progression"));
 		Assert.True(Leagues.CurrentInvictus);
-		Assert.Equal(0, Leagues.CurrentTournamentIndex);
+		Assert.Equal(1, Leagues.CurrentTournamentIndex);
 	}
 
 	[Fact]
@@ -310,7 +316,7 @@ public class LeagueTests : GameTestBase
 		OpenLeagueMenu();
 		PlayerProfile profile = _game.PlayerProfile;
 		profile.AddSoftCurrency(100);
-		LeagueScene.Button(0, 0).Tap();
+		LeagueScene.Button(0, 1).Tap();
 		EngineHost.Tick(Frame);
 
 		// The empty slot opens the store on the potions.
@@ -346,7 +352,7 @@ public class LeagueTests : GameTestBase
 	public void ReplayingAFightPaysTheDecayedRewardAlsoAfterARestart()
 	{
 		OpenLeagueMenu();
-		LeagueScene.Button(0, 0).Tap();
+		LeagueScene.Button(0, 1).Tap();
 		SelectEnemy();
 		WinFight();
 		Assert.Equal(102, _game.PlayerProfile.CurrentSoftCurrency);
@@ -354,7 +360,7 @@ public class LeagueTests : GameTestBase
 		_game = RestartGame();
 		RegisterScenes();
 		OpenLeagueMenu();
-		LeagueScene.Button(0, 0).Tap();
+		LeagueScene.Button(0, 1).Tap();
 		SelectEnemy();
 		WinFight();
 		// Half of 60 SC, and 0.7 of it from the crowd.

@@ -73,7 +73,7 @@ public class StatsTests : GameTestBase
 	[Fact]
 	public void ResetOpensTheTomeInTheStoreWhoseBuyReturnsTheSpentPoints()
 	{
-		_game = StartGame();
+		_game = StoreTutorial.Skip(StartGame());
 		Profile.AddPointsHP(2);
 		Profile.AddPointsAttack(1);
 		Profile.AddHardCurrency(3);

@@ -27,7 +27,7 @@ public class StoreTests : GameTestBase
 	/// </summary>
 	private void OpenStore(int softCurrency, int hardCurrency, string itemId = null)
 	{
-		_game = _game ?? StartGame();
+		_game = _game ?? StoreTutorial.Skip(StartGame());
 		Profile.AddSoftCurrency(softCurrency);
 		Profile.AddHardCurrency(hardCurrency);
 		_game.GotoStore(itemId, null);
@@ -109,7 +109,7 @@ public class StoreTests : GameTestBase
 	[Fact]
 	public void ComparedItemIsBoughtFromTheCompareWindowAndAnOwnedOneEquippedAndSaved()
 	{
-		_game = StartGame();
+		_game = StoreTutorial.Skip(StartGame());
 		Profile.AddItem(_game.ItemDatabase["ChainArmor"]);
 		OpenStore(0, 10);
 
@@ -162,7 +162,7 @@ public class StoreTests : GameTestBase
 	[Fact]
 	public void GiftOfAnOwnedItemIsNotOffered()
 	{
-		_game = StartGame();
+		_game = StoreTutorial.Skip(StartGame());
 		Profile.AddItem(_game.ItemDatabase["Mace"]);
 		_game.GetComponent<TimedEventManager>().UpdateEvents(
 			"GIFT,g1,2000-01-01T00:00:00.0000000Z,2100-01-01T00:00:00.0000000Z,Mace", TimedEventManager.DataType.TXT);
