@@ -1,0 +1,155 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The first-time tutorials through GameManager, in the fights of the tutorials' tournament (the
+/// regular set's first): each tier's fight teaches one move, step by step, each step waiting for
+/// the player's input while the fight is frozen.
+/// </summary>
+public class TutorialTests : FightTestBase
+{
+	/// <summary>
+	/// A new game in the tutorials' tournament at this tier (the ones before won), in the fight past
+	/// its intro.
+	/// </summary>
+	private void EnterTier(int tier)
+	{
+		StartGameForFight(0);
+		for (int i = 0; i < tier; i++)
+		{
+			Leagues.CombatVictory(true);
+		}
+		EnterFight();
+	}
+
+	private static bool Shows(string screen)
+	{
+		return GameObject.Find(screen + "(Clone)") != null;
+	}
+
+	private static void Until(string screen)
+	{
+		Assert.True(CombatScene.Until(() => Shows(screen), 300), screen);
+	}
+
+	private static void Tap()
+	{
+		CombatScene.Touch(TouchPhase.Began);
+		CombatScene.Touch(TouchPhase.Ended);
+	}
+
+	/// <summary>
+	/// A tap anywhere, once the screen has been up for a second, closes it.
+	/// </summary>
+	private static void TapOn(string screen)
+	{
+		Assert.True(Shows(screen), screen);
+		EngineHost.Tick(Frame, 30);
+		Tap();
+		Assert.False(Shows(screen), screen);
+	}
+
+	[Fact]
+	public void BlockTutorialRunsOnThePlayersInputAndEndsWithTheFightUnlocked()
+	{
+		EnterTier(0);
+		Assert.False(TutorialManager.TutorialIsOver);
+		// A tap closes no screen before it has been up for a second; the enemy waits for the intro's.
+		Tap();
+		Assert.True(Shows("BlockIntro"));
+		EngineHost.Tick(Frame, 60);
+		Assert.Equal("Idle", EnemyAnim);
+		TapOn("BlockIntro");
+
+		// Each attack of the enemy's combo freezes the fight until block is pressed.
+		Until("BlockFirst");
+		EngineHost.Tick(Frame, 60);
+		Assert.Equal(1350f, Stats.Hp);
+		CombatScene.Tap("LeftButtonSet/buttonBlock");
+		Assert.False(Shows("BlockFirst"));
+		Until("BlockSecond");
+		CombatScene.Tap("LeftButtonSet/buttonBlock");
+		Until("BlockStrike");
+		Assert.Equal(1350f, Stats.Hp);
+
+		// The open enemy waits for a swipe, which hits for 1.
+		EngineHost.Tick(Frame, 30);
+		CombatScene.Swipe(60f, 0f);
+		Until("BlockEnd");
+		Assert.Equal(59f, EnemyHp);
+		TapOn("BlockEnd");
+		Assert.True(TutorialManager.TutorialIsOver);
+		Assert.True(Player.CanHandleBlock && Player.CanHandleGesture);
+		UntilAttack();
+	}
+
+	/// <summary>
+	/// Frames until the enemy's next attack swings.
+	/// </summary>
+	private void UntilAttack()
+	{
+		bool attacks = false;
+		Enemy.EventStartAttackExecution += delegate { attacks = true; };
+		Assert.True(CombatScene.Until(() => attacks, 150));
+	}
+
+	[Fact]
+	public void DodgeTutorialTeachesBothSidesThenTheCounterHit()
+	{
+		EnterTier(1);
+		TapOn("DodgeIntro");
+
+		// The attack from the left waits for the left dodge: the right one is not taken.
+		Until("DodgeLeft");
+		CombatScene.Tap("RightButtonSet/buttonDodgeRight");
+		Assert.True(Shows("DodgeLeft"));
+		CombatScene.Tap("LeftButtonSet/buttonDodgeLeft");
+		Until("DodgeRight");
+		CombatScene.Tap("RightButtonSet/buttonDodgeRight");
+		Until("DodgeStrike");
+		Assert.Equal(1350f, Stats.Hp);
+
+		// The counter-hit lands in full, which the tutorial turns into 1.
+		bool scratched = false;
+		Player.EventScratch += delegate { scratched = true; };
+		EngineHost.Tick(Frame, 30);
+		CombatScene.Swipe(60f, 0f);
+		Until("DodgeEnd");
+		Assert.False(scratched);
+		Assert.Equal(59f, EnemyHp);
+		TapOn("DodgeEnd");
+		Assert.True(TutorialManager.TutorialIsOver);
+		Assert.True(Player.CanHandleDodge);
+		UntilAttack();
+	}
+
+	[Fact]
+	public void ParryTutorialAsksASwipeAtEachAttackOfAParryableCombo()
+	{
+		EnterTier(2);
+		int parried = 0;
+		Player.EventRegularParrySuccessful += delegate { parried++; };
+		Player.EventLastAttackParrySuccessful += delegate { parried++; };
+		TapOn("ParryIntro");
+
+		// The enemy's rare combo, forced: the attack from the right, then the one from the left, each
+		// met by a swipe to its side.
+		Until("ParrySwipe");
+		EngineHost.Tick(Frame, 30);
+		CombatScene.Swipe(60f, 0f);
+		Assert.False(Shows("ParrySwipe"));
+		Until("ParrySwipe");
+		CombatScene.Swipe(-60f, 0f);
+		Until("ParryStrike");
+		Assert.Equal(2, parried);
+		Assert.Equal(1350f, Stats.Hp);
+
+		EngineHost.Tick(Frame, 30);
+		CombatScene.Swipe(60f, 0f);
+		Until("ParryEnd");
+		Assert.Equal(59f, EnemyHp);
+		TapOn("ParryEnd");
+		Assert.True(TutorialManager.TutorialIsOver);
+		UntilAttack();
+	}
+}
