@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Teaches the special attack. The fight runs normally until the first special level is filled,
-/// then the enemy is held in idle, the special button is taught, and the stunned enemy is held
+/// Teaches the special attack. The fight runs normally until the special level that stuns is
+/// filled, then the enemy is held in idle, the special button is taught, and the stunned enemy is held
 /// until the player hits it. Same single-active-flag chain as the other combat tutorials.
 /// </summary>
 public class TutorialStateCombat04 : TutorialManager.TutorialState {
@@ -25,6 +25,10 @@ public class TutorialStateCombat04 : TutorialManager.TutorialState {
 	private float _afterGameIntroductionTapIgnoreTime = 1.0f;
 	private float _afterEnemyBlockTapIgnoreTime = 1.0f;
 	private float _beforePlayerAttackWaitTime = 1.0f;
+	/// <summary>
+	/// The level taught: the player's first whose special attack stuns (level 1 only deals damage).
+	/// </summary>
+	private int _stunLevel = 2;
 	
 	public override void OnEnterState()
 	{
@@ -209,12 +213,12 @@ public class TutorialStateCombat04 : TutorialManager.TutorialState {
 	}
 	
 	/// <summary>
-	/// Once a special level is ready, the enemy stops attacking and the player's inputs are locked,
+	/// Once the stunning level is ready, the enemy stops attacking and the player's inputs are locked,
 	/// so the enemy settles in idle for the next step.
 	/// </summary>
 	private void ProcessWaitPlayerSpecialAttackLevel(int level)
 	{
-		if(level >= 1)
+		if(level >= _stunLevel)
 		{
 			_owner.EnemyControllerWrapper.CanExitIdleToAttack = false;
 			_owner.PlayerControllerWrapper.CanHandleGesture = false;

@@ -152,4 +152,59 @@ public class TutorialTests : FightTestBase
 		Assert.True(TutorialManager.TutorialIsOver);
 		UntilAttack();
 	}
+
+	[Fact]
+	public void SpecialAttackTutorialTeachesTheStunOnceItsLevelIsFilled()
+	{
+		EnterTier(3);
+		int level = 0;
+		Player.EventSpecialAttack += delegate(int used) { level = used; };
+		TapOn("SpecialIntro");
+
+		// A normal fight until the meter reaches the stun's 60 points: three blocks and three hits.
+		BlockTheCombo();
+		Strike(60f);
+		Strike(-60f);
+		Strike(60f);
+		Until("SpecialButton");
+		Assert.Equal(140f, EnemyHp);
+		CombatScene.Tap("RightButtonSet/buttonSpecialAttack");
+		Assert.Equal(2, level);
+		Assert.False(Shows("SpecialButton"));
+
+		// The stunned enemy waits for the hit.
+		Until("SpecialStrike");
+		Assert.Equal("Stunned", EnemyAnim);
+		EngineHost.Tick(Frame, 30);
+		Strike(60f);
+		Until("SpecialEnd");
+		Assert.Equal(125f, EnemyHp);
+		TapOn("SpecialEnd");
+		Assert.True(TutorialManager.TutorialIsOver);
+		Assert.True(Player.CanHandleSpecialAttack);
+		UntilAttack();
+	}
+
+	[Fact]
+	public void PotionTutorialGivesAFreeHealthPotionAtHalfHealth()
+	{
+		EnterTier(4);
+		TapOn("PotionIntro");
+
+		// Two hits of 400 leave less than half of 1350; the enemy then waits in idle.
+		Until("PotionMenu");
+		Assert.Equal(550f, Stats.Hp);
+		CombatScene.Tap("buttonPotionMenu");
+		Until("PotionDrink");
+		Assert.True(CombatScene.Until(() => Combat.GuiControllerWrapper.IsMenuPotionUpAnimationOver(), 30));
+		CombatScene.Tap("PotionObjects/PotionMenu/HealthPotion");
+		Until("PotionEnd");
+		// Half the maximum back, though the player has no potion.
+		Assert.Equal(1225f, Stats.Hp);
+		Assert.Equal(0, Game.PlayerProfile.PlayerConfig.ItemHealthPotion.Amount);
+		TapOn("PotionEnd");
+		Assert.True(TutorialManager.TutorialIsOver);
+		Assert.False(Player.PotionSystemWrapper.TutorialOn);
+		UntilAttack();
+	}
 }
