@@ -5,7 +5,8 @@ using Xunit;
 /// <summary>
 /// What the fight tests of issue 5 share: the Thrax and Varro tournament's first fight (Thrax, 60
 /// HP, one combo of three attacks: Right 450, Left 450, Down 675; the player has 1350 HP, 70
-/// stamina and hits for 15) entered through GameManager, the moves that play it, and the windows and popups after it.
+/// stamina and hits for 15) entered through GameManager, the moves that play it, and the windows
+/// and popups after it.
 /// </summary>
 public abstract class FightTestBase : GameTestBase
 {

@@ -22,6 +22,11 @@ public class TutorialTests : FightTestBase
 		EnterFight();
 	}
 
+	private static TutorialManager Tutorials
+	{
+		get { return GameObject.Find("TutorialManager").GetComponent<TutorialManager>(); }
+	}
+
 	private static bool Shows(string screen)
 	{
 		return GameObject.Find(screen + "(Clone)") != null;
@@ -49,10 +54,41 @@ public class TutorialTests : FightTestBase
 		Assert.False(Shows(screen), screen);
 	}
 
+	/// <summary>
+	/// Frames until the enemy's next attack swings.
+	/// </summary>
+	private void UntilAttack()
+	{
+		bool attacks = false;
+		Enemy.EventStartAttackExecution += delegate { attacks = true; };
+		Assert.True(CombatScene.Until(() => attacks, 150));
+	}
+
+	/// <summary>
+	/// The dodge tutorial played: the left dodge (the right one is not taken then), the right one,
+	/// the counter-hit.
+	/// </summary>
+	private void PlayDodgeTutorial()
+	{
+		TapOn("DodgeIntro");
+		Until("DodgeLeft");
+		CombatScene.Tap("RightButtonSet/buttonDodgeRight");
+		Assert.True(Shows("DodgeLeft"));
+		CombatScene.Tap("LeftButtonSet/buttonDodgeLeft");
+		Until("DodgeRight");
+		CombatScene.Tap("RightButtonSet/buttonDodgeRight");
+		Until("DodgeStrike");
+		EngineHost.Tick(Frame, 30);
+		CombatScene.Swipe(60f, 0f);
+		Until("DodgeEnd");
+		TapOn("DodgeEnd");
+	}
+
 	[Fact]
 	public void BlockTutorialRunsOnThePlayersInputAndEndsWithTheFightUnlocked()
 	{
 		EnterTier(0);
+		Assert.True(Tutorials.FirstPlay);
 		Assert.False(TutorialManager.TutorialIsOver);
 		// A tap closes no screen before it has been up for a second; the enemy waits for the intro's.
 		Tap();
@@ -83,41 +119,17 @@ public class TutorialTests : FightTestBase
 		UntilAttack();
 	}
 
-	/// <summary>
-	/// Frames until the enemy's next attack swings.
-	/// </summary>
-	private void UntilAttack()
-	{
-		bool attacks = false;
-		Enemy.EventStartAttackExecution += delegate { attacks = true; };
-		Assert.True(CombatScene.Until(() => attacks, 150));
-	}
-
 	[Fact]
 	public void DodgeTutorialTeachesBothSidesThenTheCounterHit()
 	{
 		EnterTier(1);
-		TapOn("DodgeIntro");
-
-		// The attack from the left waits for the left dodge: the right one is not taken.
-		Until("DodgeLeft");
-		CombatScene.Tap("RightButtonSet/buttonDodgeRight");
-		Assert.True(Shows("DodgeLeft"));
-		CombatScene.Tap("LeftButtonSet/buttonDodgeLeft");
-		Until("DodgeRight");
-		CombatScene.Tap("RightButtonSet/buttonDodgeRight");
-		Until("DodgeStrike");
-		Assert.Equal(1350f, Stats.Hp);
-
-		// The counter-hit lands in full, which the tutorial turns into 1.
 		bool scratched = false;
 		Player.EventScratch += delegate { scratched = true; };
-		EngineHost.Tick(Frame, 30);
-		CombatScene.Swipe(60f, 0f);
-		Until("DodgeEnd");
+		PlayDodgeTutorial();
+		Assert.Equal(1350f, Stats.Hp);
+		// The counter-hit lands in full, which the tutorial turns into 1.
 		Assert.False(scratched);
 		Assert.Equal(59f, EnemyHp);
-		TapOn("DodgeEnd");
 		Assert.True(TutorialManager.TutorialIsOver);
 		Assert.True(Player.CanHandleDodge);
 		UntilAttack();
@@ -206,5 +218,41 @@ public class TutorialTests : FightTestBase
 		Assert.True(TutorialManager.TutorialIsOver);
 		Assert.False(Player.PotionSystemWrapper.TutorialOn);
 		UntilAttack();
+	}
+
+	[Fact]
+	public void StoreTutorialAfterTheDodgeWinLeadsToItsItemAndEndsOnceBoughtForGood()
+	{
+		StoreScene.Register();
+		EnterTier(1);
+		PlayDodgeTutorial();
+		Win();
+		Assert.False(Tutorials.FirstPlay);
+		TapWhenEnabled("buttonBackAnchor/buttonBack");
+
+		// The enemy selection leaves only its store button (no potion to buy); it opens the store on
+		// the item.
+		Assert.True(Shows("StoreButton"));
+		Assert.False(EnemySelectionScene.Button("AttackPotion/Empty").controlIsEnabled);
+		EnemySelectionScene.Button("Store").Tap();
+		Assert.True(Shows("StoreBuy"));
+		StoreScene.Wait(4.1f);
+		StoreScene.Card("TutorialStoreItem").BtnBuy.Tap();
+		StoreScene.Wait();
+		StoreScene.Popup._buttonOne.Tap();
+		TapOn("StoreEnd");
+		Assert.Equal(1, Game.PlayerProfile.PlayerInventory.GetItemAmount("TutorialStoreItem"));
+
+		// Saved: after a restart the enemy selection and the store show no tutorial, and potions sell.
+		GameManager game = RestartGame();
+		EnemySelectionScene.Register();
+		StoreScene.Register();
+		game.GotoState(GameManager.State.RESUME_TOURNAMENT_CHECK);
+		EngineHost.Tick(Frame);
+		Assert.False(Tutorials.FirstPlay);
+		Assert.False(Shows("StoreButton"));
+		EnemySelectionScene.Button("AttackPotion/Empty").Tap();
+		Assert.Equal("STORE", Application.loadedLevelName);
+		Assert.False(Shows("StoreBuy"));
 	}
 }
