@@ -553,7 +553,7 @@ public class GameManager : MonoBehaviour
 	/// <summary>
 	/// A new player owns and wears the default items (the fight's item suggestions expect one owned
 	/// item of each kind), at full health, and holds the potion stock of the inventory. Its tutorial
-	/// progress is that of a first play, with no tutorial finished.
+	/// progress, read as a save holds it, is a first play with no tutorial finished.
 	/// </summary>
 	private void StartNewGame()
 	{

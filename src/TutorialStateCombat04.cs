@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Teaches the special attack. The fight runs normally until the special level that stuns is
-/// filled, then the enemy is held in idle, the special button is taught, and the stunned enemy is held
-/// until the player hits it. Same single-active-flag chain as the other combat tutorials.
+/// filled, then the enemy is held in idle, the special button is taught, and the stunned enemy is
+/// held until the player hits it. Same single-active-flag chain as the other combat tutorials.
 /// </summary>
 public class TutorialStateCombat04 : TutorialManager.TutorialState {
 
@@ -213,8 +213,8 @@ public class TutorialStateCombat04 : TutorialManager.TutorialState {
 	}
 	
 	/// <summary>
-	/// Once the stunning level is ready, the enemy stops attacking and the player's inputs are locked,
-	/// so the enemy settles in idle for the next step.
+	/// Once the stunning level is ready, the enemy stops attacking and the player's inputs are
+	/// locked, so the enemy settles in idle for the next step.
 	/// </summary>
 	private void ProcessWaitPlayerSpecialAttackLevel(int level)
 	{

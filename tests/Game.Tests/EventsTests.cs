@@ -107,7 +107,7 @@ public class EventsTests : GameTestBase
 	public void GiftIsOfferedInTheStoreUntilClaimed()
 	{
 		StoreScene.Register();
-		GameManager game = StartGameWithEvents(Line("GIFT", "Xmas", -1, 1, "HealthPotion"));
+		GameManager game = StoreTutorial.Skip(StartGameWithEvents(Line("GIFT", "Xmas", -1, 1, "HealthPotion")));
 		int potions = game.PlayerProfile.PlayerConfig.ItemHealthPotion.Amount;
 		game.GotoStore(null, "Consumable");
 		StoreScene.Wait(4.5f);

@@ -23,7 +23,7 @@ public class StatsTests : GameTestBase
 
 	private void OpenStats(int statPoints)
 	{
-		_game = _game ?? StartGame();
+		_game = _game ?? StoreTutorial.Skip(StartGame());
 		Profile.AddPointsStatPoints(statPoints);
 		_game.GotoState(GameManager.State.PLAYER_STATS);
 		EngineHost.Tick(Frame);
