@@ -580,7 +580,7 @@ public class AchievementsManager : MonoBehaviour
         TournamentData[] tournaments;
 
         //WON ALL TOURNAMENTS ON FIRST EMPIRE LEAGUE TOURNAMENT GROUP
-        if (league == 0 && tournamentGroup == 0)
+        if (league == 0 && tournamentGroup == 0 && _leagueManager.CurrentTournamentSetIndex == 0)
         {
             tournaments = _leagueManager.GetCurrentTournamentGroup(0);
 
