@@ -40,6 +40,10 @@ public class CombatResultTests : FightTestBase
 		Assert.Equal("+1", Text("AnchorLeft/Texts/HCLabel"));
 		TapWhenEnabled("AnchorRight/buttonBack");
 		Assert.Equal(GameManager.State.PLAYER_STATS, Entered);
+
+		// back from the stats after a fight of a tournament still running: its enemy selection
+		StatsScene.Button("Back").Tap();
+		Assert.Equal(GameManager.State.ENEMY_SELECT, Entered);
 	}
 
 	[Fact]

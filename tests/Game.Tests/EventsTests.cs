@@ -8,7 +8,7 @@ using Xunit;
 /// <summary>
 /// Timed events downloaded at boot from a file:// UpdateUrl, cached, and read by the profile and GameManager.
 /// </summary>
-public class EventsTests : GameTestBase
+public class EventsTests : FightTestBase
 {
 	private string EventsFile
 	{
@@ -67,6 +67,25 @@ public class EventsTests : GameTestBase
 
 		Assert.Equal(2f, game.PlayerProfile.GetXpMultiplier());
 		Assert.Equal(3f, game.PlayerProfile.GetScMultiplier());
+	}
+
+	[Fact]
+	public void AFightWonWhileAMultiplierIsActivePaysItsMultiple()
+	{
+		CombatScene.Register();
+		EnemySelectionScene.Register();
+		Game = StartGameWithEvents(
+			Line("GLOBAL_MULTIPLYER", "DoubleXp", -1, 1, "XP,2"),
+			Line("GLOBAL_MULTIPLYER", "TripleSc", -1, 1, "SC,3"),
+			Line("GLOBAL_MULTIPLYER", "OldXp", -3, -1, "XP,5"));
+		Leagues.OnTournamentSelection(1, 0, 0);
+		EnterFight();
+		Win();
+
+		// twice the fight's 68 XP (level 1's 100, then 36) and three times its 102 SC; the old x5 ended
+		Assert.Equal(2, Game.PlayerProfile.CurrentLevel);
+		Assert.Equal(36, Game.PlayerProfile.CurrentXp);
+		Assert.Equal(306, Game.PlayerProfile.CurrentSoftCurrency);
 	}
 
 	[Fact]
