@@ -340,13 +340,18 @@ public static class CombatScene
 		}
 	}
 
-	/// <summary>
-	/// The object at the path under the scene root, made with its parents when missing, with the
-	/// components added.
-	/// </summary>
 	private static GameObject Make(string path, params Type[] components)
 	{
-		Transform node = _root.transform;
+		return Make(_root.transform, path, components);
+	}
+
+	/// <summary>
+	/// The object at the path under the root, made with its parents when missing, with the
+	/// components added.
+	/// </summary>
+	public static GameObject Make(Transform root, string path, params Type[] components)
+	{
+		Transform node = root;
 		foreach (string name in path.Split('/'))
 		{
 			Transform child = node.Find(name);

@@ -138,28 +138,9 @@ public static class EnemySelectionScene
 		return _root.transform.Find(path).gameObject;
 	}
 
-	/// <summary>
-	/// The object at the path under the scene root, made with its parents when missing, with the
-	/// components added.
-	/// </summary>
 	private static GameObject Make(string path, params Type[] components)
 	{
-		Transform node = _root.transform;
-		foreach (string name in path.Split('/'))
-		{
-			Transform child = node.Find(name);
-			if (child == null)
-			{
-				child = new GameObject(name).transform;
-				child.parent = node;
-			}
-			node = child;
-		}
-		foreach (Type component in components)
-		{
-			node.gameObject.AddComponent(component);
-		}
-		return node.gameObject;
+		return CombatScene.Make(_root.transform, path, components);
 	}
 	#endregion
 }
