@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// What the fight tests of issue 5 share: the Thrax and Varro tournament's first fight (Thrax, 60
+/// What the fight tests share: the Thrax and Varro tournament's first fight (Thrax, 60
 /// HP, one combo of three attacks: Right 450, Left 450, Down 675; the player has 1350 HP, 70
 /// stamina and hits for 15) entered through GameManager, the moves that play it, and the windows
 /// and popups after it.
