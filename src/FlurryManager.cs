@@ -45,14 +45,22 @@ public class FlurryManager
 	#endregion
 
 	#region Store and purchases
+	/// <summary>
+	/// A buy that found no entry (no pack to suggest) logs an empty item.
+	/// </summary>
+	private static string ItemId(StoreData storeData)
+	{
+		return storeData != null ? storeData.Id : "";
+	}
+
 	public void BuyProcessCompleted(StoreData storeData, BuyHelper.BuyResult result, BuyHelper.ScreenID screen)
 	{
-		Log("BUY_PROCESS_COMPLETED", "item", storeData.Id, "result", result, "screen", screen);
+		Log("BUY_PROCESS_COMPLETED", "item", ItemId(storeData), "result", result, "screen", screen);
 	}
 
 	public void BuyFailed(StoreData storeData, BuyHelper.BuyResult result, BuyHelper.ScreenID screen)
 	{
-		Log("BUY_FAILED", "item", storeData.Id, "result", result, "screen", screen);
+		Log("BUY_FAILED", "item", ItemId(storeData), "result", result, "screen", screen);
 	}
 
 	public void BuyIapFailedError(string error)
@@ -67,7 +75,7 @@ public class FlurryManager
 
 	public void OpenIAPBuyPopup(StoreData storeData, string price)
 	{
-		Log("OPEN_IAP_BUY_POPUP", "item", storeData.Id, "price", price);
+		Log("OPEN_IAP_BUY_POPUP", "item", ItemId(storeData), "price", price);
 	}
 
 	public void GiftAvailable(string gift)

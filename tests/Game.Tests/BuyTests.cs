@@ -92,6 +92,19 @@ public class BuyTests : GameTestBase
 	}
 
 	[Fact]
+	public void MissingCoinsWithNoPackToSuggestEndWithThePopupOfTheAmountNeeded()
+	{
+		Start();
+		Profile.AddSoftCurrency(100);
+
+		Buy("Mace");
+
+		Assert.Equal(new[] { BuyHelper.BuyResult.FailedCostSoftCurrency }, _results);
+		Assert.Contains("500", CurrentPopup._msgLabel.Text);
+		Assert.Equal(100, Profile.CurrentSoftCurrency);
+	}
+
+	[Fact]
 	public void ItemsAboveTheLevelOrMissingATagAreRefused()
 	{
 		Start();

@@ -29,19 +29,28 @@ public class CombatTests : FightTestBase
 	[Fact]
 	public void SwipesHitTheOpenEnemyAndTheFinisherDealsItsBonus()
 	{
-		StartFight();
+		StartGameForFight();
+		// Worn as a buy leaves them: the store tutorial's sword, a helmet and an armor.
+		foreach (string itemId in new[] { "TutorialStoreItem", "BronzeHelmet", "ChainArmor" })
+		{
+			Game.PlayerProfile.AddItem(Game.ItemDatabase[itemId]);
+			Game.PlayerProfile.EquipItem((ItemEquippable)Game.ItemDatabase[itemId]);
+		}
+		EnterFight();
 		BlockTheCombo();
 		int finisher = 0;
 		Player.EventLastAttack += delegate(int size, int hits) { finisher = size; };
 
 		Strike(60f);
-		Assert.Equal(45f, EnemyHp);
+		Assert.Equal(43f, EnemyHp);
 		Strike(-60f);
-		Assert.Equal(30f, EnemyHp);
-		// Right, left, right is the three-hit finisher: twice the attack power.
+		Assert.Equal(26f, EnemyHp);
+		// Right, left, right is the three-hit finisher: twice the attack power; it counts for the special attack too.
+		float points = Player.SpecialAttackPoints;
 		Strike(60f);
 		Assert.Equal(3, finisher);
 		Assert.Equal(0f, EnemyHp);
+		Assert.True(Player.SpecialAttackPoints > points);
 	}
 
 	[Fact]

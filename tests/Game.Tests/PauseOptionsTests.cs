@@ -84,8 +84,10 @@ public class PauseOptionsTests : FightTestBase
 		Assert.Equal(0, Player.PotionSystemWrapper.HealthPotionQuantity);
 		CombatScene.Tap("buttonPause");
 		EngineHost.Tick(Frame, 2);
-		ItemCardController card = CombatScene.Find(Overlay + "List").GetComponentsInChildren<ItemCardController>()
-			.First(c => c.StoreItemData.ItemData.Id == "HealthPotion");
+		ItemCardController[] cards = CombatScene.Find(Overlay + "List").GetComponentsInChildren<ItemCardController>();
+		// Gift entries are for the store's gift category only.
+		Assert.DoesNotContain(cards, c => c.StoreItemData.Id == "Gift");
+		ItemCardController card = cards.First(c => c.StoreItemData.ItemData.Id == "HealthPotion");
 		card.BtnBuy.Tap();
 		Answer(true);
 

@@ -110,11 +110,18 @@ public class StatsTests : GameTestBase
 	[Fact]
 	public void ThePreviewWearsTheEquippedItemsAndTurnsOnlyWhileDragged()
 	{
+		_game = StoreTutorial.Skip(StartGame());
+		// Worn as a buy leaves them: the store tutorial's sword, a helmet and an armor.
+		foreach (string itemId in new[] { "TutorialStoreItem", "BronzeHelmet", "ChainArmor" })
+		{
+			Profile.AddItem(_game.ItemDatabase[itemId]);
+			Profile.EquipItem((ItemEquippable)_game.ItemDatabase[itemId]);
+		}
 		OpenStats(0);
-		Transform body = GameObject.Find("PlayerSpawner").transform.Find("LeatherArmor(Clone)");
-		Assert.NotNull(body.Find("pos_helmet/LeatherHelmet(Clone)"));
+		Transform body = GameObject.Find("PlayerSpawner").transform.Find("ChainArmor(Clone)");
+		Assert.NotNull(body.Find("pos_helmet/BronzeHelmet(Clone)"));
 		Assert.NotNull(body.Find("pos_L_hand/WoodenShield(Clone)"));
-		Assert.NotNull(body.Find("pos_R_hand/Gladius(Clone)"));
+		Assert.NotNull(body.Find("pos_R_hand/TutorialStoreItem(Clone)"));
 		Assert.True(body.GetComponent<Animation>().IsPlaying("Idle"));
 		Touch drag = new Touch { deltaPosition = new Vector2(-12f, 0f), phase = TouchPhase.Moved };
 
