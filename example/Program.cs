@@ -28,7 +28,5 @@ public static class Program
 			+ profile.PlayerEquipment.Shield.Id + ", " + profile.PlayerEquipment.Weapon.Id);
 		Console.WriteLine("Potions: health " + profile.PlayerConfig.ItemHealthPotion.Amount + ", attack "
 			+ profile.PlayerConfig.ItemAttackPotion.Amount + ", stamina " + profile.PlayerConfig.ItemStaminaPotion.Amount);
-
-		Console.WriteLine(GameManager.Instance.SaveImmediately() ? "Saved." : "Save failed.");
 	}
 }

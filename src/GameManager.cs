@@ -159,6 +159,7 @@ public class GameManager : MonoBehaviour
 		}
 		_tutorialManager.Init(_playerProfile.PlayerInventory);
 		_playerProfile.Launching();
+		SaveImmediately();
 		_reviewRequestPending = _playerProfile.LaunchTime == 0 && PlayerPrefs.GetInt(RATE_GAME_KEY) != RATE_GAME_RATED;
 
 		BuyHelperFactory.Instance.Init(_playerProfile, StoreDatabase);
@@ -455,6 +456,12 @@ public class GameManager : MonoBehaviour
 					break;
 				}
 				SaveImmediately();
+				// An open store shows the new balances.
+				GameObject store = GameObject.Find("StoreController");
+				if (store != null && store.GetComponent<StoreController>())
+				{
+					store.GetComponent<StoreController>().PlayerStatsChanged();
+				}
 				return;
 			}
 		}

@@ -7,12 +7,14 @@ using UnityEngine;
 public partial class LeagueManager
 {
     /// <summary>
-    /// A new game has played no combat yet and finds locked every tournament whose data locks it
-    /// for a first play; a save read later overrides both.
+    /// A new game has played no combat yet, is in the first tournament (Start's fallback, here
+    /// already, so the launch's save in GameManager's Awake has one) and finds locked every
+    /// tournament whose data locks it for a first play; a save read later overrides all three.
     /// </summary>
     void Awake()
     {
         _combatPlayedKey = new SaveObject();
+        _currentTournament = _leagues[0].TournamentSets[0].Tournaments[0];
         foreach (LeagueData league in _leagues)
         {
             foreach (LeagueData.TournamentSet set in league.TournamentSets)

@@ -1,5 +1,6 @@
 // Stands in for the wallet service (a shared premium-currency wallet with subscriptions).
-// Not available here: every query says so, balances read 0 and no amount changes.
+// The shared wallet is not available here: balances read 0 and no amount changes. Subscriptions
+// are offered, and nobody is subscribed (joining goes through billing, which stays unpaid).
 using UnityEngine;
 
 public static class GWallet
@@ -11,7 +12,7 @@ public static class GWallet
 
 	public static bool IsSubscriptionAvailable()
 	{
-		return false;
+		return true;
 	}
 
 	// 0 would mean "subscriber"; -1 means the wallet could not tell.

@@ -15,16 +15,18 @@ public class PromptTests : GameTestBase
 	}
 
 	/// <summary>
-	/// Saves and restarts until the launch counter wraps to 0 (every seventh launch).
+	/// Restarts, nothing else saving, until the launch counter wraps to 0 (every seventh launch).
 	/// </summary>
 	private GameManager NextSeventhLaunch(GameManager game)
 	{
+		int launches = 0;
 		do
 		{
-			game.SaveImmediately();
 			game = RestartGame();
+			launches++;
 		}
-		while (game.PlayerProfile.LaunchTime != 0);
+		while (game.PlayerProfile.LaunchTime != 0 && launches < 7);
+		Assert.Equal(0, game.PlayerProfile.LaunchTime);
 		return game;
 	}
 

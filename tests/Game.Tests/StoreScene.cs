@@ -41,6 +41,7 @@ public static class StoreScene
 		store._hardCurrencyLabel = Part<SpriteText>(root, "HardCurrency");
 		store._btnBack = Button(root, "Back", store, "Back");
 		store._btnPlayerStats = Button(root, "PlayerStats", store, "PlayerStats");
+		Button(root, "Offers", store, "ShowOffers");
 		store._statsPointsBuffer = Part<PackedSprite>(root, "StatPoints");
 		store._statsPointsBuffer.gameObject.AddComponent<MeshRenderer>();
 		store._righArrow = Part<MeshRenderer>(root, "RightArrow").gameObject;

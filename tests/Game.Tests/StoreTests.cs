@@ -57,7 +57,7 @@ public class StoreTests : GameTestBase
 		filter._filterAnchor.transform.Find("Bank").GetComponent<StoreFilterHandle>().FilterButton.Tap();
 		StoreScene.Wait(4.1f);
 
-		Assert.Equal(new[] { "RespecTome", "GemPack", "GemChest", "StarterSet" }, StoreScene.ShownItems());
+		Assert.Equal(new[] { "GemPack", "HardCurrencyGlodVIP", "HardCurrencySilverVIP", "GemChest" }, StoreScene.ShownItems());
 		Assert.Equal(new[] { "bank_launch" }, PlayHaven.PlayHavenManager.RequestedPlacements);
 
 		StoreScene.Store._btnBack.Tap();
@@ -133,19 +133,39 @@ public class StoreTests : GameTestBase
 	[Fact]
 	public void VipJoinedFromTheDetailWindowGoesThroughBillingAndStaysUnsubscribedUnpaid()
 	{
-		OpenStore(0, 0);
-		// The store lists subscriptions only while the wallet offers them (never here), so a card
-		// is given the gold VIP entry as the list would fill it.
-		ItemCardController card = StoreScene.Card("LeatherArmor");
-		card.FillData(_game.StoreDatabase["HardCurrencyGlodVIP_Store"], Profile);
+		OpenStore(0, 0, "HardCurrencyGlodVIP");
 
-		card.transform.Find("DetailButton").GetComponent<UIButton>().Tap();
+		StoreScene.Card("HardCurrencyGlodVIP").transform.Find("DetailButton").GetComponent<UIButton>().Tap();
 		StoreScene.Wait();
 		StoreScene.Window.GetComponent<ItemDetailController>()._btnJoinGold.Tap();
 		StoreScene.Wait();
 
 		Assert.Equal("gladiator_cn.vip.gold.monthly", RemotePurchase.Instance.purchasingProduct);
 		Assert.False(Profile.HasSubscribed(".gold"));
+	}
+
+	[Fact]
+	public void OfferWallPointsAreCreditedSavedAndSpentAndAFailedSpendTakesThemBack()
+	{
+		OpenStore(0, 3);
+		int shown = TapjoyAndroid.OffersShown;
+
+		StoreScene.Store.transform.Find("Offers").GetComponent<UIButton>().Tap();
+		StoreScene.Wait(2f);
+		Assert.Equal(shown + 1, TapjoyAndroid.OffersShown);
+		Assert.Equal(3, Profile.CurrentHardCurrency);
+
+		TapjoyAndroidManager.TestEarnTapPoints("20");
+		Assert.Equal(23, Profile.CurrentHardCurrency);
+		Assert.Equal("23", StoreScene.Store._hardCurrencyLabel.Text);
+		Assert.Equal(20, TapjoyAndroid.SpentPoints[TapjoyAndroid.SpentPoints.Count - 1]);
+
+		_game = RestartGame();
+		Assert.Equal(23, Profile.CurrentHardCurrency);
+		StoreScene.Wait(1f);
+		TapjoyAndroidManager.TestSpendTapPointsFailed("20");
+		Assert.Equal(3, Profile.CurrentHardCurrency);
+		Assert.Equal(3, RestartGame().PlayerProfile.CurrentHardCurrency);
 	}
 
 	[Fact]
@@ -156,6 +176,7 @@ public class StoreTests : GameTestBase
 		RemotePurchase.TestCompletePurchase("gladiator.gems20_cn");
 
 		Assert.Equal(21, Profile.CurrentHardCurrency);
+		Assert.Equal("21", StoreScene.Store._hardCurrencyLabel.Text);
 		Assert.Equal(21, RestartGame().PlayerProfile.CurrentHardCurrency);
 	}
 
