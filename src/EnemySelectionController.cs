@@ -473,7 +473,7 @@ public class EnemySelectionController : MonoBehaviour
         // Guards the division below. A zero enemy score shows the last label directly.
         if (enemyScore == 0f)
         {
-            _txtEnemyThreat.GetComponent<SpriteText>().Text = currentLabel;
+            _txtEnemyThreat.GetComponent<SpriteText>().Text = LocaleManager.GetString(currentLabel);
         }
         else
         {
@@ -493,7 +493,7 @@ public class EnemySelectionController : MonoBehaviour
             }
         }
 
-        _txtEnemyThreat.GetComponent<SpriteText>().Text = currentLabel;
+        _txtEnemyThreat.GetComponent<SpriteText>().Text = LocaleManager.GetString(currentLabel);
 
         // Tournament current progression
 		string currentProgressLocale = LocaleManager.GetString (_txtProgression.GetComponent<SpriteText> ().Text);
@@ -989,9 +989,9 @@ public class EnemySelectionController : MonoBehaviour
         // - Show texts
         _txtEnemySelection.renderer.enabled = true;
         _txtEnemyName.renderer.enabled = true;
-        _txtEnemyName.GetComponent<SpriteText>().Text = _tier.Combats[0].EnemyData.EnemyStats.NameTextId;
+        _txtEnemyName.GetComponent<SpriteText>().Text = LocaleManager.GetString(_tier.Combats[0].EnemyData.EnemyStats.NameTextId);
         _txtEnemyRank.renderer.enabled = true;
-        _txtEnemyRank.GetComponent<SpriteText>().Text = _tier.Combats[0].EnemyData.EnemyStats.EnemyRank;
+        _txtEnemyRank.GetComponent<SpriteText>().Text = LocaleManager.GetString(_tier.Combats[0].EnemyData.EnemyStats.EnemyRank);
 
         // - Show Enemy Info
         _txtHealthIndicator.renderer.enabled = true;

@@ -100,7 +100,7 @@ public class BuyTests : GameTestBase
 		Buy("Mace");
 
 		Assert.Equal(new[] { BuyHelper.BuyResult.FailedCostSoftCurrency }, _results);
-		Assert.Contains("500", CurrentPopup._msgLabel.Text);
+		Assert.Equal("You need 500 more coins.", CurrentPopup._msgLabel.Text);
 		Assert.Equal(100, Profile.CurrentSoftCurrency);
 	}
 
@@ -125,7 +125,7 @@ public class BuyTests : GameTestBase
 		Start();
 
 		Buy("BronzeHelmet");
-		Assert.Contains("item_GemPack", CurrentPopup._msgLabel.Text);
+		Assert.Equal("You need 5 more gems. Buy Gem Pack?", CurrentPopup._msgLabel.Text);
 		Answer(true);
 		Assert.Equal("gladiator.gems20_cn", RemotePurchase.Instance.purchasingProduct);
 		Assert.True(PopupManager.Instance.Loading);

@@ -125,8 +125,8 @@ public class LeagueTests : GameTestBase
 
 		Assert.Equal("ENEMY_SELECT", Application.loadedLevelName);
 		EngineHost.Tick(Frame);
-		Assert.Equal("enemy_Thrax", EnemySelectionScene.Text("EnemyName"));
-		Assert.Equal("rank_Novice", EnemySelectionScene.Text("EnemyRank"));
+		Assert.Equal("Thrax", EnemySelectionScene.Text("EnemyName"));
+		Assert.Equal("Novice", EnemySelectionScene.Text("EnemyRank"));
 		Assert.Equal("threat_Easy", EnemySelectionScene.Text("Threat"));
 		Assert.Equal("Fight 1 of 2", EnemySelectionScene.Text("Progression"));
 		Assert.Equal("1350/1350", EnemySelectionScene.Text("Health"));
@@ -177,7 +177,7 @@ public class LeagueTests : GameTestBase
 
 		Assert.Equal("ENEMY_SELECT", Application.loadedLevelName);
 		EngineHost.Tick(Frame);
-		Assert.Equal("enemy_Varro", EnemySelectionScene.Text("EnemyName"));
+		Assert.Equal("Varro", EnemySelectionScene.Text("EnemyName"));
 		Assert.Equal("threat_Deadly", EnemySelectionScene.Text("Threat"));
 		Assert.Equal("Fight 2 of 2", EnemySelectionScene.Text("Progression"));
 		int softCurrency = profile.CurrentSoftCurrency;
@@ -274,7 +274,7 @@ public class LeagueTests : GameTestBase
 		EngineHost.SetKey(KeyCode.Space, false);
 		EngineHost.Tick(Frame);
 
-		Assert.Equal("enemy_Varro", EnemySelectionScene.Text("EnemyName"));
+		Assert.Equal("Varro", EnemySelectionScene.Text("EnemyName"));
 		Assert.Equal("Fight 2 of 2", EnemySelectionScene.Text("Progression"));
 		Assert.True(Leagues.CurrentInvictus);
 		Assert.Equal(1, Leagues.CurrentTournamentIndex);
@@ -292,7 +292,7 @@ public class LeagueTests : GameTestBase
 
 		elite._enterButton.GetComponent<UIButton>().Tap();
 		StoreScene.Wait();
-		Assert.Equal("You need 10 more gems. Buy item_GemPack?", StoreScene.Popup._msgLabel.Text);
+		Assert.Equal("You need 10 more gems. Buy Gem Pack?", StoreScene.Popup._msgLabel.Text);
 		StoreScene.Popup._buttonTwo.Tap();
 		StoreScene.Wait();
 		Assert.Equal("LEAGUE_MENU", Application.loadedLevelName);
@@ -306,7 +306,7 @@ public class LeagueTests : GameTestBase
 		Assert.Equal(2, profile.CurrentHardCurrency);
 		Assert.Equal(1, Leagues.CurrentTournamentSetIndex);
 		EngineHost.Tick(Frame);
-		Assert.Equal("enemy_Varro", EnemySelectionScene.Text("EnemyName"));
+		Assert.Equal("Varro", EnemySelectionScene.Text("EnemyName"));
 		Assert.Equal("Fight 1 of 1", EnemySelectionScene.Text("Progression"));
 	}
 

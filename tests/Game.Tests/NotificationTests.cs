@@ -23,7 +23,7 @@ public class NotificationTests : GameTestBase
 		Assert.True(CPushNotification.Enabled);
 		Assert.Equal(2, CLocalNotification.Scheduled.Count);
 		Assert.Equal(48 * 3600, CLocalNotification.Scheduled[0].SecondsFromNow);
-		Assert.Equal("localNotificationMessage", CLocalNotification.Scheduled[0].Message);
+		Assert.Equal("The arena awaits you, gladiator!", CLocalNotification.Scheduled[0].Message);
 		Assert.InRange(CLocalNotification.Scheduled[1].SecondsFromNow, 3 * 3600 - 5, 3 * 3600);
 		Assert.Equal("TournamentReady", CLocalNotification.Scheduled[1].Message);
 

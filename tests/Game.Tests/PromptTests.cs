@@ -68,10 +68,10 @@ public class PromptTests : GameTestBase
 
 		game.GotoState(GameManager.State.LEAGUE_MENU);
 		EngineHost.Tick(Frame, 12);
-		Assert.Equal("HavingFun", CurrentPopup._titleLabel.Text);
+		Assert.Equal("Having fun?", CurrentPopup._titleLabel.Text);
 		CurrentPopup._buttonOne.Tap();
 		EngineHost.Tick(Frame, 75);
-		Assert.Equal("ZenmetorCreditsAwarded", CurrentPopup._titleLabel.Text);
+		Assert.Equal("Gems awarded", CurrentPopup._titleLabel.Text);
 
 		game = RestartGame();
 		Assert.Equal(hardCurrency + 5, game.PlayerProfile.CurrentHardCurrency);

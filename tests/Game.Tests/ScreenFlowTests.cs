@@ -39,7 +39,11 @@ public class ScreenFlowTests : GameTestBase
 
 		game.GotoState(GameManager.State.PLAYER_STATS);
 
-		Assert.StartsWith("Tip", loadingTip._tipTitle.Text);
-		Assert.StartsWith("Tip", loadingTip._tipText.Text);
+		// One of the TipManager's tips, title and text from the strings table.
+		Assert.Contains(loadingTip._tipTitle.Text + ": " + loadingTip._tipText.Text, new[]
+		{
+			"Block: Hold the block button to stop the enemy's attacks.",
+			"Dodge: Dodge as the enemy swings and strike back while it is open."
+		});
 	}
 }

@@ -93,7 +93,7 @@ public class StoreTests : GameTestBase
 
 		StoreScene.Card("BronzeHelmet").BtnBuy.Tap();
 		StoreScene.Wait();
-		Assert.Equal("You need 3 more gems. Buy item_GemPack?", StoreScene.Popup._msgLabel.Text);
+		Assert.Equal("You need 3 more gems. Buy Gem Pack?", StoreScene.Popup._msgLabel.Text);
 		Confirm();
 
 		Assert.Equal("gladiator.gems20_cn", RemotePurchase.Instance.purchasingProduct);
@@ -116,7 +116,7 @@ public class StoreTests : GameTestBase
 		StoreScene.Card("BronzeHelmet").transform.Find("DetailButton").GetComponent<UIButton>().Tap();
 		StoreScene.Wait();
 		ItemCompareController compare = StoreScene.Window.GetComponent<ItemCompareController>();
-		Assert.Equal("item_LeatherHelmet", compare._equippedCardPivot.Find("ItemCard(Clone)/Name").GetComponent<SpriteText>().Text);
+		Assert.Equal("Leather Helmet", compare._equippedCardPivot.Find("ItemCard(Clone)/Name").GetComponent<SpriteText>().Text);
 		compare.StoreCard.BtnBuy.Tap();
 		StoreScene.Wait();
 		Confirm();
