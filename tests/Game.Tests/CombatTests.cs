@@ -30,12 +30,8 @@ public class CombatTests : FightTestBase
 	public void SwipesHitTheOpenEnemyAndTheFinisherDealsItsBonus()
 	{
 		StartGameForFight();
-		// Worn as a buy leaves them: the store tutorial's sword, a helmet and an armor.
-		foreach (string itemId in new[] { "TutorialStoreItem", "BronzeHelmet", "ChainArmor" })
-		{
-			Game.PlayerProfile.AddItem(Game.ItemDatabase[itemId]);
-			Game.PlayerProfile.EquipItem((ItemEquippable)Game.ItemDatabase[itemId]);
-		}
+		// The store tutorial's sword, a helmet and an armor.
+		Wear(Game, "TutorialStoreItem", "BronzeHelmet", "ChainArmor");
 		EnterFight();
 		BlockTheCombo();
 		int finisher = 0;

@@ -38,6 +38,18 @@ public abstract class GameTestBase : IDisposable
 		return StartGame();
 	}
 
+	/// <summary>
+	/// Adds the items to the player's inventory and equips them, as a buy of each leaves them.
+	/// </summary>
+	protected static void Wear(GameManager game, params string[] itemIds)
+	{
+		foreach (string itemId in itemIds)
+		{
+			game.PlayerProfile.AddItem(game.ItemDatabase[itemId]);
+			game.PlayerProfile.EquipItem((ItemEquippable)game.ItemDatabase[itemId]);
+		}
+	}
+
 	protected string SaveFile
 	{
 		get { return Path.Combine(SaveFolder, "Save.bin"); }

@@ -111,12 +111,8 @@ public class StatsTests : GameTestBase
 	public void ThePreviewWearsTheEquippedItemsAndTurnsOnlyWhileDragged()
 	{
 		_game = StoreTutorial.Skip(StartGame());
-		// Worn as a buy leaves them: the store tutorial's sword, a helmet and an armor.
-		foreach (string itemId in new[] { "TutorialStoreItem", "BronzeHelmet", "ChainArmor" })
-		{
-			Profile.AddItem(_game.ItemDatabase[itemId]);
-			Profile.EquipItem((ItemEquippable)_game.ItemDatabase[itemId]);
-		}
+		// The store tutorial's sword, a helmet and an armor.
+		Wear(_game, "TutorialStoreItem", "BronzeHelmet", "ChainArmor");
 		OpenStats(0);
 		Transform body = GameObject.Find("PlayerSpawner").transform.Find("ChainArmor(Clone)");
 		Assert.NotNull(body.Find("pos_helmet/BronzeHelmet(Clone)"));
