@@ -120,7 +120,7 @@ public class PopupControl : MonoBehaviour
         }
 
         // A cancel script wires the cancel button. Without one the button is hidden.
-        if (popupInfo.ButtonCancelScriptToInvoke != null)
+        if (popupInfo.ButtonCancelScriptToInvoke != null && _buttonCancel != null)
         {
             _buttonCancel.scriptWithMethodToInvoke = popupInfo.ButtonCancelScriptToInvoke;
             _buttonCancel.methodToInvoke = popupInfo.ButtonCancelMethodToInvoke;
@@ -140,7 +140,10 @@ public class PopupControl : MonoBehaviour
 
         // Buttons fill in order. One label shows button one alone and centred, two show buttons
         // one and two, and three show all. Labels should therefore be supplied from button one
-        // upward.
+        // upward. All three show again first, for a popup filled before with fewer labels.
+        SetButtonActiveState(_buttonOne, true);
+        SetButtonActiveState(_buttonTwo, true);
+        SetButtonActiveState(_buttonThree, true);
         switch (numButtons)
         {
             case 0:

@@ -110,9 +110,9 @@ public class PopupManager : MonoBehaviour
 			return true;
 		}
 
-		if(popupControl != null && popupControl._buttonTwo.methodToInvoke != null)
+		if(popupControl != null && popupControl._buttonTwo.methodToInvoke != null && popupControl._buttonTwo.scriptWithMethodToInvoke != null)
 		{
-			Invoke(popupControl._buttonTwo.methodToInvoke, 0);
+			popupControl._buttonTwo.scriptWithMethodToInvoke.Invoke(popupControl._buttonTwo.methodToInvoke, 0);
 
 			return true;
 		}
@@ -308,6 +308,8 @@ public class PopupManager : MonoBehaviour
 
 	public bool Loading{
 		get{
+			if(_currentPopup == null)
+				return false;
 			PopupControl popupControl = _currentPopup.GetComponent<PopupControl>();
 			return popupControl != null && popupControl._buttonOne == null;
 		}
@@ -323,14 +325,20 @@ public class PopupManager : MonoBehaviour
 		popInfo.SetTexts(string.Empty, infoText);
 		ShowPopup(popInfo);
 		
-		StartCoroutine(CloseInSec(time));
+		StartCoroutine(CloseInSec(time, _currentPopup));
 	}
 	
-	private IEnumerator CloseInSec(float time)
+	/// <summary>
+	/// Closes the given popup once its time is up and no newer popup sits over it.
+	/// </summary>
+	private IEnumerator CloseInSec(float time, GameObject popup)
 	{
 		yield return new WaitForSeconds(time);
 		
-		ClosePopup();
+		while(popup != null && popup != WindowManager.Instance.Window)
+			yield return null;
+		if(popup != null)
+			ClosePopup();
 	}
 	
 	public void ClosePopup()

@@ -429,7 +429,10 @@ public class StatsController : MonoBehaviour
     public void OnRotatePlayer(ref POINTER_INFO inf)
     {
         if (inf.evt == POINTER_INFO.INPUT_EVENT.PRESS)
+        {
             _rotatePlayer = true;
+            _oldX = Input.mousePosition.x;
+        }
     }
 	
 	public void OnOfferTap(ref POINTER_INFO inf)

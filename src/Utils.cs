@@ -20,13 +20,12 @@ public static class Utils {
         }
 		
 	/// <summary>
-	/// Reapplies the old world position as a local position, which keeps it unchanged only when the
-	/// new parent sits at the origin. Rotation and scale keep their old local values.
+	/// Position, rotation and scale keep their old local values under the new parent.
 	/// </summary>
 	public static void SetParent(this Transform transform, Transform parent)
 
     {
-        var position = transform.position;
+        var position = transform.localPosition;
 
         var rotation = transform.localRotation;
 

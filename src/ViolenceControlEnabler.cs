@@ -80,9 +80,8 @@ public class ViolenceControlEnabler : MonoBehaviour {
     private bool ConsistentColor(Color col)
     {
         int violencePrefs = PlayerPrefs.GetInt("ViolenceEnabled");
-        // A mismatch is only red while the pref is 1, or gray while it is 2. With the pref at 0 a
-        // gray colour is never reset.
-        if ((col == _redColor && violencePrefs == 1) || (col == _grayColor && violencePrefs == 2))
+        // A mismatch is red while the pref is 1, or gray while it is anything else, as in Awake.
+        if ((col == _redColor && violencePrefs == 1) || (col == _grayColor && violencePrefs != 1))
         {
             return false;
         }

@@ -118,7 +118,8 @@ public class WindowManager : UIPanelManager
 			wData.Z = currentBackZ;
 			_listWindows[i] = wData;
 			
-			SetTransitionZOrder(_listWindows[i].Panel, _listWindows[i].Z);
+			if(_listWindows[i].Panel != null)
+				SetTransitionZOrder(_listWindows[i].Panel, _listWindows[i].Z);
 			
 			_currentZ = currentBackZ;
 			
@@ -173,10 +174,12 @@ public class WindowManager : UIPanelManager
 			_windowPanel.AddTempTransitionDelegate(DestroyWindowOnDismissDelegate);
 
 			_windowPanel.StartTransition( SHOW_MODE.DismissForward ) ; // Outgoing transition
+		} else {
+			DestroyObject(_window);
 		}
 		
 		// The entry is removed at once while the panel object survives until its dismiss
-		// transition ends and the delegate destroys it.
+		// transition ends and the delegate destroys it; a window without a panel is destroyed at once.
 		_listWindows.RemoveAt(_listWindows.Count-1);
 		
 		if(_listWindows.Count > 0)
@@ -242,6 +245,7 @@ public class WindowManager : UIPanelManager
 		DisableCollider();
 
 		_listWindows.Clear();
+		_currentZ = _minRange;
 		_window = null;
 		_windowPanel = null;
 	}

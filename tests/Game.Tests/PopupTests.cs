@@ -84,6 +84,55 @@ public class PopupTests : GameTestBase
 		EngineHost.Tick(Frame, 45);
 
 		Assert.Null(WindowManager.Instance.Window);
+		Assert.False(PopupManager.Instance.Loading);
+	}
+
+	[Fact]
+	public void InfoPopupWaitsUnderANewerPopupThenCloses()
+	{
+		StartGame();
+
+		PopupManager.Instance.ShowInfoPopup("Saved", 2f);
+		EngineHost.Tick(Frame, 30);
+		PopupManager.Instance.ShowSimplePopup("Later", "Read me", PopupManager.PopupType.Small);
+		EngineHost.Tick(Frame, 45);
+		Assert.Equal("Later", CurrentPopup._titleLabel.Text);
+
+		CurrentPopup._buttonOne.Tap();
+		EngineHost.Tick(Frame, 24);
+
+		Assert.Null(WindowManager.Instance.Window);
+	}
+
+	[Fact]
+	public void APopupFilledAgainShowsAllItsNewButtons()
+	{
+		StartGame();
+		PopupManager.Instance.ShowSimplePopup("Note", "One button", PopupManager.PopupType.Small);
+		EngineHost.Tick(Frame, 12);
+
+		PopupInfo info = Info("Note");
+		info.ButtonOneLabel = "One";
+		info.ButtonTwoLabel = "Two";
+		info.ButtonThreeLabel = "Three";
+		CurrentPopup.SetInfo(info);
+
+		Assert.True(CurrentPopup._buttonTwo.gameObject.activeSelf && CurrentPopup._buttonThree.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ReparentingKeepsTheLocalPlaceUnderTheNewAnchor()
+	{
+		Transform oldAnchor = new GameObject("OldAnchor").transform;
+		oldAnchor.position = new Vector3(5, 0, 0);
+		Transform newAnchor = new GameObject("NewAnchor").transform;
+		newAnchor.position = new Vector3(0, 3, 0);
+		Transform icon = new GameObject("Icon").transform;
+
+		Utils.SetParent(icon, oldAnchor);
+		Utils.SetParent(icon, newAnchor);
+
+		Assert.Equal(newAnchor.position, icon.position);
 	}
 
 	[Fact]
@@ -139,5 +188,24 @@ public class PopupTests : GameTestBase
 		EngineHost.Tick(Frame, 24);
 
 		Assert.Equal("NewQueued", CurrentPopup._titleLabel.Text);
+	}
+
+	[Fact]
+	public void ClosedWindowsLeaveNeitherDepthNorObjectBehind()
+	{
+		StartGame();
+		for (int i = 1; i <= 8; i++)
+		{
+			WindowManager.Instance.CreatePopup(SmallPopup, Info("Popup" + i));
+		}
+		WindowManager.Instance.CloseAllWindows();
+		EngineHost.Tick(Frame, 12);
+		Assert.NotNull(WindowManager.Instance.CreatePopup(SmallPopup, Info("After")));
+
+		GameObject plain = WindowManager.Instance.CreateWindow(new GameObject("Plain"));
+		WindowManager.Instance.CloseWindow();
+		EngineHost.Tick(Frame, 12);
+
+		Assert.True(plain == null);
 	}
 }
