@@ -176,6 +176,9 @@ public class FilterController : MonoBehaviour {
 		
 		_filters[_indexTransition].Panel.StartTransition(UIPanelManager.SHOW_MODE.DISMISS);
 		
+		//when the first button panel is out, reset the feature icon
+		_filters[0].Panel.AddTempTransitionDelegate(OnFilterDismissDelegate);
+		
 		if (_filterBg) {
 			_filterBg.SetActiveRecursively(false);
 		}

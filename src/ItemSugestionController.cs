@@ -127,6 +127,9 @@ public static class ItemSugestionController
 		ItemEquippable bestOnStore = null;
 		bestOnStore = FindBestItemOnStore(ref selectedCandidates);
 		
+		// Nothing is suggested for a slot that the player owns nothing of or the store sells nothing of.
+		if(bestItemOwned == null || bestOnStore == null) return;
+		
 		recomendedItem = bestOnStore;
 		
 		recomendedItem = FindRecomendedItem(selectedCandidates,recomendedItem, bestItemOwned);

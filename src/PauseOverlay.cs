@@ -212,7 +212,7 @@ public class PauseOverlay : MonoBehaviour
                 ItemPotion itemPotion = storeData.ItemData as ItemPotion;
                 if (itemPotion != null)
                 {
-                    PopupManager.Instance.ShowSimplePopup(_remotePurchaseSuccessfulTitleTextId, _remotePurchaseSuccessfulTextId, PopupManager.PopupType.Small);                                
+                    PopupManager.Instance.ShowSimplePopup(_remotePurchaseSuccessfulTitleTextId, _remotePotionPurchaseSuccessfulTextId, PopupManager.PopupType.Small);                                
                     // EventUpdateInventory and EventUpdatePotionImages are invoked without a null
                     // check, so both must be assigned before a purchase can complete.
                     EventUpdateInventory(itemPotion);

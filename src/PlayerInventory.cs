@@ -110,9 +110,6 @@ public class PlayerInventory : IEnumerable<ItemInventory>
         
         // The id is added on every call, so buying twice lists it twice.
         _oneTimeConsumables.Add( itemId );
-        
-        // The instance is destroyed at once, yet the entry still references it as its ItemData.
-        UnityEngine.Object.Destroy( itemInstance );
     } 
 
     /// <summary>
@@ -238,11 +235,12 @@ public class PlayerInventory : IEnumerable<ItemInventory>
     }
 
     /// <summary>
-    /// Clears counts only; the one-time consumable list is kept.
+    /// Clears counts and the one-time consumable list.
     /// </summary>
     public void Reset()
     {
         _inventory = new Dictionary<string, ItemInventory>();
+        _oneTimeConsumables = new List<string>();
     }
 
     public void Save(SaveObject saveObject, SaveDocument document)
@@ -300,9 +298,8 @@ public class PlayerInventory : IEnumerable<ItemInventory>
                             { 
                                 StoreData sdCopy = sd.ShallowCopy();
                                 if( idSplit.Length == 3 ) sdCopy.AddIdSuffix( idSplit[2] );
-                                // Each call adds one, so a saved amount above one is restored as
-                                // one.
-                                AddItemOneTimeConsumable( sdCopy );
+                                // Each call adds one, so it is called once per saved unit.
+                                for( int n = 0; n < item.Amount; n++ ) AddItemOneTimeConsumable( sdCopy );
                                 break;
                             }
                         }

@@ -142,6 +142,7 @@ public class PlayerProfile
 		GWallet.GetBalance(out hc);
 		if (hc == _currentHardCurrency4Gwallet)
 			return false;
+		_currentHardCurrency4Gwallet = hc;
 		return true;
 	}
 
@@ -1018,7 +1019,7 @@ public class PlayerProfile
 
 	public void RevertCost(Cost cost, string desc)
 	{
-		AddHardCurrency(cost.HardCurrency);
+		AddHardCurrency(cost.HardCurrency, desc);
 		if (_currentSoftCurrency + cost.SoftCurrency >= 0)
 		{
 			_currentSoftCurrency = _currentSoftCurrency + cost.SoftCurrency;

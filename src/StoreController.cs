@@ -419,9 +419,7 @@ public class StoreController : MonoBehaviour
 		else if (Input.GetKeyUp(KeyCode.UpArrow) && _filterController.FilterActive)
 		{
 			_filterSeletedIndex--;
-			// Reaching index 0 already wraps to the last filter, so pressing up never selects the
-			// first filter.
-			if (_filterSeletedIndex <= 0)
+			if (_filterSeletedIndex < 0)
 			{
 				_filterSeletedIndex = _filterController._filters.Count() - 1;
 			}

@@ -98,6 +98,19 @@ public class PauseOptionsTests : FightTestBase
 	}
 
 	[Fact]
+	public void TheMiniStoreOpensForAPlayerWhoSoldTheirShield()
+	{
+		StartGameForFight();
+		Game.PlayerProfile.RemoveItem(Game.ItemDatabase["WoodenShield"].StoreData[0], true);
+		EnterFight();
+		CombatScene.Tap("buttonPause");
+		EngineHost.Tick(Frame, 2);
+
+		ItemCardController[] cards = CombatScene.Find(Overlay + "List").GetComponentsInChildren<ItemCardController>();
+		Assert.Contains(cards, c => c.StoreItemData.ItemData.Id == "HealthPotion");
+	}
+
+	[Fact]
 	public void EachOptionToggleIsKeptAcrossARestart()
 	{
 		StartFight();

@@ -193,4 +193,21 @@ public class StoreTests : GameTestBase
 
 		Assert.DoesNotContain("Mace", StoreScene.ShownItems());
 	}
+
+	[Fact]
+	public void ATakenGiftKeepsItsItemInTheInventoryAlsoAfterARestart()
+	{
+		_game = StoreTutorial.Skip(StartGame());
+		_game.GetComponent<TimedEventManager>().UpdateEvents(
+			"GIFT,g1,2000-01-01T00:00:00.0000000Z,2100-01-01T00:00:00.0000000Z,Mace", TimedEventManager.DataType.TXT);
+		_game.GotoStore(null, "Gift");
+		StoreScene.Wait(5f);
+
+		StoreScene.Card("Mace").BtnBuy.Tap();
+		StoreScene.Wait();
+
+		Assert.Equal("Mace", Profile.PlayerEquipment.Weapon.Id);
+		Assert.True(Profile.PlayerInventory["Mace^Gift^g1"].ItemData != null);
+		Assert.True(RestartGame().PlayerProfile.PlayerInventory["Mace^Gift^g1"].ItemData != null);
+	}
 }
