@@ -99,6 +99,9 @@ public class PlayerInventory : IEnumerable<ItemInventory>
         {
             item.Amount++;
             _inventory[ itemId ] = item;
+            
+            // The entry keeps its first copy, so this one is not needed.
+            UnityEngine.Object.Destroy( itemInstance );
         }
         else
         {
