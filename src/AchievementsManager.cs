@@ -59,7 +59,10 @@ public class AchievementsManager : MonoBehaviour
 
     public void OnDestroy()
     {
-        _instance = null;
+        if (_instance == this)
+        {
+            _instance = null;
+        }
     }
 
     #region SAVE/LOAD
@@ -481,19 +484,24 @@ public class AchievementsManager : MonoBehaviour
             int winsInTournamentWinHead = 0;
 
             ItemHelmet helmet = _playerProfile.GetItemEquipped(ItemEquippable.EquipType.Helmet) as ItemHelmet;
-            // The count is how many slots were visited up to and including the first empty slot
-            // that takes the new helmet. A helmet already in the list leaves the count at 0.
+            // A new helmet takes the first empty slot. The count is the slots filled: the distinct
+            // helmets won with, this one included.
             if (!_combatsWonHelmets.Contains(helmet.Id))
             {
                 for (int i = 0; i < _combatsWonHelmets.Count; i++)
                 {
-                    winsInTournamentWinHead++;
-
                     if (string.IsNullOrEmpty(_combatsWonHelmets[i]))
                     {
                         _combatsWonHelmets[i] = helmet.Id;
                         break;
                     }
+                }
+            }
+            for (int i = 0; i < _combatsWonHelmets.Count; i++)
+            {
+                if (!string.IsNullOrEmpty(_combatsWonHelmets[i]))
+                {
+                    winsInTournamentWinHead++;
                 }
             }
 

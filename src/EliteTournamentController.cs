@@ -114,8 +114,7 @@ public class EliteTournamentController : MonoBehaviour
             _scCard.transform.position = leftNode.position;
         }
 
-        // The text id field itself is assigned here, without a LocaleManager lookup.
-        _txtRewardScTitle.GetComponent<SpriteText>().Text = _rewardScTitle;
+        _txtRewardScTitle.GetComponent<SpriteText>().Text = LocaleManager.GetString(_rewardScTitle);
         _txtRewardSc.GetComponent<SpriteText>().Text = _tournament.TournamentReward.SoftCurrency.ToString();
     }
 
@@ -130,7 +129,7 @@ public class EliteTournamentController : MonoBehaviour
             _xpCard.transform.position = rightNode.position;
         }
         
-        _txtRewardXpTitle.GetComponent<SpriteText>().Text = _rewardXpTitle;
+        _txtRewardXpTitle.GetComponent<SpriteText>().Text = LocaleManager.GetString(_rewardXpTitle);
         _txtRewardXp.GetComponent<SpriteText>().Text = _tournament.TournamentReward.XP.ToString();
     }
 

@@ -471,8 +471,8 @@ public partial class LeagueManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts a fresh run of the chosen tournament. Only combat 0 of each tier is reset, matching
-    /// what Save stores. The selection is saved at once.
+    /// Starts a fresh run of the chosen tournament: every combat of every tier is reset. The
+    /// selection is saved at once.
     /// </summary>
     public void OnTournamentSelection(int tournamentIndex, int leagueIndex, int setIndex)
     {
@@ -490,7 +490,10 @@ public partial class LeagueManager : MonoBehaviour
         int tiersLength = _currentTournament.Tiers.Length;
         for (int i = 0; i < tiersLength; i++)
         {
-            _currentTournament.Tiers[i].Combats[0].Status = TournamentData.CombatData.CombatStatus.NONE;
+            foreach (TournamentData.CombatData combat in _currentTournament.Tiers[i].Combats)
+            {
+                combat.Status = TournamentData.CombatData.CombatStatus.NONE;
+            }
         }
 
         GameManager.Instance.SaveImmediately();
@@ -761,7 +764,10 @@ public partial class LeagueManager : MonoBehaviour
         for (int i = tierIndex; i <= desiredTier; i++)
         {
             TournamentData.Tier tierData = tournamentData.Tiers[i];
-            for (int j = combatIndex; j <= desiredTierCombat; j++)
+            // The current tier starts at the current combat and the target tier ends at the
+            // target combat; a tier between them is marked whole.
+            int lastCombat = (i == desiredTier) ? desiredTierCombat : tierData.Combats.Length - 1;
+            for (int j = (i == tierIndex) ? combatIndex : 0; j <= lastCombat; j++)
             {
                 TournamentData.CombatData combatData = tierData.Combats[j];
                 if ((i == desiredTier) && (j == desiredTierCombat))

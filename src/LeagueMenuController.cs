@@ -69,6 +69,10 @@ public class LeagueMenuController : MonoBehaviour {
     public void Init(LeagueData[] leagueData, int currentLeagueIndex, PlayerProfile playerProfile) {
 		_leagueData = leagueData;
 		_leagueIndex = currentLeagueIndex;
+		// Awake built the backgrounds before the index was known, showing the first league's.
+		SetBackGround(_currentBgIndex, false);
+		_currentBgIndex = _leagueIndex;
+		SetBackGround(_currentBgIndex, true);
 		_playerProfile = playerProfile;
 		_buyHelper = BuyHelperFactory.Instance.Create( BuyHelper.ScreenID.LeagueMenu );
 	}
@@ -308,6 +312,7 @@ public class LeagueMenuController : MonoBehaviour {
 		}
 		
 		Destroy(_comingSoon.GetComponent<MeshRenderer>());
+		_leaguePageScroll.AddItem(_comingSoon);
 		// This needs to be after the setup pages since they will be added to the list there
         _leaguePageScroll.AddItemSnappedDelegate(SnappedItem);
 		

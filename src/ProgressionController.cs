@@ -9,10 +9,16 @@ public class ProgressionController : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Builds one icon per tier, each time creating new ones without removing icons from an earlier
-	/// call.
+	/// Builds one icon per tier, in place of the icons of an earlier call.
 	/// </summary>
 	public void Show(TournamentData tournament){
+		if (_icons != null)
+		{
+			foreach (GameObject icon in _icons)
+			{
+				Destroy(icon);
+			}
+		}
 		int num = tournament.Tiers.Length;
 		_icons = new GameObject[num];
 		for(int i = 0; i < num; i++)
@@ -21,10 +27,10 @@ public class ProgressionController : MonoBehaviour {
 			Vector3 pos = transform.position;
 			float width = _icons[i].GetComponent<PackedSprite>().width * _icons[i].transform.localScale.x;
 			// Icons are centred on this transform: with width 10 and 3 tiers, totalWidth is 20 and
-			// x positions are -10, 0 and 10.
+			// x positions are -10, 0 and 10 from it.
 			float totalWidth = (width * num) - width;
 			float offsetX = totalWidth/2;
-			pos.x = (i * width) - offsetX;
+			pos.x += (i * width) - offsetX;
 			_icons[i].transform.position = pos;
 			_icons[i].transform.parent = this.transform;
 			// Only the first combat of each tier decides its icon; a tier with no combats throws

@@ -147,13 +147,12 @@ public static class SaveUtils
 	
 	public static SaveNumber SaveDateTime(DateTime dateTime)
 	{
-		return new SaveNumber(dateTime.Ticks);
+		return new SaveNumber(dateTime.ToUniversalTime().Ticks);
 	}
 	
 	public static DateTime LoadDateTime(SaveValue saveValue)
 	{
-		// Only ticks are stored, so the value always comes back as UTC. A local 10:00 saved this
-		// way loads as 10:00 UTC.
+		// The ticks are stored in UTC, so the value comes back as the same instant in UTC.
 		return new DateTime((long)saveValue, DateTimeKind.Utc);
 	}
 	

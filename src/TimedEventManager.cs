@@ -268,7 +268,7 @@ public class TimedEventManager : MonoBehaviour
                                         refCommands.Add(new TimedGlobalParam(type, id,
                                             initialDate,
                                             finalDate,
-                                            lineSplit[4], float.Parse(lineSplit[5])));
+                                            lineSplit[4], float.Parse(lineSplit[5], CultureInfo.InvariantCulture)));
                                     }
                                 }
                                 else

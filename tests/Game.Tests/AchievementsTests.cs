@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -50,6 +51,19 @@ public class AchievementsTests : FightTestBase
 
 		Assert.Contains("gc.achievImperialMaster", Unlocked);
 		Assert.DoesNotContain(GameCenterManager.ReportedAchievements, a => a.Key == "gc.achievFirstLeagueWinner");
+	}
+
+	[Fact]
+	public void DestroyingASecondCopyKeepsTheLiveManager()
+	{
+		StartGame();
+		AchievementsManager live = AchievementsManager.Instance;
+		GameObject copy = (GameObject)Object.Instantiate(Resources.Load("Managers/AchievementsManager"));
+		EngineHost.Tick(Frame);
+		Object.Destroy(copy);
+		EngineHost.Tick(Frame);
+
+		Assert.Same(live, AchievementsManager.Instance);
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -167,6 +168,23 @@ public class EventsTests : FightTestBase
 			Line("GLOBAL_MULTIPLYER", "DoubleXp", -1, 1, "XP,2"));
 
 		Assert.Equal(2f, game.PlayerProfile.GetXpMultiplier());
+	}
+
+	[Fact]
+	public void MultiplierIsReadTheSameWhateverTheDeviceCulture()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			GameManager game = StartGameWithEvents(Line("GLOBAL_MULTIPLYER", "MoreXp", -1, 1, "XP,2.5"));
+
+			Assert.Equal(2.5f, game.PlayerProfile.GetXpMultiplier());
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The LEAGUE_MENU scene as the tests build it (scenes are not written): "LeagueMenuController" with its
 /// "PageList", the arrows, and the game's page, row, button, label and elite-window prefabs under
-/// Resources/LeagueMenu; the league data is the game's league.
+/// Resources/LeagueMenu; the league data is the LeagueManager's leagues.
 /// </summary>
 public static class LeagueScene
 {
@@ -22,7 +22,7 @@ public static class LeagueScene
 		GameObject root = new GameObject("LeagueMenuController");
 		root.SetActive(false);
 		LeagueMenuController menu = root.AddComponent<LeagueMenuController>();
-		menu._leagueData = new[] { Resources.Load<LeagueData>("Leagues/League") };
+		menu._leagueData = GameObject.Find("LeagueManager").GetComponent<LeagueManager>().GetLeagues();
 		StoreScene.Part<UIScrollList>(root, "PageList");
 		menu._arrowRight = StoreScene.Part<MeshRenderer>(root, "ArrowRight").gameObject;
 		menu._arrowLeft = StoreScene.Part<MeshRenderer>(root, "ArrowLeft").gameObject;

@@ -203,6 +203,48 @@ public class LeagueTests : GameTestBase
 	}
 
 	[Fact]
+	public void ATierOfTwoCombatsIsPlayedWholeOnEveryRunAndSkippedWhole()
+	{
+		// The two-tier tournament's first tier gets a second combat.
+		_game = StoreTutorial.Skip(StartGame());
+		TournamentData.Tier first = Tournament(0, 1).Tiers[0];
+		first._combats = new[] { first.Combats[0], new TournamentData.CombatData() };
+		Leagues.OnTournamentSelection(1, 0, 0);
+		Leagues.OnCombatSelected(1);
+		Leagues.CombatVictory(true);
+		Leagues.OnCombatSelected(0);
+		Leagues.CombatVictory(true);
+		Assert.Equal(1, Leagues.CurrentTierIndex);
+
+		// A new run wins both again before the second tier.
+		Leagues.OnTournamentSelection(1, 0, 0);
+		Leagues.CombatVictory(true);
+		Assert.Equal(0, Leagues.CurrentTierIndex);
+
+		// From the first tier's second combat to the tournament's third, the second tier's first.
+		Leagues.OnCombatSelected(1);
+		Leagues.GoToTournamentCombat(3);
+		Assert.Equal(1, Leagues.CurrentTierIndex);
+		Assert.Equal(0, Leagues.CurrentCombatIndex);
+		Assert.Equal(TournamentData.CombatData.CombatStatus.INVICTUS, first.Combats[1].Status);
+	}
+
+	[Fact]
+	public void MenuOpenedInALaterLeagueShowsThatLeaguesBackground()
+	{
+		// A copy of the league, with the stats background as its menu's.
+		_game = StoreTutorial.Skip(StartGame());
+		LeagueData second = Object.Instantiate(Leagues.GetLeagues()[0]);
+		second._leagueMenuBackground = Resources.Load<GameObject>("Backgrounds/Stats");
+		Leagues._leagues = new[] { Leagues.GetLeagues()[0], second };
+		Leagues.OnTournamentSelection(1, 1, 0);
+		OpenLeagueMenu();
+		EngineHost.Tick(Frame, 3);
+
+		Assert.NotNull(GameObject.Find("StatsBackground(Clone)"));
+	}
+
+	[Fact]
 	public void LosingGoesBackToTheSameTiersEnemyAtFullHealthAndTheLossIsSaved()
 	{
 		OpenLeagueMenu();
@@ -289,6 +331,8 @@ public class LeagueTests : GameTestBase
 		StoreScene.Wait();
 		EliteTournamentController elite = Window.GetComponent<EliteTournamentController>();
 		Assert.Equal("Enter for 10 gems", elite._txtEnterEliteText.GetComponent<SpriteText>().Text);
+		Assert.Equal("Coins", elite._txtRewardScTitle.GetComponent<SpriteText>().Text);
+		Assert.Equal("XP", elite._txtRewardXpTitle.GetComponent<SpriteText>().Text);
 
 		elite._enterButton.GetComponent<UIButton>().Tap();
 		StoreScene.Wait();
@@ -383,5 +427,28 @@ public class LeagueTests : GameTestBase
 		Assert.Equal(1, readArray.Count);
 		Assert.Equal(3, (int)readArray[0]);
 		Assert.False(read.Root.Has("Empty"));
+	}
+
+	[Fact]
+	public void ALocalTimeSavedLoadsAsTheSameInstant()
+	{
+		string timeZone = System.Environment.GetEnvironmentVariable("TZ");
+		System.Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+		System.TimeZoneInfo.ClearCachedData();
+		try
+		{
+			System.DateTime local = new System.DateTime(2024, 6, 1, 10, 0, 0, System.DateTimeKind.Local);
+			SaveDocument document = new SaveDocument(1);
+			document.Root["Date"] = SaveUtils.SaveDateTime(local);
+
+			SaveDocument read = SaveDocument.FromRawBytes(document.ToRawBytes());
+
+			Assert.Equal(local.ToUniversalTime(), SaveUtils.LoadDateTime(read.Root["Date"]));
+		}
+		finally
+		{
+			System.Environment.SetEnvironmentVariable("TZ", timeZone);
+			System.TimeZoneInfo.ClearCachedData();
+		}
 	}
 }
