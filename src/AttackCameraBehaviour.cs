@@ -304,17 +304,18 @@ public class AttackCameraBehaviour : ICameraBehaviour
 
     /// <summary>
     /// Returns linearly to zero in a time proportional to the remaining distance, e.g. half the
-    /// distance takes half of _moveTime.
+    /// distance takes half of _moveTime; an offset still pulled back counts by its size.
     /// </summary>
     private void CreateFastBackAnimationCurve()
     {
         float val = Time.time;
 
-        _moveCurve = AnimationCurve.Linear(val, _currentDistance, val + _moveTime * (_currentDistance / _moveDistance), 0f);
+        _moveCurve = AnimationCurve.Linear(val, _currentDistance, val + _moveTime * (Mathf.Abs(_currentDistance) / _moveDistance), 0f);
     }
 
     public void StopBehaviour()
     {
         _active = false;
+        _processQueuedAngle = false;
     }
 }

@@ -132,7 +132,7 @@ public class CameraController : MonoBehaviour
         transform.LookAt( newEye );
 
         // Global and local tilts add together and roll the camera about its forward axis.
-        transform.RotateAroundLocal( transform.forward, GlobalTransform.Tilt + LocalTransform.Tilt );
+        transform.RotateAroundLocal( Vector3.forward, GlobalTransform.Tilt + LocalTransform.Tilt );
 
         // An Fov of zero means no FOV is set, and the camera keeps its current field of view.
         if ( GlobalTransform.Fov > 0 && _cameraComponent.fieldOfView != GlobalTransform.Fov )

@@ -144,8 +144,7 @@ public class CameraTransform : ScriptableObject
 
     public static CameraTransform Create( Transform transform, Vector3 eye, float fov )
     {
-        // Built with new rather than ScriptableObject.CreateInstance, which Clone uses.
-        CameraTransform cameraTransform = new CameraTransform();
+        CameraTransform cameraTransform = ScriptableObject.CreateInstance<CameraTransform>();
 
         cameraTransform.Init( transform, eye, fov );
 

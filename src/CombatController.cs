@@ -181,7 +181,8 @@ public class CombatController : MonoBehaviour
     /// <summary>
     /// This must run before Start, because Start uses the player and enemy objects and the data
     /// cached here. Both characters are made children of _combatPosition, which is moved to this
-    /// combat's placement, so they spawn at the arena spot.
+    /// combat's placement, with their prefab positions kept as offsets from it, so they spawn at the
+    /// arena spot.
     /// </summary>
     public void Init(PlayerProfile playerProfile, TournamentData.CombatData combatData, TournamentData tournament, RewardDecayFactor rewardDecayFactor, bool finishedStoreTutorial)
     {
@@ -207,8 +208,8 @@ public class CombatController : MonoBehaviour
         _player = UnityEngine.Object.Instantiate(this._playerPrefab) as GameObject;
         _enemy = UnityEngine.Object.Instantiate(this._enemyPrefab) as GameObject;
 
-        _player.transform.parent = _combatPosition;
-        _enemy.transform.parent = _combatPosition;
+        Utils.SetParent(_player.transform, _combatPosition);
+        Utils.SetParent(_enemy.transform, _combatPosition);
 
         this._tournament = tournament;
 
@@ -641,16 +642,15 @@ public class CombatController : MonoBehaviour
 
     #region EventHandlers
     /// <summary>
-    /// A potion button is enabled again once its cooldown timer reaches its maximum. The amount
-    /// check accepts zero, so an empty potion type can be enabled here too.
+    /// A potion button is enabled again once its cooldown timer reaches its maximum and the player
+    /// has at least one potion of its type.
     /// </summary>
     public void UpdatePotionImages()
     {
         float curTime = _playerController.PotionSystemWrapper.HealthPotionCurrentTimmer;
         float maxTime = _playerController.PotionSystemWrapper.HealthMaxTimmer;
         
-        // Start disables potions with an amount of 0 or less, but this check passes at exactly 0.
-        if (_playerConfig.ItemHealthPotion.Amount >= 0 && curTime >= maxTime)
+        if (_playerConfig.ItemHealthPotion.Amount > 0 && curTime >= maxTime)
         {
             _guiController.EnablePotion(true, PlayerPotionSystem.PotionTypes.Health);
         }
@@ -658,7 +658,7 @@ public class CombatController : MonoBehaviour
         curTime = _playerController.PotionSystemWrapper.AttackPowerPotionCurrentTimmer;
         maxTime = _playerController.PotionSystemWrapper.AttackPowerMaxTimmer;
         
-        if (_playerConfig.ItemAttackPotion.Amount >= 0 && curTime >= maxTime)
+        if (_playerConfig.ItemAttackPotion.Amount > 0 && curTime >= maxTime)
         {
             _guiController.EnablePotion(true, PlayerPotionSystem.PotionTypes.AttackPowerBuff);
         }
@@ -666,7 +666,7 @@ public class CombatController : MonoBehaviour
         curTime = _playerController.PotionSystemWrapper.StaminaPotionCurrentTimmer;
         maxTime = _playerController.PotionSystemWrapper.StaminaMaxTimmer;
         
-        if (_playerConfig.ItemStaminaPotion.Amount >= 0 && curTime >= maxTime)
+        if (_playerConfig.ItemStaminaPotion.Amount > 0 && curTime >= maxTime)
         {
             _guiController.EnablePotion(true, PlayerPotionSystem.PotionTypes.StaminaBuff);
         }
@@ -848,7 +848,10 @@ public class CombatController : MonoBehaviour
                 // therefore stands in for it, and its _isCombatStarted guard keeps the start event
                 // from firing twice.
                 this.StopCombatCoroutines();
-                this._cameraController.JumpToTransform(this._finalCamera);
+                if (this._finalCamera != null)
+                {
+                    this._cameraController.JumpToTransform(this._finalCamera);
+                }
 
                 this._guiController.HideCinematicsStrip();
                 this._playerController.ForceIdle();
@@ -870,10 +873,13 @@ public class CombatController : MonoBehaviour
     {
         this._stageTransition = true;
 
-        // StageCameraTo is read here with no null check. The null checks below guard only the
-        // cinematic and idle choices.
+        // StageCameraTo may be unset: the player's screen side and the camera are then left as
+        // they are.
         this._finalCamera = currentStageData.CameraAndLight.StageCameraTo;
-        this._playerController.PlayerScreenPosition = currentStageData.CameraAndLight.StageCameraTo.PlayerScreenPosition;
+        if (currentStageData.CameraAndLight.StageCameraTo != null)
+        {
+            this._playerController.PlayerScreenPosition = currentStageData.CameraAndLight.StageCameraTo.PlayerScreenPosition;
+        }
         this._directionalLight.transform.localEulerAngles = currentStageData.CameraAndLight.LightRotation;
 
         if (currentStage > 0)
@@ -898,8 +904,11 @@ public class CombatController : MonoBehaviour
 
         this._combatCameraController.ExecuteSpecialStop();
         // The camera first jumps to the from-camera. After HoldCameraTime it moves to the
-        // to-camera at CamSpeed.
-        this._cameraController.JumpToTransform(currentStageData.CameraAndLight.StageCameraFrom);
+        // to-camera at CamSpeed. An unset camera is skipped.
+        if (currentStageData.CameraAndLight.StageCameraFrom != null)
+        {
+            this._cameraController.JumpToTransform(currentStageData.CameraAndLight.StageCameraFrom);
+        }
 
         StartCoroutine(MoveToStageCombatCamera(currentStageData));
     }
@@ -907,7 +916,10 @@ public class CombatController : MonoBehaviour
     private IEnumerator MoveToStageCombatCamera(EnemyData.EnemyStageVariationData currentStageData)
     {
         yield return new WaitForSeconds(currentStageData.CameraAndLight.HoldCameraTime);
-        _cameraController.MoveToTransform(currentStageData.CameraAndLight.StageCameraTo, currentStageData.CameraAndLight.CamSpeed);
+        if (currentStageData.CameraAndLight.StageCameraTo != null)
+        {
+            _cameraController.MoveToTransform(currentStageData.CameraAndLight.StageCameraTo, currentStageData.CameraAndLight.CamSpeed);
+        }
     }
 
     /// <summary>

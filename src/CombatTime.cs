@@ -59,8 +59,12 @@ public class CombatTime : MonoBehaviour
 
     public void Pause()
     {
+        // A second Pause keeps the scale stored by the first.
+        if (!_paused)
+        {
+            _previousTimeScale = Time.timeScale;
+        }
         _paused = true;
-        _previousTimeScale = Time.timeScale;
         // The scale goes to 1, not 0, so engine time keeps running and only these deltas read as
         // paused.
         Time.timeScale = 1f;

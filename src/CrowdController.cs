@@ -98,7 +98,7 @@ public class CrowdController : UnityEngine.MonoBehaviour
 			{
 				if(_crowdStageClip != null)
 				{
-					SoundManager.Instance.PlayCrowdSound(_crowdStageClip[0]);
+					_chantSound = SoundManager.Instance.PlayCrowdSound(_crowdStageClip[0]);
 				}
 				_curTime = 0f;
 			}			

@@ -936,7 +936,7 @@ public class GuiController : MonoBehaviour {
 						_menuDropTimeOut = 0;
 						_dropTimmerSet = true;
 					}
-					else if (!_menuPotionHandled)
+					else if (_dropTimmerSet && !_menuPotionHandled)
 					{
 						_menuDropTimeOut += Time.deltaTime;
 						if ((_menuDropTimeOut > 0.1) && !_menuPotionHandled)
@@ -1317,9 +1317,10 @@ public class GuiController : MonoBehaviour {
 			HandlePotionMenu();
 		}
 
-		// The StaminaOut animation is started again every frame while stamina is out. It is
-		// stopped by BlockStaminaOut(false) or Restart.
-		if (_staminaOut)
+		// The StaminaOut animation is started again whenever the button is not animating while
+		// stamina is out, so BlockInProgress is not cut off. It is stopped by BlockStaminaOut(false)
+		// or Restart.
+		if (_staminaOut && !_blockButton.IsAnimating())
 		{
 			_blockButton.DoAnim("StaminaOut");
 		}

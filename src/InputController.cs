@@ -364,7 +364,7 @@ public class InputController : MonoBehaviour, IInputInterface
 
     public void onPotionUse(ref POINTER_INFO inf)
     {
-        checkInsideButton(_buttonSkip, ref inf);
+        checkInsideButton((UIButton)inf.targetObj, ref inf);
         //Potions only work if the potion menu is not pressed
         if(!containsInput(PossibleInputs.PotionMenu))
             if(inf.evt == POINTER_INFO.INPUT_EVENT.PRESS)
@@ -586,7 +586,8 @@ public class InputController : MonoBehaviour, IInputInterface
                             // while the GUI is visible. onPause and Pause reset it on each new
                             // press.
                             case PossibleInputs.Pause           : if(!_handledPause){ if(_guiController.GetVisible()) {_handledPause = true; ; _pauseFunction();}}break;
-                            case PossibleInputs.Skip            : _skipFunction();break;
+                            // Skip acts once, on release, in clearInput.
+                            case PossibleInputs.Skip            : break;
                             case PossibleInputs.PotionMenu      : playerInterface.HandlePotionMenu();break;
                         }
                     }

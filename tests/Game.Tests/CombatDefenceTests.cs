@@ -27,7 +27,10 @@ public class CombatDefenceTests : FightTestBase
 		StartGameForFight();
 		EnterIntro();
 		EngineHost.Tick(Frame, 3);
+		FlurryAgent.Events.Clear();
 		CombatScene.Tap("buttonSkip");
+		// One tap, one skip.
+		Assert.Single(FlurryAgent.Events, e => e.Name == "PLAYER_SKIP_CUTSCENE");
 		Assert.Equal(1, Starts);
 		Assert.False(Combat._stageTransition);
 		Assert.True(Combat.GuiControllerWrapper.GetVisible());
@@ -43,6 +46,21 @@ public class CombatDefenceTests : FightTestBase
 		Assert.False(Combat._stageTransition);
 		Assert.False(Combat.IsNotPaused());
 		Assert.True(CombatScene.Find("UICamera/PauseOverlay").activeSelf);
+	}
+
+	[Fact]
+	public void AStageWithoutATargetCameraStillPlaysItsIntroAndCanBeSkipped()
+	{
+		StartGameForFight();
+		Resources.Load<EnemyCameraAndLightData>("Enemies/Thrax/StageCamera").StageCameraTo = null;
+		EnterFight();
+
+		EnterIntro();
+		EngineHost.Tick(Frame, 3);
+		CombatScene.Tap("buttonSkip");
+		Assert.Equal(2, Starts);
+		Assert.False(Combat._stageTransition);
+		Assert.True(Combat.GuiControllerWrapper.GetVisible());
 	}
 
 	[Fact]
@@ -180,6 +198,28 @@ public class CombatDefenceTests : FightTestBase
 		EngineHost.Tick(Frame, 300);
 		Assert.Equal(0f, Player.AdditionalDamage);
 		Assert.False(staminaBuff);
+	}
+
+	[Fact]
+	public void ATouchWhileThePotionMenuShowsDropsItOnlyOnceItIsUp()
+	{
+		StartFight();
+		Animation menu = CombatScene.Find(CombatScene.Hud + "PotionObjects/PotionMenu").GetComponent<Animation>();
+		AnimationClip halfSecond = Resources.Load<AnimationClip>("Anims/UI/TextPop");
+		menu.AddClip(halfSecond, "Show");
+		menu.AddClip(halfSecond, "Hide");
+		CombatScene.Tap("buttonPotionMenu");
+		Assert.True(menu.IsPlaying("Show"));
+
+		// A tap off the menu while it shows: it stays up and drops 0.1 s after the Show ends.
+		CombatScene.Touch(TouchPhase.Began);
+		CombatScene.Touch(TouchPhase.Ended);
+		EngineHost.Tick(Frame, 4);
+		Assert.True(menu.IsPlaying("Show"));
+		Assert.True(CombatScene.Until(() => Combat.GuiControllerWrapper.IsMenuPotionUpAnimationOver(), 30));
+		EngineHost.Tick(Frame, 2);
+		Assert.False(menu.IsPlaying("Hide"));
+		Assert.True(CombatScene.Until(() => menu.IsPlaying("Hide"), 5));
 	}
 
 	/// <summary>

@@ -27,6 +27,22 @@ public class CombatTests : FightTestBase
 	}
 
 	[Fact]
+	public void TheFightersStandAtTheCombatsSpotAndTheCameraRollsAboutItsView()
+	{
+		StartGameForFight();
+		// A spot away from the origin, facing along x, and a combat camera with a tilt of 0.3 rad.
+		Transform spot = Leagues.GetCombatData().CombatPosition;
+		spot.position = new Vector3(10f, 0f, 4f);
+		spot.rotation = Quaternion.Euler(0f, 90f, 0f);
+		Resources.Load<CameraTransform>("Cameras/Combat").Tilt = 0.3f;
+		EnterFight();
+
+		Assert.Equal(spot.position, Player.transform.position);
+		// A roll leans the camera's right side out of the horizontal.
+		Assert.InRange(Mathf.Abs(CombatScene.Find("MainCamera").transform.right.y), 0.2f, 0.3f);
+	}
+
+	[Fact]
 	public void SwipesHitTheOpenEnemyAndTheFinisherDealsItsBonus()
 	{
 		StartGameForFight();

@@ -94,6 +94,10 @@ public class PauseOptionsTests : FightTestBase
 		Assert.Equal(50, Game.PlayerProfile.CurrentSoftCurrency);
 		Assert.Equal(1, Player.PotionSystemWrapper.HealthPotionQuantity);
 		Assert.Equal("1", CombatScene.Find(CombatScene.Hud + "PotionObjects/PotionMenu/HealthImage/Count").GetComponent<SpriteText>().Text);
+		// The bought type's button comes on; the types the player has none of stay off.
+		GuiController gui = Combat.GuiControllerWrapper;
+		Assert.True(gui._isHealthPotionEnabled);
+		Assert.False(gui._isAttackPowerPotionEnabled || gui._isStaminaPotionEnabled);
 		Assert.Equal("50", CombatScene.Find(Overlay + "SoftCurrency").GetComponent<SpriteText>().Text);
 	}
 
