@@ -29,7 +29,7 @@ public class EnemyStateBlock : EnemyController.EnemyState
 		{
 			_owner.AnimationWrapper.CrossFade(_blockStateData.AnimBlockStanceIn, _blockStateData.AnimStanceInTime, _crossFadeData.IdleToBlockTime);
 		}
-		else if (_fsm.PreviousState == _owner.StateBlock)
+		else if (_fsm.PreviousState == _owner.StateVulnerable)
 		{
 			_owner.AnimationWrapper.CrossFade(_blockStateData.AnimBlockStanceIn, _blockStateData.AnimStanceInTime, _crossFadeData.VulnerableToBlockTime);
 		}

@@ -66,9 +66,9 @@ public class EventListener : MonoBehaviour
             {
                 _soundController = this.gameObject.transform.root.gameObject.GetComponentInChildren<EnemySoundController>();
 
-                // Only the enemy reference is checked here; the sound controller lookup result is
-                // used as found.
-                if (_enemy != null)
+                // Voice variations need both the enemy (absent on the enemy selection's model) and
+                // the sound controller just looked up.
+                if (_enemy != null && _soundController != null)
                 {
                     _soundController.SetUpRandomVoiceSounds(_enemy.TotalStageVariations());
                 }

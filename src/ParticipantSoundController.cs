@@ -128,7 +128,7 @@ public class ParticipantSoundController : MonoBehaviour
 		if (name.Contains("VoiceOver"))
 		{
 			AudioClip[] clips = (AudioClip[])_randomVoices.ToArray(typeof(AudioClip));
-			ExecuteRandomClip(clips, _stagesToPlay);
+			ExecuteRandomClip(clips, ref _stagesToPlay);
 		}
 		if (name.Contains("Victory"))
 		{
@@ -136,13 +136,13 @@ public class ParticipantSoundController : MonoBehaviour
 		}
 	}
 	
-	private void ExecuteRandomClip(AudioClip[] clips, int stagesToPlay)
+	private void ExecuteRandomClip(AudioClip[] clips, ref int stagesToPlay)
 	{
 		int randomIndex = 0;
 		
 		if (stagesToPlay > 0)
 		{
-			randomIndex = Random.Range(0, clips.Length-1);
+			randomIndex = Random.Range(0, clips.Length);
 		}
 		else
 		{
@@ -153,7 +153,9 @@ public class ParticipantSoundController : MonoBehaviour
 		if (randomIndex < clips.Length)
 		{
 			SoundManager.Instance.PlaySoundEffect(clips[randomIndex]);
-			stagesToPlay--;
+			// Counts the stages left down to 0; from then on the first chosen clip plays.
+			if (stagesToPlay > 0)
+				stagesToPlay--;
 		}
     }
 

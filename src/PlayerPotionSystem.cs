@@ -308,13 +308,13 @@ public class PlayerPotionSystem {
 				{
 					if (!_tutorialOn)
 					{
-						// A potion already marked as used is not taken from the count, but the
-						// inventory item is still consumed.
+						// A potion already marked as used was taken from the stock when drunk, so
+						// neither the count nor the inventory item is consumed again.
 						if (!_attackPowerPotionStartUsed)
 						{
 							AttackPowerPotionQuantity--;
+							_playerInventory.ConsumeItemAttackPotion();
 						}
-						_playerInventory.ConsumeItemAttackPotion();
 					}
 					returnValue = _attackPowerPotionBenefit;
 					_attackPowerPotionCurrentTimmer = 0f;
@@ -324,8 +324,8 @@ public class PlayerPotionSystem {
 			case PotionTypes.StaminaBuff:
 				if ((StaminaPotionQuantity > 0 || startUsed)  && _staminaPotionCurrentTimmer >= _staminaPotionMaxTimmer || _tutorialOn)
 				{
-					// Unlike the attack potion, here the inventory is consumed only together with
-					// the count.
+					// As with the attack potion, the inventory is consumed only together with the
+					// count.
 					if (!_tutorialOn && !_staminaPotionStartUsed)
 					{
 						StaminaPotionQuantity--;

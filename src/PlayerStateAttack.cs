@@ -97,6 +97,7 @@ public class PlayerStateAttack : PlayerController.State
         _lastAttackSize = 0;
         _attackCounter = 0;
         _attackLinkCurTime = 0.0f;
+        _gestureHistory.Clear();
 
         _overrideCurTime = 0.0f;
         _overrideTime = 0.0f;
@@ -245,7 +246,7 @@ public class PlayerStateAttack : PlayerController.State
                             {
                                 _owner.EventScratch();
                             }
-                            _owner.Statistics.DamageDealt(realDamage);
+                            _owner.Statistics.DamageDealt(scratchDamage);
                             _owner.EffectsController.Scratch(_gestureData.angle, _gestureData.direction);
                             _owner.SoundController.OnScratch();
                             // A scratch breaks the combo, so the gesture history cannot complete a

@@ -31,6 +31,7 @@ public class PlayerStateBlock : PlayerController.State
 		_blockState = BlockStates.Start;
 		
 		_blockHoldCurTime = 0;
+		_blockHold = false;
 		
 		_isBlockActive = false;
 		_blockToleranceCurTime = 0;

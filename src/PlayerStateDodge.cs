@@ -34,6 +34,7 @@ public class PlayerStateDodge : PlayerController.State
 		_dodgeState = DodgeStates.Start;
 		
 		_dodgeHoldCurTime = 0;
+		_dodgeHold = false;
 		_dodgeOverrideCurTime = 0;
 		
 		_isDodgeActive = false;
@@ -286,13 +287,14 @@ public class PlayerStateDodge : PlayerController.State
 	
 	/// <summary>
 	/// Called when a hit lands mid-dodge. During Hold it starts the return right away. The return
-	/// clip plays only if nothing is playing; otherwise the state is just set to Out, and Update
-	/// will crossfade the return clip on its next tick.
+	/// clip plays at once if nothing is playing, and the state goes on to Finished; otherwise the
+	/// state is just set to Out, and Update will crossfade the return clip on its next tick.
 	/// </summary>
 	public override void InterruptDodge()
 	{
 		if (_dodgeState == DodgeStates.Hold)
 		{
+			_dodgeToleranceCurTime = 0;
 			_dodgeState = DodgeStates.Out;
 			_owner.CombatCamera.ExecuteDodgeBack();
 			
@@ -333,6 +335,7 @@ public class PlayerStateDodge : PlayerController.State
 				}
 				
 				_owner.AnimationUtil.Play(_animationClipName, _dodgeData.DodgeOutTime);
+				_dodgeState = DodgeStates.Finished;
 			}
 		}
 		

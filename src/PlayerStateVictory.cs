@@ -48,6 +48,7 @@ public class PlayerStateVictory : PlayerController.State
 			_owner.EventEnableButtons(false);
 		
 		_slowDown = false;
+		_slowDownCurtime = 0;
 		_slowDownTime = 0;
 		
 		_state = VictoryStates.In;

@@ -113,6 +113,32 @@ public class CombatDefenceTests : FightTestBase
 	}
 
 	[Fact]
+	public void AQuickDodgeAfterAHeldOneReturnsAfterTheShortPause()
+	{
+		StartFight();
+		BlockTheCombo();
+		// With the enemy open: a quick tap's dodge pauses 0.2 s before its return, a held one 0.6 s.
+		int quick = DodgeFrames(() => true);
+		Assert.True(DodgeFrames(() => PlayerAnim == "DodgeOut") > quick);
+		// The held press, let go only once the return had begun, leaves the next tap's dodge short.
+		Assert.Equal(quick, DodgeFrames(() => true));
+	}
+
+	/// <summary>
+	/// Frames from putting a finger on the left dodge, lifted once the condition holds, until the
+	/// return clip starts; then frames until idle.
+	/// </summary>
+	private int DodgeFrames(System.Func<bool> liftWhen)
+	{
+		int start = Time.frameCount;
+		CombatScene.Press("LeftButtonSet/buttonDodgeLeft", liftWhen, 60);
+		Assert.True(CombatScene.Until(() => PlayerAnim == "DodgeOut", 60));
+		int frames = Time.frameCount - start;
+		Assert.True(CombatScene.Until(() => PlayerAnim == "Idle", 30));
+		return frames;
+	}
+
+	[Fact]
 	public void ASwingInTheParryWindowParriesTheAttack()
 	{
 		StartFight();

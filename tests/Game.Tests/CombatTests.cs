@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -63,6 +64,52 @@ public class CombatTests : FightTestBase
 		Assert.Equal(3, finisher);
 		Assert.Equal(0f, EnemyHp);
 		Assert.True(Player.SpecialAttackPoints > points);
+	}
+
+	[Fact]
+	public void AChainLeftForABlockStartsAgainWithoutItsSwipes()
+	{
+		StartFight();
+		BlockTheCombo();
+		int finisher = 0;
+		Player.EventLastAttack += delegate(int size, int hits) { finisher = size; };
+		Strike(60f);
+		Strike(-60f);
+		EngineHost.Tick(Frame, 8);
+		CombatScene.Tap("LeftButtonSet/buttonBlock");
+		Assert.Equal("BlockIn", PlayerAnim);
+		Assert.True(CombatScene.Until(() => PlayerAnim == "Idle", 30));
+
+		// Right, left, then a block: the next right swipe opens a new chain, it is not the right, left, right finisher.
+		Strike(60f);
+		Assert.Equal(0, finisher);
+		Assert.Equal(15f, EnemyHp);
+	}
+
+	[Fact]
+	public void TheVoiceOversChosenForAFightAreEachPlayed()
+	{
+		StartGameForFight();
+		// Thrax's two stages choose both clips; the clips' VoiceOver event plays one of the chosen at random.
+		Leagues.GetCombatData().EnemyData.EnemyFightStyle.EnemySounds.VoiceOverSoundBank = new[] { new AudioClip { name = "VoiceA" }, new AudioClip { name = "VoiceB" } };
+		bool both = false;
+		for (int fight = 0; fight < 5 && !both; fight++)
+		{
+			EnterFight();
+			both = VoiceOver() != VoiceOver();
+		}
+		Assert.True(both);
+	}
+
+	/// <summary>
+	/// The enemy model's VoiceOver event, as a clip sends it; the voice-over clip it started.
+	/// </summary>
+	private string VoiceOver()
+	{
+		Enemy.EnemyModelSpawner.ModelInstance.SendMessage("PlayRandomSound", "VoiceOver");
+		AudioSource played = SoundManager.Instance.GetComponents<AudioSource>().First(s => s.isPlaying && s.clip.name.StartsWith("Voice"));
+		EngineHost.Tick(Frame);
+		return played.clip.name;
 	}
 
 	[Fact]

@@ -92,6 +92,14 @@ public abstract class FightTestBase : GameTestBase
 	{
 		get { return Enemy.AnimationWrapper.GetCurrentAnim().name; }
 	}
+
+	/// <summary>
+	/// The player's clip, null when none plays.
+	/// </summary>
+	protected string PlayerAnim
+	{
+		get { AnimationClip clip = Player.AnimationUtil.GetCurrentAnim(); return clip == null ? null : clip.name; }
+	}
 	#endregion
 
 	#region Moves
