@@ -173,8 +173,8 @@ public class PopupControl : MonoBehaviour
 
     private void CentralizeButton(UIButton button)
     {
-        // Popup 6 keeps its single button at its authored position.
-        if (PopupID == 6)
+        // The prestitial popup keeps its single button at its authored position.
+        if (PopupID == (int)PopupManager.PopupType.Presitial)
         {
             return;
         }
