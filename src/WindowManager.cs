@@ -289,9 +289,8 @@ public class WindowManager : UIPanelManager
 	/// </summary>
 	public GameObject CreatePopup(GameObject windowPrefab, PopupInfo info)
 	{
-		// IsShowing returns true when the name is not yet shown, so a second popup with the same
-		// title is refused with null.
-		if(!IsShowing(info.Title))
+		// A second popup with the same title as an open one is refused with null.
+		if(!IsNotShowing(info.Title))
 		{
 			return null;
 		}
@@ -331,7 +330,7 @@ public class WindowManager : UIPanelManager
 
 	public GameObject CreatePopup(GameObject windowPrefab)
 	{
-		if(!IsShowing(windowPrefab.name))
+		if(!IsNotShowing(windowPrefab.name))
 		{
 			return null;
 		}
@@ -369,7 +368,7 @@ public class WindowManager : UIPanelManager
 	/// True means no open window has this name; the name is the popup title, or the prefab name for
 	/// popups without info.
 	/// </summary>
-	private bool IsShowing(string popupName)
+	private bool IsNotShowing(string popupName)
 	{
 		foreach(WindowData item in _listWindows)
 		{
