@@ -199,7 +199,7 @@ public class CombatController : MonoBehaviour
         _playerProfile = playerProfile;
 
         _pauseOverlay = _pauseOverlayObject.GetComponent<PauseOverlay>();
-        _pauseOverlay.SetPlayerPorifle(_playerProfile);
+        _pauseOverlay.SetPlayerProfile(_playerProfile);
 
         _playerConfig = _playerProfile.PlayerConfig;
         _enemyData = combatData.EnemyData;

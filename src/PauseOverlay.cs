@@ -84,7 +84,7 @@ public class PauseOverlay : MonoBehaviour
         _UIList.EventFillData = FillCardData;
         _UIList.EventFreeData = FreeCardData;
 
-        // _suggestedItens is only created in InitMiniStore, so SetPlayerPorifle must run before
+        // _suggestedItens is only created in InitMiniStore, so SetPlayerProfile must run before
         // Awake or this Count read has no list to read.
         _UIList.Init(_suggestedItens.Count);
 
@@ -152,14 +152,14 @@ public class PauseOverlay : MonoBehaviour
         ItemSugestionController.GetPotionSugestion(ref _suggestedItens, PlayerPotionSystem.PotionTypes.AttackPowerBuff, false);
         ItemSugestionController.GetPotionSugestion(ref _suggestedItens, PlayerPotionSystem.PotionTypes.StaminaBuff, false);
         ItemSugestionController.GetPotionPackSugestion(ref _suggestedItens, false);
-        // Needs _mainPlayerProfile, which SetPlayerPorifle assigns just before calling
+        // Needs _mainPlayerProfile, which SetPlayerProfile assigns just before calling
         // InitMiniStore.
         ItemSugestionController.GetAllSuggestedItens(ref _suggestedItens, _mainPlayerProfile, false);
 
         FillCurrencyValues();
     }
 
-    public void SetPlayerPorifle(PlayerProfile profile)
+    public void SetPlayerProfile(PlayerProfile profile)
     {
         _mainPlayerProfile = profile;
         InitMiniStore();
