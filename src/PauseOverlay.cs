@@ -263,20 +263,20 @@ public class PauseOverlay : MonoBehaviour
         // Only buttons found under this object at call time are toggled; GetComponentsInChildren
         // skips inactive children, so EnableAllButtons can only reach buttons that are already
         // active.
-        UIButton[] child = gameObject.GetComponentsInChildren<UIButton>();
-        for (int i = 0; i < child.Length; i++)
+        UIButton[] buttons = gameObject.GetComponentsInChildren<UIButton>();
+        for (int i = 0; i < buttons.Length; i++)
         {
-            child[i].gameObject.SetActiveRecursively(true);
+            buttons[i].gameObject.SetActiveRecursively(true);
         }
         _blockPurchase = false;
     }
 
     private void DisableAllButtons()
     {
-        UIButton[] child = gameObject.GetComponentsInChildren<UIButton>();
-        for (int i = 0; i < child.Length; i++)
+        UIButton[] buttons = gameObject.GetComponentsInChildren<UIButton>();
+        for (int i = 0; i < buttons.Length; i++)
         {
-            child[i].gameObject.SetActiveRecursively(false);
+            buttons[i].gameObject.SetActiveRecursively(false);
         }
         _blockPurchase = true;
     }  
