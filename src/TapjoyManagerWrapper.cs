@@ -85,9 +85,9 @@ public class TapjoyManagerWrapper : MonoBehaviour {
 				_receivedPoints = points;
 				
 				// Refreshes the store display only if a StoreController is present in the scene.
-				GameObject gosc = GameObject.Find("StoreController");
-				if (gosc != null && gosc.GetComponent<StoreController>()) {
-					StoreController sc = gosc.GetComponent<StoreController>();
+				GameObject storeObject = GameObject.Find("StoreController");
+				if (storeObject != null && storeObject.GetComponent<StoreController>()) {
+					StoreController sc = storeObject.GetComponent<StoreController>();
 					sc.PlayerStatsChanged();
 				}
 			}
