@@ -87,8 +87,7 @@ public class TapjoyManagerWrapper : MonoBehaviour {
 				// Refreshes the store display only if a StoreController is present in the scene.
 				GameObject storeObject = GameObject.Find("StoreController");
 				if (storeObject != null && storeObject.GetComponent<StoreController>()) {
-					StoreController sc = storeObject.GetComponent<StoreController>();
-					sc.PlayerStatsChanged();
+					storeObject.GetComponent<StoreController>().PlayerStatsChanged();
 				}
 			}
 		}
