@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-#if !NETFX_CORE
-#endif
 using System;
 
 /// <summary>
