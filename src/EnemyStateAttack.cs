@@ -344,7 +344,7 @@ public class EnemyStateAttack : EnemyController.EnemyState
 	/// </summary>
 	public void ProcessAttackStanceIn()
 	{
-		float currentAttackTime = _attackStateData.AttackStanceInTime - _crossFadeData.AttackStanceInToAttackTime;
+		float attackStartTime = _attackStateData.AttackStanceInTime - _crossFadeData.AttackStanceInToAttackTime;
 		float crossFadeTime = 0f;
 		if (_fsm.PreviousState == _owner.StateIdle)
 		{
@@ -357,12 +357,12 @@ public class EnemyStateAttack : EnemyController.EnemyState
 		// If the time remaining in the current animation is smaller than the crossfade time
 		// we have to force the next animation to start so that it's completed by the time
 		// the crossfade ends.
-		if (currentAttackTime < crossFadeTime)
+		if (attackStartTime < crossFadeTime)
 		{
-			currentAttackTime = crossFadeTime;
+			attackStartTime = crossFadeTime;
 		}
 		if (!_owner.AnimationWrapper.IsPlaying() || 
-			_owner.AnimationWrapper.GetNormalizedTime(_attackStateData.AnimAttackStanceIn) * _attackStateData.AttackStanceInTime > currentAttackTime)
+			_owner.AnimationWrapper.GetNormalizedTime(_attackStateData.AnimAttackStanceIn) * _attackStateData.AttackStanceInTime > attackStartTime)
 		{
 			_attackStanceIn = false;
 			_attackStart = true;

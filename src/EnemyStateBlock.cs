@@ -112,11 +112,11 @@ public class EnemyStateBlock : EnemyController.EnemyState
             // Attack starts this many seconds before the stance-out clip ends, but never earlier
             // than the crossfade into it; e.g. 1.0 clip, 0.3 crossfade to attack and 0.2 crossfade
             // in gives 0.7.
-            float normalizedTimeAttackState = _blockStateData.AnimStanceOutTime - _crossFadeData.BlockToAttackTime;
-            if (normalizedTimeAttackState < _crossFadeData.BlockIdleToBlockStanceOutTime) normalizedTimeAttackState = _crossFadeData.BlockIdleToBlockStanceOutTime;
+            float attackStartTime = _blockStateData.AnimStanceOutTime - _crossFadeData.BlockToAttackTime;
+            if (attackStartTime < _crossFadeData.BlockIdleToBlockStanceOutTime) attackStartTime = _crossFadeData.BlockIdleToBlockStanceOutTime;
 
             if (!_owner.AnimationWrapper.IsPlaying() ||
-                _owner.AnimationWrapper.GetCurrentTime(_blockStateData.AnimBlockStanceOut, _blockStateData.AnimStanceOutTime) > normalizedTimeAttackState)
+                _owner.AnimationWrapper.GetCurrentTime(_blockStateData.AnimBlockStanceOut, _blockStateData.AnimStanceOutTime) > attackStartTime)
             {
                 _blockStanceOut = false;
                 _fsm.SetNextState(_owner.StateAttack);

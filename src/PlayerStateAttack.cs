@@ -374,11 +374,11 @@ public class PlayerStateAttack : PlayerController.State
         // between overlapping combos.
         for (int i = 0; i < _attackData.AttackSequences.Length; i++)
         {
-            List<CombatEnums.Direction> stack = new List<CombatEnums.Direction>(_attackData.AttackSequences[i].Directions);
+            List<CombatEnums.Direction> sequence = new List<CombatEnums.Direction>(_attackData.AttackSequences[i].Directions);
 
-            if (ListSearch<CombatEnums.Direction>.Contains(_gestureHistory, stack))
+            if (ListSearch<CombatEnums.Direction>.Contains(_gestureHistory, sequence))
             {
-                _lastAttackSize = stack.Count;
+                _lastAttackSize = sequence.Count;
                 break;
             }
         }
