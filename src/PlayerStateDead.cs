@@ -9,7 +9,7 @@ public class PlayerStateDead : PlayerController.State {
 	private PlayerCombatData.DeadData _deadData;
 	private bool _processDead;
 
-    private float _crossfadeTime;
+    private float _crossfadeFactor;
 
 	private bool _bloodPool;
 
@@ -26,11 +26,11 @@ public class PlayerStateDead : PlayerController.State {
         if (_fsm.PreviousState == _owner.StateDodge)
 		{
 			_owner.StateDodge.InterruptDodge();
-			_crossfadeTime = 0.2f;
+			_crossfadeFactor = 0.2f;
 		}
 		else
 		{
-			_crossfadeTime = 0.1f;
+			_crossfadeFactor = 0.1f;
 		}
 
         if (_owner.EventEnableButtons != null)
@@ -44,7 +44,7 @@ public class PlayerStateDead : PlayerController.State {
             _owner.CombatCamera.ExecuteDamage(DamageCameraBehaiour.DamageConfig.PLAYER_LOW);
             // The blend time is a fraction of the death length, e.g. a 2 s death anim gives 0.2 s
             // blend, or 0.4 s after a dodge.
-            _owner.AnimationUtil.CrossFade(_deadData.DeathAnim, _deadData.DeathTime, _deadData.DeathTime * _crossfadeTime);
+            _owner.AnimationUtil.CrossFade(_deadData.DeathAnim, _deadData.DeathTime, _deadData.DeathTime * _crossfadeFactor);
 
             if (_owner.EventLost != null)
                 _owner.EventLost(_deadData.LostStageData[0]);

@@ -178,17 +178,17 @@ public class PlayerStatistics
 	}
 	
 	/// <summary>
-	/// Adds up the given level on each call, so repeated finishers build a total rather than a
+	/// Adds up the given size on each call, so repeated finishers build a total rather than a
 	/// count.
 	/// </summary>
-	public void LastAttackPerformed( int level )
+	public void LastAttackPerformed( int size )
 	{
-		_lastAttackPerfomed += level;
+		_lastAttackPerfomed += size;
 	}
 	
-	public void SpecialAttacksPerfomed( int size )
+	public void SpecialAttacksPerfomed( int level )
 	{
-		_specialAttacksPerformed += size;
+		_specialAttacksPerformed += level;
 	}
 	
 	public void BreakPerformed( bool successful )
