@@ -19,14 +19,14 @@ public class PlayerStateAttack : PlayerController.State
     /// </summary>
     private CombatEnums.AnimStages _attackState;
 
-    private AnimationClip[] _attackAnimNames;
+    private AnimationClip[] _attackAnims;
     private float[] _attackAnimLenghts;
 
-    private AnimationClip _attackBlockedAnimName;
+    private AnimationClip _attackBlockedAnim;
     private float _attackBlockedAnimLenght;
     private bool _attackBlocked;
 
-    private AnimationClip _attackParriedAnimName;
+    private AnimationClip _attackParriedAnim;
     private float _attackParriedAnimLenght;
 
     private int _attackCounter;
@@ -116,7 +116,7 @@ public class PlayerStateAttack : PlayerController.State
         _attackBlocked = false;
 
         // Backup all attack animations
-        _attackAnimNames = new AnimationClip[5];
+        _attackAnims = new AnimationClip[5];
         _attackAnimLenghts = new float[5];
         _attackState = CombatEnums.AnimStages.None;
     }
@@ -267,7 +267,7 @@ public class PlayerStateAttack : PlayerController.State
                             _attackBlocked = true;
                             // The block clip replaces the swing, and Finished stops the stage
                             // machine so the remaining stages never play.
-                            _owner.AnimationUtil.CrossFade(_attackBlockedAnimName, _attackBlockedAnimLenght, _attackBlockedAnimLenght * 0.01f);
+                            _owner.AnimationUtil.CrossFade(_attackBlockedAnim, _attackBlockedAnimLenght, _attackBlockedAnimLenght * 0.01f);
                             _attackState = CombatEnums.AnimStages.Finished;
                             _owner.ResetAttackQueue();
                             _owner.CombatCamera.ExecuteDamage(DamageCameraBehaiour.DamageConfig.ENEMY_BLOCK);
@@ -489,7 +489,7 @@ public class PlayerStateAttack : PlayerController.State
 
     public override void StartParry()
     {
-        _owner.AnimationUtil.Play(_attackParriedAnimName, _attackParriedAnimLenght);
+        _owner.AnimationUtil.Play(_attackParriedAnim, _attackParriedAnimLenght);
         // Jumping to Blend skips damage resolution, which only runs during Execution.
         _attackState = CombatEnums.AnimStages.Blend;
         _gestureHistory.Clear();
@@ -514,8 +514,8 @@ public class PlayerStateAttack : PlayerController.State
         if (_attackCounter == 1)
         {
             anims = CopyAttackData(data.direction, _attackData.FirstAttack, false);
-            _attackBlockedAnimName = anims.AnimBlock;
-            _attackParriedAnimName = anims.AnimParry;
+            _attackBlockedAnim = anims.AnimBlock;
+            _attackParriedAnim = anims.AnimParry;
         }
         else
         {
@@ -527,16 +527,16 @@ public class PlayerStateAttack : PlayerController.State
                 default:
                     {
                         anims = CopyAttackData(data.direction, _attackData.RegularAttack, false);
-                        _attackBlockedAnimName = anims.AnimBlock;
-                        _attackParriedAnimName = anims.AnimParry;
+                        _attackBlockedAnim = anims.AnimBlock;
+                        _attackParriedAnim = anims.AnimParry;
                         break;
                     }
             }
         }
-        _attackAnimNames[(int)CombatEnums.AnimStages.Preparation] = anims.AnimPreparation;
-        _attackAnimNames[(int)CombatEnums.AnimStages.Execution] = anims.AnimExecution;
-        _attackAnimNames[(int)CombatEnums.AnimStages.Overshoot] = anims.AnimOvershoot;
-        _attackAnimNames[(int)CombatEnums.AnimStages.Blend] = anims.AnimBlend;
+        _attackAnims[(int)CombatEnums.AnimStages.Preparation] = anims.AnimPreparation;
+        _attackAnims[(int)CombatEnums.AnimStages.Execution] = anims.AnimExecution;
+        _attackAnims[(int)CombatEnums.AnimStages.Overshoot] = anims.AnimOvershoot;
+        _attackAnims[(int)CombatEnums.AnimStages.Blend] = anims.AnimBlend;
     }
 
     private void UpdateAttackAnim()
@@ -550,7 +550,7 @@ public class PlayerStateAttack : PlayerController.State
                 index = (int)_attackState;
                 // Preparation blends in over half its length; for example a 1 s preparation fades
                 // over 0.5 s.
-                _owner.AnimationUtil.CrossFade(_attackAnimNames[index], _attackAnimLenghts[index], _attackAnimLenghts[index] * 0.5f);
+                _owner.AnimationUtil.CrossFade(_attackAnims[index], _attackAnimLenghts[index], _attackAnimLenghts[index] * 0.5f);
                 _owner.RaiseEventStartAttackPreparation();
                 break;
             case CombatEnums.AnimStages.Preparation:
@@ -558,7 +558,7 @@ public class PlayerStateAttack : PlayerController.State
                 {
                     _attackState = CombatEnums.AnimStages.Execution;
                     index = (int)_attackState;
-                    _owner.AnimationUtil.Play(_attackAnimNames[index], _attackAnimLenghts[index]);
+                    _owner.AnimationUtil.Play(_attackAnims[index], _attackAnimLenghts[index]);
                     _owner.RaiseEventStartAttackExecution();
                 }
                 
@@ -568,7 +568,7 @@ public class PlayerStateAttack : PlayerController.State
                 {
                     _attackState = CombatEnums.AnimStages.Overshoot;
                     index = (int)_attackState;
-                    _owner.AnimationUtil.Play(_attackAnimNames[index], _attackAnimLenghts[index]);
+                    _owner.AnimationUtil.Play(_attackAnims[index], _attackAnimLenghts[index]);
                     _owner.RaiseEventStartAttackOvershoot();
                 }
                 
@@ -578,7 +578,7 @@ public class PlayerStateAttack : PlayerController.State
                 {
                     _attackState = CombatEnums.AnimStages.Blend;
                     index = (int)_attackState;
-                    _owner.AnimationUtil.Play(_attackAnimNames[index], _attackAnimLenghts[index]);
+                    _owner.AnimationUtil.Play(_attackAnims[index], _attackAnimLenghts[index]);
                     _owner.RaiseEventStartAttackBlend();
                 }
                 

@@ -8,7 +8,7 @@ public class PlayerStateDamage : PlayerController.State
 	private PlayerCombatData.DamageData _damageData;
 	
 	private bool _wasDodging;
-	private AnimationClip _damageAnimName;
+	private AnimationClip _damageAnim;
 	
 	private bool[] _damageLevel;
 	
@@ -47,7 +47,7 @@ public class PlayerStateDamage : PlayerController.State
 	public override bool CanQueueAttack()
 	{
 		// An attack can be queued once the hit animation is half done.
-		if (_owner.AnimationUtil.GetNormalizedTime(_damageAnimName) >= 0.5f)
+		if (_owner.AnimationUtil.GetNormalizedTime(_damageAnim) >= 0.5f)
 			return true;
 		
 		return false;
@@ -82,34 +82,34 @@ public class PlayerStateDamage : PlayerController.State
 		switch (enemyAttack.AttackDir)
 		{
 		case CombatEnums.Direction.Up:
-			_damageAnimName = _damage.DamageUp;
+			_damageAnim = _damage.DamageUp;
 			break;
 		case CombatEnums.Direction.UpRight:
-			_damageAnimName = _damage.DamageUpLeft;
+			_damageAnim = _damage.DamageUpLeft;
 			break;
 		case CombatEnums.Direction.Right:
-			_damageAnimName = _damage.DamageLeft;
+			_damageAnim = _damage.DamageLeft;
 			break;
 		case CombatEnums.Direction.DownRight:
-			_damageAnimName = _damage.DamageDownLeft;
+			_damageAnim = _damage.DamageDownLeft;
 			break;
 		case CombatEnums.Direction.Down:
-			_damageAnimName = _damage.DamageDown;
+			_damageAnim = _damage.DamageDown;
 			break;
 		case CombatEnums.Direction.DownLeft:
-			_damageAnimName = _damage.DamageRight;
+			_damageAnim = _damage.DamageRight;
 			break;
 		case CombatEnums.Direction.Left:
-			_damageAnimName = _damage.DamageRight;
+			_damageAnim = _damage.DamageRight;
 			break;
 		case CombatEnums.Direction.UpLeft:
-			_damageAnimName = _damage.DamageUpRight;
+			_damageAnim = _damage.DamageUpRight;
 			break;
 		}
 		
 		// Stopping first lets the same clip restart from the beginning when hits repeat.
-		_owner.AnimationUtil.Stop(_damageAnimName);
-		_owner.AnimationUtil.CrossFade(_damageAnimName, _damage.DamageTime, _damage.DamageTime * _crossFadeFactor);
+		_owner.AnimationUtil.Stop(_damageAnim);
+		_owner.AnimationUtil.CrossFade(_damageAnim, _damage.DamageTime, _damage.DamageTime * _crossFadeFactor);
 		
 		SetDamageTexture();
 	}

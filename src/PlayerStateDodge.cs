@@ -79,7 +79,7 @@ public class PlayerStateDodge : PlayerController.State
 	
 	public override void Update()
 	{
-		AnimationClip _animationClipName = null;
+		AnimationClip _animationClip = null;
 		
 		float _cameraRotationDirectionAngle_L = -90.0f;
 		float _cameraRotationDirectionAngle_R = 90.0f;
@@ -93,15 +93,15 @@ public class PlayerStateDodge : PlayerController.State
 				switch (_owner.PlayerScreenPosition)
 				{
 				case CombatEnums.PlayerScreenPosition.Left:
-					_animationClipName = _dodgeData.DodgeShortLeftInAnim;
+					_animationClip = _dodgeData.DodgeShortLeftInAnim;
 					_owner.CombatCamera.ExecuteDodge(_cameraRotationDirectionAngle_L, DodgeCameraBehaviour.DodgeConfig.MOVE);
 					break;
 				case CombatEnums.PlayerScreenPosition.Right:
-					_animationClipName = _dodgeData.DodgeWideLeftInAnim;
+					_animationClip = _dodgeData.DodgeWideLeftInAnim;
 					_owner.CombatCamera.ExecuteDodge(_cameraRotationDirectionAngle_L, DodgeCameraBehaviour.DodgeConfig.ROTATE);
 					break;
 				case CombatEnums.PlayerScreenPosition.Center:
-					_animationClipName = _dodgeData.DodgeShortLeftInAnim;
+					_animationClip = _dodgeData.DodgeShortLeftInAnim;
 					_owner.CombatCamera.ExecuteDodge(_cameraRotationDirectionAngle_L, DodgeCameraBehaviour.DodgeConfig.MOVE);
 					break;
 				}
@@ -110,22 +110,22 @@ public class PlayerStateDodge : PlayerController.State
 				switch (_owner.PlayerScreenPosition)
 				{
 				case CombatEnums.PlayerScreenPosition.Left:
-					_animationClipName = _dodgeData.DodgeWideRightInAnim;
+					_animationClip = _dodgeData.DodgeWideRightInAnim;
 					_owner.CombatCamera.ExecuteDodge(_cameraRotationDirectionAngle_R, DodgeCameraBehaviour.DodgeConfig.ROTATE);
 					break;
 				case CombatEnums.PlayerScreenPosition.Right:
-					_animationClipName = _dodgeData.DodgeShortRightInAnim;
+					_animationClip = _dodgeData.DodgeShortRightInAnim;
 					_owner.CombatCamera.ExecuteDodge(_cameraRotationDirectionAngle_R, DodgeCameraBehaviour.DodgeConfig.MOVE);
 					break;
 				case CombatEnums.PlayerScreenPosition.Center:
-					_animationClipName = _dodgeData.DodgeShortRightInAnim;
+					_animationClip = _dodgeData.DodgeShortRightInAnim;
 					_owner.CombatCamera.ExecuteDodge(_cameraRotationDirectionAngle_R, DodgeCameraBehaviour.DodgeConfig.MOVE);
 					break;
 				}
 				break;
 			}
 			
-			_owner.AnimationUtil.CrossFade(_animationClipName, _dodgeData.DodgeInTime, _dodgeData.DodgeInTime * 0.5f);
+			_owner.AnimationUtil.CrossFade(_animationClip, _dodgeData.DodgeInTime, _dodgeData.DodgeInTime * 0.5f);
 			_dodgeState = DodgeStates.Hold;
 			
 			_owner.SoundController.OnDodge();
@@ -173,13 +173,13 @@ public class PlayerStateDodge : PlayerController.State
 				switch (_owner.PlayerScreenPosition)
 				{
 				case CombatEnums.PlayerScreenPosition.Left:
-					_animationClipName = _dodgeData.DodgeShortLeftOutAnim;
+					_animationClip = _dodgeData.DodgeShortLeftOutAnim;
 					break;
 				case CombatEnums.PlayerScreenPosition.Right:
-					_animationClipName = _dodgeData.DodgeWideLeftOutAnim;
+					_animationClip = _dodgeData.DodgeWideLeftOutAnim;
 					break;
 				case CombatEnums.PlayerScreenPosition.Center:
-					_animationClipName = _dodgeData.DodgeShortLeftOutAnim;
+					_animationClip = _dodgeData.DodgeShortLeftOutAnim;
 					break;
 				}
 				break;
@@ -187,20 +187,20 @@ public class PlayerStateDodge : PlayerController.State
 				switch (_owner.PlayerScreenPosition)
 				{
 				case CombatEnums.PlayerScreenPosition.Left:
-					_animationClipName = _dodgeData.DodgeWideRightOutAnim;
+					_animationClip = _dodgeData.DodgeWideRightOutAnim;
 					break;
 				case CombatEnums.PlayerScreenPosition.Right:
-					_animationClipName = _dodgeData.DodgeShortRightOutAnim;
+					_animationClip = _dodgeData.DodgeShortRightOutAnim;
 					break;
 				case CombatEnums.PlayerScreenPosition.Center:
-					_animationClipName = _dodgeData.DodgeShortRightOutAnim;
+					_animationClip = _dodgeData.DodgeShortRightOutAnim;
 					break;
 				}
 				break;
 			}
 			
 			_owner.CombatCamera.ExecuteDodgeBack();
-			_owner.AnimationUtil.CrossFade(_animationClipName, _dodgeData.DodgeOutTime, _dodgeData.DodgeOutTime * 0.1f);
+			_owner.AnimationUtil.CrossFade(_animationClip, _dodgeData.DodgeOutTime, _dodgeData.DodgeOutTime * 0.1f);
 			_dodgeState = DodgeStates.Finished;
 			
 			break;
@@ -300,7 +300,7 @@ public class PlayerStateDodge : PlayerController.State
 			
 			if (_owner.AnimationUtil.IsPlaying() == false)
 			{
-				AnimationClip _animationClipName = null;
+				AnimationClip _animationClip = null;
 				
 				switch (_dodgeDirection)
 				{
@@ -308,13 +308,13 @@ public class PlayerStateDodge : PlayerController.State
 					switch (_owner.PlayerScreenPosition)
 					{
 					case CombatEnums.PlayerScreenPosition.Left:
-						_animationClipName = _dodgeData.DodgeShortLeftOutAnim;
+						_animationClip = _dodgeData.DodgeShortLeftOutAnim;
 						break;
 					case CombatEnums.PlayerScreenPosition.Right:
-						_animationClipName = _dodgeData.DodgeWideLeftOutAnim;
+						_animationClip = _dodgeData.DodgeWideLeftOutAnim;
 						break;
 					case CombatEnums.PlayerScreenPosition.Center:
-						_animationClipName = _dodgeData.DodgeShortLeftOutAnim;
+						_animationClip = _dodgeData.DodgeShortLeftOutAnim;
 						break;
 					}
 					break;
@@ -322,19 +322,19 @@ public class PlayerStateDodge : PlayerController.State
 					switch (_owner.PlayerScreenPosition)
 					{
 					case CombatEnums.PlayerScreenPosition.Left:
-						_animationClipName = _dodgeData.DodgeWideRightOutAnim;
+						_animationClip = _dodgeData.DodgeWideRightOutAnim;
 						break;
 					case CombatEnums.PlayerScreenPosition.Right:
-						_animationClipName = _dodgeData.DodgeShortRightOutAnim;
+						_animationClip = _dodgeData.DodgeShortRightOutAnim;
 						break;
 					case CombatEnums.PlayerScreenPosition.Center:
-						_animationClipName = _dodgeData.DodgeShortRightOutAnim;
+						_animationClip = _dodgeData.DodgeShortRightOutAnim;
 						break;
 					}
 					break;
 				}
 				
-				_owner.AnimationUtil.Play(_animationClipName, _dodgeData.DodgeOutTime);
+				_owner.AnimationUtil.Play(_animationClip, _dodgeData.DodgeOutTime);
 				_dodgeState = DodgeStates.Finished;
 			}
 		}
