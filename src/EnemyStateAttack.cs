@@ -479,14 +479,14 @@ public class EnemyStateAttack : EnemyController.EnemyState
 						_attackDodgeSlowdownAll = true;
 						_attackDodgeSlowdownAllTimer = _attackStateData.AttackDodgeSlowdownAllTime;
 						Time.timeScale = _attackStateData.AttackDodgeSlowdownRate;
-						_playerAvoidancePercentage = (float)_playerAvoidanceCounter / (float)_comboData.ComboAttacks.Length;
+						_playerAvoidancePercentage = _playerAvoidanceCounter / (float)_comboData.ComboAttacks.Length;
 						_attackVulnerableDodge = true;
 						_owner.SoundController.OnSlowDown();
 					}
 
 					if (attackedResult == CombatEnums.AttackedResult.Block)
 					{
-						_playerAvoidancePercentage = (float)_playerAvoidanceCounter / (float)_comboData.ComboAttacks.Length;
+						_playerAvoidancePercentage = _playerAvoidanceCounter / (float)_comboData.ComboAttacks.Length;
 						_owner.StateVulnerable.SetVulnerableCause(CombatEnums.VulnerableCause.Block, _playerAvoidancePercentage);
 						_fsm.SetNextState(_owner.StateVulnerable);
 					}		

@@ -461,8 +461,7 @@ public class PlayerStateAttack : PlayerController.State
 
     private bool IsAttackAnimRunning()
     {
-        bool check = (_attackState == CombatEnums.AnimStages.None || _attackState == CombatEnums.AnimStages.Start || _attackState == CombatEnums.AnimStages.Finished);
-        return !check;
+        return !(_attackState == CombatEnums.AnimStages.None || _attackState == CombatEnums.AnimStages.Start || _attackState == CombatEnums.AnimStages.Finished);
     }
 
     /// <summary>
