@@ -101,7 +101,6 @@ public class PlayerStateAttack : PlayerController.State
 
         _overrideCurTime = 0.0f;
         _overrideTime = 0.0f;
-        // Sized 5 so the array can be indexed by the AnimStages stage values used below.
         _overrideCurTime = 0.0f;
 
         _applyDamageTime = 0.0f;
@@ -116,6 +115,7 @@ public class PlayerStateAttack : PlayerController.State
         _attackBlocked = false;
 
         // Backup all attack animations
+        // Sized 5 so the arrays can be indexed by the AnimStages stage values.
         _attackAnims = new AnimationClip[5];
         _attackAnimLenghts = new float[5];
         _attackState = CombatEnums.AnimStages.None;
