@@ -344,7 +344,7 @@ public class EnemyStateAttack : EnemyController.EnemyState
 	/// </summary>
 	public void ProcessAttackStanceIn()
 	{
-		float currentAttackTime = _attackStateData.AttackStanceInTime - _crossFadeData.AttackStanceInToAttackTime;
+		float attackStartTime = _attackStateData.AttackStanceInTime - _crossFadeData.AttackStanceInToAttackTime;
 		float crossFadeTime = 0f;
 		if (_fsm.PreviousState == _owner.StateIdle)
 		{
@@ -357,12 +357,12 @@ public class EnemyStateAttack : EnemyController.EnemyState
 		// If the time remaining in the current animation is smaller than the crossfade time
 		// we have to force the next animation to start so that it's completed by the time
 		// the crossfade ends.
-		if (currentAttackTime < crossFadeTime)
+		if (attackStartTime < crossFadeTime)
 		{
-			currentAttackTime = crossFadeTime;
+			attackStartTime = crossFadeTime;
 		}
 		if (!_owner.AnimationWrapper.IsPlaying() || 
-			_owner.AnimationWrapper.GetNormalizedTime(_attackStateData.AnimAttackStanceIn) * _attackStateData.AttackStanceInTime > currentAttackTime)
+			_owner.AnimationWrapper.GetNormalizedTime(_attackStateData.AnimAttackStanceIn) * _attackStateData.AttackStanceInTime > attackStartTime)
 		{
 			_attackStanceIn = false;
 			_attackStart = true;
@@ -479,14 +479,14 @@ public class EnemyStateAttack : EnemyController.EnemyState
 						_attackDodgeSlowdownAll = true;
 						_attackDodgeSlowdownAllTimer = _attackStateData.AttackDodgeSlowdownAllTime;
 						Time.timeScale = _attackStateData.AttackDodgeSlowdownRate;
-						_playerAvoidancePercentage = (float)_playerAvoidanceCounter / (float)_comboData.ComboAttacks.Length;
+						_playerAvoidancePercentage = _playerAvoidanceCounter / (float)_comboData.ComboAttacks.Length;
 						_attackVulnerableDodge = true;
 						_owner.SoundController.OnSlowDown();
 					}
 
 					if (attackedResult == CombatEnums.AttackedResult.Block)
 					{
-						_playerAvoidancePercentage = (float)_playerAvoidanceCounter / (float)_comboData.ComboAttacks.Length;
+						_playerAvoidancePercentage = _playerAvoidanceCounter / (float)_comboData.ComboAttacks.Length;
 						_owner.StateVulnerable.SetVulnerableCause(CombatEnums.VulnerableCause.Block, _playerAvoidancePercentage);
 						_fsm.SetNextState(_owner.StateVulnerable);
 					}		

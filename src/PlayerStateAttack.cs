@@ -19,14 +19,14 @@ public class PlayerStateAttack : PlayerController.State
     /// </summary>
     private CombatEnums.AnimStages _attackState;
 
-    private AnimationClip[] _attackAnimNames;
+    private AnimationClip[] _attackAnims;
     private float[] _attackAnimLenghts;
 
-    private AnimationClip _attackBlockedAnimName;
+    private AnimationClip _attackBlockedAnim;
     private float _attackBlockedAnimLenght;
     private bool _attackBlocked;
 
-    private AnimationClip _attackParriedAnimName;
+    private AnimationClip _attackParriedAnim;
     private float _attackParriedAnimLenght;
 
     private int _attackCounter;
@@ -101,7 +101,6 @@ public class PlayerStateAttack : PlayerController.State
 
         _overrideCurTime = 0.0f;
         _overrideTime = 0.0f;
-        // Sized 5 so the array can be indexed by the AnimStages stage values used below.
         _overrideCurTime = 0.0f;
 
         _applyDamageTime = 0.0f;
@@ -116,7 +115,8 @@ public class PlayerStateAttack : PlayerController.State
         _attackBlocked = false;
 
         // Backup all attack animations
-        _attackAnimNames = new AnimationClip[5];
+        // Sized 5 so the arrays can be indexed by the AnimStages stage values.
+        _attackAnims = new AnimationClip[5];
         _attackAnimLenghts = new float[5];
         _attackState = CombatEnums.AnimStages.None;
     }
@@ -267,7 +267,7 @@ public class PlayerStateAttack : PlayerController.State
                             _attackBlocked = true;
                             // The block clip replaces the swing, and Finished stops the stage
                             // machine so the remaining stages never play.
-                            _owner.AnimationUtil.CrossFade(_attackBlockedAnimName, _attackBlockedAnimLenght, _attackBlockedAnimLenght * 0.01f);
+                            _owner.AnimationUtil.CrossFade(_attackBlockedAnim, _attackBlockedAnimLenght, _attackBlockedAnimLenght * 0.01f);
                             _attackState = CombatEnums.AnimStages.Finished;
                             _owner.ResetAttackQueue();
                             _owner.CombatCamera.ExecuteDamage(DamageCameraBehaiour.DamageConfig.ENEMY_BLOCK);
@@ -374,11 +374,11 @@ public class PlayerStateAttack : PlayerController.State
         // between overlapping combos.
         for (int i = 0; i < _attackData.AttackSequences.Length; i++)
         {
-            List<CombatEnums.Direction> stack = new List<CombatEnums.Direction>(_attackData.AttackSequences[i].Directions);
+            List<CombatEnums.Direction> sequence = new List<CombatEnums.Direction>(_attackData.AttackSequences[i].Directions);
 
-            if (ListSearch<CombatEnums.Direction>.Contains(_gestureHistory, stack))
+            if (ListSearch<CombatEnums.Direction>.Contains(_gestureHistory, sequence))
             {
-                _lastAttackSize = stack.Count;
+                _lastAttackSize = sequence.Count;
                 break;
             }
         }
@@ -461,8 +461,7 @@ public class PlayerStateAttack : PlayerController.State
 
     private bool IsAttackAnimRunning()
     {
-        bool check = (_attackState == CombatEnums.AnimStages.None || _attackState == CombatEnums.AnimStages.Start || _attackState == CombatEnums.AnimStages.Finished);
-        return !check;
+        return !(_attackState == CombatEnums.AnimStages.None || _attackState == CombatEnums.AnimStages.Start || _attackState == CombatEnums.AnimStages.Finished);
     }
 
     /// <summary>
@@ -489,7 +488,7 @@ public class PlayerStateAttack : PlayerController.State
 
     public override void StartParry()
     {
-        _owner.AnimationUtil.Play(_attackParriedAnimName, _attackParriedAnimLenght);
+        _owner.AnimationUtil.Play(_attackParriedAnim, _attackParriedAnimLenght);
         // Jumping to Blend skips damage resolution, which only runs during Execution.
         _attackState = CombatEnums.AnimStages.Blend;
         _gestureHistory.Clear();
@@ -514,8 +513,8 @@ public class PlayerStateAttack : PlayerController.State
         if (_attackCounter == 1)
         {
             anims = CopyAttackData(data.direction, _attackData.FirstAttack, false);
-            _attackBlockedAnimName = anims.AnimBlock;
-            _attackParriedAnimName = anims.AnimParry;
+            _attackBlockedAnim = anims.AnimBlock;
+            _attackParriedAnim = anims.AnimParry;
         }
         else
         {
@@ -527,16 +526,16 @@ public class PlayerStateAttack : PlayerController.State
                 default:
                     {
                         anims = CopyAttackData(data.direction, _attackData.RegularAttack, false);
-                        _attackBlockedAnimName = anims.AnimBlock;
-                        _attackParriedAnimName = anims.AnimParry;
+                        _attackBlockedAnim = anims.AnimBlock;
+                        _attackParriedAnim = anims.AnimParry;
                         break;
                     }
             }
         }
-        _attackAnimNames[(int)CombatEnums.AnimStages.Preparation] = anims.AnimPreparation;
-        _attackAnimNames[(int)CombatEnums.AnimStages.Execution] = anims.AnimExecution;
-        _attackAnimNames[(int)CombatEnums.AnimStages.Overshoot] = anims.AnimOvershoot;
-        _attackAnimNames[(int)CombatEnums.AnimStages.Blend] = anims.AnimBlend;
+        _attackAnims[(int)CombatEnums.AnimStages.Preparation] = anims.AnimPreparation;
+        _attackAnims[(int)CombatEnums.AnimStages.Execution] = anims.AnimExecution;
+        _attackAnims[(int)CombatEnums.AnimStages.Overshoot] = anims.AnimOvershoot;
+        _attackAnims[(int)CombatEnums.AnimStages.Blend] = anims.AnimBlend;
     }
 
     private void UpdateAttackAnim()
@@ -550,7 +549,7 @@ public class PlayerStateAttack : PlayerController.State
                 index = (int)_attackState;
                 // Preparation blends in over half its length; for example a 1 s preparation fades
                 // over 0.5 s.
-                _owner.AnimationUtil.CrossFade(_attackAnimNames[index], _attackAnimLenghts[index], _attackAnimLenghts[index] * 0.5f);
+                _owner.AnimationUtil.CrossFade(_attackAnims[index], _attackAnimLenghts[index], _attackAnimLenghts[index] * 0.5f);
                 _owner.RaiseEventStartAttackPreparation();
                 break;
             case CombatEnums.AnimStages.Preparation:
@@ -558,7 +557,7 @@ public class PlayerStateAttack : PlayerController.State
                 {
                     _attackState = CombatEnums.AnimStages.Execution;
                     index = (int)_attackState;
-                    _owner.AnimationUtil.Play(_attackAnimNames[index], _attackAnimLenghts[index]);
+                    _owner.AnimationUtil.Play(_attackAnims[index], _attackAnimLenghts[index]);
                     _owner.RaiseEventStartAttackExecution();
                 }
                 
@@ -568,7 +567,7 @@ public class PlayerStateAttack : PlayerController.State
                 {
                     _attackState = CombatEnums.AnimStages.Overshoot;
                     index = (int)_attackState;
-                    _owner.AnimationUtil.Play(_attackAnimNames[index], _attackAnimLenghts[index]);
+                    _owner.AnimationUtil.Play(_attackAnims[index], _attackAnimLenghts[index]);
                     _owner.RaiseEventStartAttackOvershoot();
                 }
                 
@@ -578,7 +577,7 @@ public class PlayerStateAttack : PlayerController.State
                 {
                     _attackState = CombatEnums.AnimStages.Blend;
                     index = (int)_attackState;
-                    _owner.AnimationUtil.Play(_attackAnimNames[index], _attackAnimLenghts[index]);
+                    _owner.AnimationUtil.Play(_attackAnims[index], _attackAnimLenghts[index]);
                     _owner.RaiseEventStartAttackBlend();
                 }
                 
