@@ -208,8 +208,8 @@ public class CombatWindowController : MonoBehaviour
 					// The rewards are truncated per level and summed, so fractional multipliers
 					// can lose up to one point per level crossed.
 					_statsRewarded += (int)(_levelTable.Table[_level].AdditionalStatPoints * _playerProfile.GetStatsMultiplier());
-					_hardCurrencyRewarded += (int)((float)(_levelTable.Table[_level].LevelReward.HardCurrency
-						* _playerProfile.GetHcMultiplier()));
+					_hardCurrencyRewarded += (int)(_levelTable.Table[_level].LevelReward.HardCurrency
+						* _playerProfile.GetHcMultiplier());
 					// Sends the running totals for all levels crossed so far, not only this
 					// level's share.
 					FlurryManager.Instance.GameLevelUp(0, _hardCurrencyRewarded, 

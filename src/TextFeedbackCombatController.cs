@@ -343,7 +343,7 @@ public class TextFeedbackCombatController : MonoBehaviour
 
 			if (hitCount > 1f)
 			{
-				_hitCounter.SetText(string.Format(LocaleManager.GetString(_hitCounterTextId), (object)(hitCount)));
+				_hitCounter.SetText(string.Format(LocaleManager.GetString(_hitCounterTextId), hitCount));
 				_hitCounter.Show();
 
 				_hit.SetText(_hitsTextId);
@@ -358,7 +358,7 @@ public class TextFeedbackCombatController : MonoBehaviour
 		#if GENERATING_TEXT_FEEDBACKS
 		if (_enable)
 		{
-			Attack((float)hitCount, false);
+			Attack(hitCount, false);
 
 			string lastAttackId = string.Empty;
 			switch (lastAttackSize)
@@ -377,7 +377,7 @@ public class TextFeedbackCombatController : MonoBehaviour
 					break;
 			}
 
-			_lastAttack.SetText(string.Format(LocaleManager.GetString(lastAttackId), (object)(lastAttackSize)));
+			_lastAttack.SetText(string.Format(LocaleManager.GetString(lastAttackId), lastAttackSize));
 			_lastAttack.Show();
 		}
 		#endif
@@ -408,7 +408,7 @@ public class TextFeedbackCombatController : MonoBehaviour
 	public void Special (int specialLevel)
 	{
 		#if GENERATING_TEXT_FEEDBACKS
-		_special.SetText(string.Format(LocaleManager.GetString(_specialTextId), (object)(specialLevel)));
+		_special.SetText(string.Format(LocaleManager.GetString(_specialTextId), specialLevel));
 		_special.Show();
 		#endif
 	}
