@@ -223,21 +223,21 @@ public class AttackCameraBehaviour : ICameraBehaviour
     /// </summary>
     private void CreateAnimationCurve()
     {
-        float val = Time.time;
+        float startTime = Time.time;
 
-        AnimationCurve curveStart = AnimationCurve.EaseInOut(val, 0f, val + _moveBackTime, -_moveBackDistance);
+        AnimationCurve curveStart = AnimationCurve.EaseInOut(startTime, 0f, startTime + _moveBackTime, -_moveBackDistance);
 
-        val += _moveBackTime;
-        AnimationCurve curveMove = AnimationCurve.EaseInOut(val, -_moveBackDistance, val + _moveTime + _moveBackTime, _moveDistance);
+        startTime += _moveBackTime;
+        AnimationCurve curveMove = AnimationCurve.EaseInOut(startTime, -_moveBackDistance, startTime + _moveTime + _moveBackTime, _moveDistance);
                 
-        val += _moveTime + _moveBackTime;
-        AnimationCurve curveWait = AnimationCurve.Linear(val, _moveDistance, val + _waitTime, _moveDistance);
+        startTime += _moveTime + _moveBackTime;
+        AnimationCurve curveWait = AnimationCurve.Linear(startTime, _moveDistance, startTime + _waitTime, _moveDistance);
 
-        val += _waitTime;
-        AnimationCurve curveRelax = AnimationCurve.EaseInOut(val, _moveDistance, val + _moveTimeRelax + _moveBackTimeRelax, -_moveBackDistance);
+        startTime += _waitTime;
+        AnimationCurve curveRelax = AnimationCurve.EaseInOut(startTime, _moveDistance, startTime + _moveTimeRelax + _moveBackTimeRelax, -_moveBackDistance);
 
-        val += _moveTimeRelax + _moveBackTimeRelax;
-        AnimationCurve curveRelaxStop = AnimationCurve.EaseInOut(val, -_moveBackDistance, val + _moveBackTimeRelax, 0f);
+        startTime += _moveTimeRelax + _moveBackTimeRelax;
+        AnimationCurve curveRelaxStop = AnimationCurve.EaseInOut(startTime, -_moveBackDistance, startTime + _moveBackTimeRelax, 0f);
 
         _moveCurve = new AnimationCurve(curveStart.keys);
 
@@ -269,18 +269,18 @@ public class AttackCameraBehaviour : ICameraBehaviour
     /// </summary>
     private void CreateAnimationCurveReaction()
     {
-        float val = Time.time;
+        float startTime = Time.time;
                 
-        AnimationCurve curveMove = AnimationCurve.Linear(val, _currentDistance, val + _moveTime, _moveDistance);
+        AnimationCurve curveMove = AnimationCurve.Linear(startTime, _currentDistance, startTime + _moveTime, _moveDistance);
 
-        val += _moveTime;
-        AnimationCurve curveWait = AnimationCurve.Linear(val, _moveDistance, val + _waitTime, _moveDistance);
+        startTime += _moveTime;
+        AnimationCurve curveWait = AnimationCurve.Linear(startTime, _moveDistance, startTime + _waitTime, _moveDistance);
 
-        val += _waitTime;
-        AnimationCurve curveRelax = AnimationCurve.EaseInOut(val, _moveDistance, val + _moveTimeRelax + _moveBackTimeRelax, -_moveBackDistance);
+        startTime += _waitTime;
+        AnimationCurve curveRelax = AnimationCurve.EaseInOut(startTime, _moveDistance, startTime + _moveTimeRelax + _moveBackTimeRelax, -_moveBackDistance);
 
-        val += _moveTimeRelax + _moveBackTimeRelax;
-        AnimationCurve curveRelaxStop = AnimationCurve.EaseInOut(val, -_moveBackDistance, val + _moveBackTimeRelax, 0f);
+        startTime += _moveTimeRelax + _moveBackTimeRelax;
+        AnimationCurve curveRelaxStop = AnimationCurve.EaseInOut(startTime, -_moveBackDistance, startTime + _moveBackTimeRelax, 0f);
 
         _moveCurve = new AnimationCurve(curveMove.keys);
 
@@ -308,9 +308,9 @@ public class AttackCameraBehaviour : ICameraBehaviour
     /// </summary>
     private void CreateFastBackAnimationCurve()
     {
-        float val = Time.time;
+        float startTime = Time.time;
 
-        _moveCurve = AnimationCurve.Linear(val, _currentDistance, val + _moveTime * (Mathf.Abs(_currentDistance) / _moveDistance), 0f);
+        _moveCurve = AnimationCurve.Linear(startTime, _currentDistance, startTime + _moveTime * (Mathf.Abs(_currentDistance) / _moveDistance), 0f);
     }
 
     public void StopBehaviour()

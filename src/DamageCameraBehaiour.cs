@@ -31,19 +31,19 @@ public class DamageCameraBehaiour : ICameraBehaviour
     // Create Curves    
     public void CreateAnimationCurve()
     {
-        float val = Time.time;
+        float startTime = Time.time;
 
-        AnimationCurve curveMoveUpForward = AnimationCurve.EaseInOut(val, 0f, val + (_config.MoveUpTime / 2), _config.MoveUpDistance);
+        AnimationCurve curveMoveUpForward = AnimationCurve.EaseInOut(startTime, 0f, startTime + (_config.MoveUpTime / 2), _config.MoveUpDistance);
 
-        val += (_config.MoveUpTime / 2);
-        AnimationCurve curveMoveUpBack = AnimationCurve.EaseInOut(val, _config.MoveUpDistance, val + (_config.MoveUpTime / 2), 0f);
+        startTime += (_config.MoveUpTime / 2);
+        AnimationCurve curveMoveUpBack = AnimationCurve.EaseInOut(startTime, _config.MoveUpDistance, startTime + (_config.MoveUpTime / 2), 0f);
 
         
-        val = Time.time;
-        AnimationCurve curveMoveBackForward = AnimationCurve.EaseInOut(val, 0f, val + (_config.MoveBackTime / 2), -_config.MoveBackDistance);
+        startTime = Time.time;
+        AnimationCurve curveMoveBackForward = AnimationCurve.EaseInOut(startTime, 0f, startTime + (_config.MoveBackTime / 2), -_config.MoveBackDistance);
 
-        val += (_config.MoveBackTime / 2);
-        AnimationCurve curveMoveBackBack = AnimationCurve.EaseInOut(val, -_config.MoveBackDistance, val + (_config.MoveBackTime / 2), 0f);
+        startTime += (_config.MoveBackTime / 2);
+        AnimationCurve curveMoveBackBack = AnimationCurve.EaseInOut(startTime, -_config.MoveBackDistance, startTime + (_config.MoveBackTime / 2), 0f);
                 
         _lookAtCurve = new AnimationCurve(curveMoveUpForward.keys);
 
@@ -106,13 +106,13 @@ public class DamageCameraBehaiour : ICameraBehaviour
     { 
         if(!_active) return;
         
-        float val = _lookAtCurve.Evaluate(Time.time);
+        float offset = _lookAtCurve.Evaluate(Time.time);
         
-        localTransform.Eye += val * Vector3.up;
+        localTransform.Eye += offset * Vector3.up;
         
-        val = _positionCurve.Evaluate(Time.time);
+        offset = _positionCurve.Evaluate(Time.time);
 
-        localTransform.Position += val * Vector3.forward;
+        localTransform.Position += offset * Vector3.forward;
         
         // Ends only once both curves have passed their last key, since their durations can differ.
         if(Time.time > _lookAtCurve.keys[_lookAtCurve.length-1].time)

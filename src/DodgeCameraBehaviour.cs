@@ -136,7 +136,7 @@ public class DodgeCameraBehaviour : ICameraBehaviour
 
         if(_updateDodgeForward || _updateDodgeBackward)
         {
-            float val = 0f;
+            float offset = 0f;
 
             // Once a curve ends the offset is held at full distance until the back phase takes
             // over; after the back curve ends the offset is zero.
@@ -144,7 +144,7 @@ public class DodgeCameraBehaviour : ICameraBehaviour
             {
                 if(_updateDodgeForward)
                 {
-                    val = _config.Distance;
+                    offset = _config.Distance;
 
                     if(_updateDodgeBackward)
                     {
@@ -159,13 +159,13 @@ public class DodgeCameraBehaviour : ICameraBehaviour
             }
             else
             {
-                val = _curve.Evaluate(Time.time);
+                offset = _curve.Evaluate(Time.time);
             }
 
             float angleRad = _moveAngle * Mathf.Deg2Rad;
 
-            float valueX = val * Mathf.Sin(angleRad);
-            float valueY = val * Mathf.Cos(angleRad);
+            float valueX = offset * Mathf.Sin(angleRad);
+            float valueY = offset * Mathf.Cos(angleRad);
 
             Vector3 pos = localTransform.Position;
 
@@ -190,18 +190,18 @@ public class DodgeCameraBehaviour : ICameraBehaviour
 
     private void CreateAnimationCurveForward()
     {
-        float val = Time.time;
+        float startTime = Time.time;
 
-        AnimationCurve curveStart = AnimationCurve.EaseInOut(val, 0f, val + _config.DodgeTime, _config.Distance);
+        AnimationCurve curveStart = AnimationCurve.EaseInOut(startTime, 0f, startTime + _config.DodgeTime, _config.Distance);
 
         _curve = new AnimationCurve(curveStart.keys);
     }
 
     private void CreateAnimationCurveBackward()
     {
-        float val = Time.time;
+        float startTime = Time.time;
 
-        AnimationCurve curveBackward = AnimationCurve.EaseInOut(val, _config.Distance, val + _config.BackTime, 0f);
+        AnimationCurve curveBackward = AnimationCurve.EaseInOut(startTime, _config.Distance, startTime + _config.BackTime, 0f);
         
         _curve = new AnimationCurve(curveBackward.keys);
     }
