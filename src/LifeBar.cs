@@ -112,24 +112,24 @@ public class LifeBar : MonoBehaviour {
             // Stamina bars show a number only for a loss.
             if (amountToRemove > 0 || !isStamina)
             {
-                GameObject tmpTransform;
+                GameObject feedbackObject;
 
                 if (useBigTextFeedback)
                 {
-                    tmpTransform = Instantiate(_bigTextFeedBack, Vector3.zero, Quaternion.identity) as GameObject;
+                    feedbackObject = Instantiate(_bigTextFeedBack, Vector3.zero, Quaternion.identity) as GameObject;
                 }
                 else
                 {
-                    tmpTransform = Instantiate(_textFeedBack, Vector3.zero, Quaternion.identity) as GameObject;
+                    feedbackObject = Instantiate(_textFeedBack, Vector3.zero, Quaternion.identity) as GameObject;
                 }
 
-                tmpTransform.transform.parent = gameObject.transform;
-                tmpTransform.transform.localPosition = Vector3.zero;
-                tmpTransform.transform.localRotation = Quaternion.identity;
+                feedbackObject.transform.parent = gameObject.transform;
+                feedbackObject.transform.localPosition = Vector3.zero;
+                feedbackObject.transform.localRotation = Quaternion.identity;
 
                 if (_flipText)
                 {
-                    tmpTransform.transform.Rotate(0, 0, 180f);
+                    feedbackObject.transform.Rotate(0, 0, 180f);
                 }
 
                 // Zero or less is a gain. It is shown as "+n" in blue, placed at the midpoint of
@@ -138,11 +138,11 @@ public class LifeBar : MonoBehaviour {
                 {
                     Vector3[] yellowBarVertices = _myYellowBar.GetVertices();
 
-                    tmpTransform.transform.localPosition = (yellowBarVertices[2] + yellowBarVertices[3]) / 2f;
+                    feedbackObject.transform.localPosition = (yellowBarVertices[2] + yellowBarVertices[3]) / 2f;
 
                     amountToRemove *= -1;
-                    tmpTransform.GetComponentInChildren<TextFeedback>().SetText("+" + (int)amountToRemove);
-                    tmpTransform.GetComponentInChildren<TextFeedback>().GetComponent<SpriteText>().Color = Color.blue;
+                    feedbackObject.GetComponentInChildren<TextFeedback>().SetText("+" + (int)amountToRemove);
+                    feedbackObject.GetComponentInChildren<TextFeedback>().GetComponent<SpriteText>().Color = Color.blue;
                 }
                 else
                 {
@@ -156,13 +156,13 @@ public class LifeBar : MonoBehaviour {
                         barVertices = _myBar.GetVertices();
                     }
 
-                    tmpTransform.transform.localPosition = (barVertices[2] + barVertices[3]) / 2f;
-                    tmpTransform.GetComponentInChildren<TextFeedback>().SetText("-" + ((int)amountToRemove).ToString());
-                    tmpTransform.GetComponentInChildren<TextFeedback>().GetComponent<SpriteText>().Color = Color.red;
+                    feedbackObject.transform.localPosition = (barVertices[2] + barVertices[3]) / 2f;
+                    feedbackObject.GetComponentInChildren<TextFeedback>().SetText("-" + ((int)amountToRemove).ToString());
+                    feedbackObject.GetComponentInChildren<TextFeedback>().GetComponent<SpriteText>().Color = Color.red;
                 }
 
-                tmpTransform.GetComponentInChildren<TextFeedback>().Show();
-                tmpTransform.GetComponentInChildren<SpriteText>().renderCamera = GameObject.FindGameObjectWithTag("UICamera").GetComponent<Camera>();
+                feedbackObject.GetComponentInChildren<TextFeedback>().Show();
+                feedbackObject.GetComponentInChildren<SpriteText>().renderCamera = GameObject.FindGameObjectWithTag("UICamera").GetComponent<Camera>();
             }
 
             // The yellow bar drains at 0.7/0.3 × this fraction per second, so any hit drains in
