@@ -614,8 +614,8 @@ public class CombatController : MonoBehaviour
         // This maps the crowd factor onto 0..1 within the current min/max range. For example, with
         // min 0.5, max 2 and a factor of 1.25, the result is 0.5. If min equals max, the division
         // by zero gives NaN or Infinity here.
-        float colWidth = crowdMax - crowdMin;
-        rewardInfo.CrowdPerformanceFactor = (perfFactor - crowdMin) / colWidth;
+        float crowdRange = crowdMax - crowdMin;
+        rewardInfo.CrowdPerformanceFactor = (perfFactor - crowdMin) / crowdRange;
 
         perfFactor = _playerController.Statistics.GetBaseFactor(victory);
         
@@ -1080,9 +1080,9 @@ public class CombatController : MonoBehaviour
 
         // The last-combat test is repeated here and gives the same result as above, so the
         // tournament banner only shows when the tournament reward was paid.
-        int lastCombatIndex = this._tournament.Tiers.Length - 1;
-        bool lastCombat = this._tournament.Tiers[lastCombatIndex].Combats[0].Status == TournamentData.CombatData.CombatStatus.FINISHED
-                          || this._tournament.Tiers[lastCombatIndex].Combats[0].Status == TournamentData.CombatData.CombatStatus.INVICTUS;
+        int lastTierIndex = this._tournament.Tiers.Length - 1;
+        bool lastCombat = this._tournament.Tiers[lastTierIndex].Combats[0].Status == TournamentData.CombatData.CombatStatus.FINISHED
+                          || this._tournament.Tiers[lastTierIndex].Combats[0].Status == TournamentData.CombatData.CombatStatus.INVICTUS;
 
         if (lastCombat)
         {

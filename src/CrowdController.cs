@@ -159,12 +159,12 @@ public class CrowdController : UnityEngine.MonoBehaviour
 		}
 		// Rerolls until the value differs from the last one, so the same text is never shown twice
 		// in a row. The first call starts from -1, which any value 0..2 passes.
-		var aux = _lastTextFeedback;
-		while(_lastTextFeedback == aux)
+		var feedbackIndex = _lastTextFeedback;
+		while(_lastTextFeedback == feedbackIndex)
 		{
-			aux = UnityEngine.Random.Range(0, 3);
+			feedbackIndex = UnityEngine.Random.Range(0, 3);
 		}
-		_lastTextFeedback = aux;
+		_lastTextFeedback = feedbackIndex;
 		_textFeedbackCombatController.Crowd(_lastTextFeedback);
 		_animationTime = 0f;
 		_cooldownFinished = false;

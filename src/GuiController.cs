@@ -968,7 +968,7 @@ public class GuiController : MonoBehaviour {
 	{
 		if (previousPotionQuantity != quantity)
 		{
-			int num = Mathf.Min(_potionMax, quantity);
+			int shownQuantity = Mathf.Min(_potionMax, quantity);
 			
 			if (quantity > _potionMax)
 			{
@@ -976,7 +976,7 @@ public class GuiController : MonoBehaviour {
 			}
 			else
 			{
-				counter.Text = num.ToString();
+				counter.Text = shownQuantity.ToString();
 			}
 			
 			previousPotionQuantity = quantity;

@@ -120,7 +120,7 @@ public class SpecialAttackButtonController : MonoBehaviour {
             _barLevels[_barLevel].SetActiveRecursively(false);
             _barLevels[newLevel].SetActiveRecursively(true);
 
-            PackedSprite pk = _progressBar.filledLayers[0] as PackedSprite;
+            PackedSprite filledLayer = _progressBar.filledLayers[0] as PackedSprite;
             // Levels 0 and 1 share animation 0, and level n > 0 uses n - 1. For example, level 3
             // plays animation 2.
             int animId = newLevel;
@@ -128,7 +128,7 @@ public class SpecialAttackButtonController : MonoBehaviour {
             {
                 animId--;
             }
-            pk.PlayAnim(animId);
+            filledLayer.PlayAnim(animId);
 
             if (lvlUp)
             {
