@@ -289,8 +289,8 @@ public class CombatVictoryWindowController : CombatWindowController
 		_continueButton.AddInputDelegate(ContinueCombatResult);
 		_continueButton.controlIsEnabled = false;
 
-		StartCoroutine(AnimateSoftCurrency(0, 4));
-		StartCoroutine(AnimateXpBar(0, 4));
+		StartCoroutine(AnimateSoftCurrency(0, MAX_REWARD_SOURCES));
+		StartCoroutine(AnimateXpBar(0, MAX_REWARD_SOURCES));
 	}
 
 	private void SetupFansCount()
