@@ -20,8 +20,8 @@ public class CombatVictoryWindowController : CombatWindowController
 	private GameObject _resultTournamentWindow;
 
 	/// <summary>
-	/// Never assigned in this class, so the tournament window falls back to the no-item layout
-	/// unless a base class or caller sets it.
+	/// Taken from the victory data when the victory window opens; without an item the tournament
+	/// window falls back to the no-item layout.
 	/// </summary>
 	private ItemData 		_rewardedItem;
 	private ResultTournamentData _resultTournament;
