@@ -20,8 +20,8 @@ public class CombatVictoryWindowController : CombatWindowController
 	private GameObject _resultTournamentWindow;
 
 	/// <summary>
-	/// Never assigned in this class, so the tournament window falls back to the no-item layout
-	/// unless a base class or caller sets it.
+	/// Taken from the victory data when the victory window opens; without an item the tournament
+	/// window falls back to the no-item layout.
 	/// </summary>
 	private ItemData 		_rewardedItem;
 	private ResultTournamentData _resultTournament;
@@ -289,8 +289,8 @@ public class CombatVictoryWindowController : CombatWindowController
 		_continueButton.AddInputDelegate(ContinueCombatResult);
 		_continueButton.controlIsEnabled = false;
 
-		StartCoroutine(AnimateSoftCurrency(0, 4));
-		StartCoroutine(AnimateXpBar(0, 4));
+		StartCoroutine(AnimateSoftCurrency(0, MAX_REWARD_SOURCES));
+		StartCoroutine(AnimateXpBar(0, MAX_REWARD_SOURCES));
 	}
 
 	private void SetupFansCount()
