@@ -140,14 +140,14 @@ public class StoreController : MonoBehaviour
 		set
 		{
 			_ggnNotification = value;
-			GameObject gameObject = _btnGGN.transform.FindChild("ggnNotif").gameObject;
+			GameObject notification = _btnGGN.transform.FindChild("ggnNotif").gameObject;
 			if (value <= 0)
 			{
-				gameObject.SetActiveRecursively(false);
+				notification.SetActiveRecursively(false);
 				return;
 			}
-			gameObject.transform.FindChild("notifLabel").gameObject.GetComponent<SpriteText>().Text = value.ToString();
-			gameObject.SetActiveRecursively(true);
+			notification.transform.FindChild("notifLabel").gameObject.GetComponent<SpriteText>().Text = value.ToString();
+			notification.SetActiveRecursively(true);
 		}
 	}
 
@@ -166,23 +166,23 @@ public class StoreController : MonoBehaviour
 		// The database is deep-copied because ProcessVisibilityList and ProcessGiftList overwrite
 		// VisibleOnStore, OneTimeConsumable and ids on its entries; working on the copy keeps
 		// those per-player edits out of the shared StoreDatabase.
-		StoreDatabase storeDatabase2 = storeDatabase.DeepCopy();
-		ProcessVisibilityList(storeDatabase2);
-		ProcessGiftList(storeDatabase2);
+		StoreDatabase storeDatabaseCopy = storeDatabase.DeepCopy();
+		ProcessVisibilityList(storeDatabaseCopy);
+		ProcessGiftList(storeDatabaseCopy);
 		// Subscriptions are listed only while the wallet offers them and the player has not
 		// subscribed. Any other item needs VisibleOnStore, except a wearable flagged
 		// KeepVisibleOnStoreIfOwned, which stays listed while the player owns at least one. The
 		// list is sorted by Order, so each category's items must share a contiguous Order range
 		// for BuildCategoryTable to work.
-		IEnumerable<StoreData> collection = from i in storeDatabase2
+		IEnumerable<StoreData> visibleEntries = from i in storeDatabaseCopy
 			where (ItemData.GetItemType(i.ItemData) != ItemData.ItemType.Subscription || (!_playerProfile.HasSubscribed(((ItemSubscription)i.ItemData).SubscriptionID) && GWallet.IsSubscriptionAvailable())) && (i.VisibleOnStore || (i.KeepVisibleOnStoreIfOwned && ItemData.GetItemType(i.ItemData) == ItemData.ItemType.Equippable && _playerProfile.PlayerInventory.GetItemAmount(i.ItemData) > 0))
 			orderby i.Order
 			select i;
 		_storeItemList = new List<StoreData>();
-		_storeItemList.AddRange(collection);
+		_storeItemList.AddRange(visibleEntries);
 		// Runs after the list is built because it removes set entries from _storeItemList; it
 		// returns without effect if the list is still null.
-		DeactivateItemSets(storeDatabase2);
+		DeactivateItemSets(storeDatabaseCopy);
 		_btnGGN.gameObject.SetActiveRecursively(true);
 		_btnGGN.AddInputDelegate(OnGGNTap);
 		_showBankPlayHaven = true;
@@ -220,27 +220,27 @@ public class StoreController : MonoBehaviour
 		{
 			_categoryIndexes = new Dictionary<string, int>();
 		}
-		int num = 0;
-		string text = string.Empty;
+		int index = 0;
+		string category = string.Empty;
 		foreach (StoreData storeData in _storeItemList)
 		{
-			if (text != storeData.Category)
+			if (category != storeData.Category)
 			{
-				text = storeData.Category;
-				_categoryIndexes[text] = num;
+				category = storeData.Category;
+				_categoryIndexes[category] = index;
 			}
 			if (_playerProfile.IsEquipped(storeData.ItemData))
 			{
-				foreach (StoreCategoryData category in _storeCategoryDataList.Categories)
+				foreach (StoreCategoryData categoryData in _storeCategoryDataList.Categories)
 				{
-					if (category.CategoryId == storeData.Category && category.IsAlignedByEquipped)
+					if (categoryData.CategoryId == storeData.Category && categoryData.IsAlignedByEquipped)
 					{
-						_categoryIndexes[text] = num;
+						_categoryIndexes[category] = index;
 						break;
 					}
 				}
 			}
-			num++;
+			index++;
 		}
 	}
 
@@ -260,10 +260,10 @@ public class StoreController : MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = null;
+		GameObject offerTag = null;
 		if (GWallet.IsSubscriptionAvailable())
 		{
-			gameObject = _storeGWalletOfferTag;
+			offerTag = _storeGWalletOfferTag;
 			// Only the first child is destroyed, so the anchor is expected to hold at most one
 			// banner from an earlier call, such as the call made after a subscription purchase.
 			if (_storeNewOfferAnchor.GetChildCount() > 0)
@@ -274,22 +274,22 @@ public class StoreController : MonoBehaviour
 			}
 			if (_playerProfile.HasSubscribed(".gold"))
 			{
-				gameObject = _storeGVIPOfferTag;
+				offerTag = _storeGVIPOfferTag;
 			}
 			else if (_playerProfile.HasSubscribed(".silver"))
 			{
-				gameObject = _storeSVIPOfferTag;
+				offerTag = _storeSVIPOfferTag;
 			}
 		}
 		else
 		{
-			gameObject = _storeNewOfferTag;
+			offerTag = _storeNewOfferTag;
 		}
-		if (gameObject != null)
+		if (offerTag != null)
 		{
-			gameObject = UnityEngine.Object.Instantiate(gameObject) as GameObject;
-			Utils.SetParent(gameObject.transform, _storeNewOfferAnchor);
-			_btnOffer = gameObject.GetComponent<ButtonOffer>();
+			offerTag = UnityEngine.Object.Instantiate(offerTag) as GameObject;
+			Utils.SetParent(offerTag.transform, _storeNewOfferAnchor);
+			_btnOffer = offerTag.GetComponent<ButtonOffer>();
 			_btnOffer.HitArea.AddInputDelegate(OnOfferTap);
 		}
 	}
@@ -438,13 +438,13 @@ public class StoreController : MonoBehaviour
 			{
 				// Balances are capped at 9999999 to fit the label; a balance of 12000000 shows as
 				// 9999999.
-				int num = Mathf.Min(_labelCurrencyMaxValue, _playerProfile.CurrentSoftCurrency);
-				_softCurrencyLabel.Text = num.ToString();
+				int softCurrency = Mathf.Min(_labelCurrencyMaxValue, _playerProfile.CurrentSoftCurrency);
+				_softCurrencyLabel.Text = softCurrency.ToString();
 			}
 			if (_hardCurrencyLabel != null)
 			{
-				int num2 = Mathf.Min(_labelCurrencyMaxValue, _playerProfile.CurrentHardCurrency);
-				_hardCurrencyLabel.Text = num2.ToString();
+				int hardCurrency = Mathf.Min(_labelCurrencyMaxValue, _playerProfile.CurrentHardCurrency);
+				_hardCurrencyLabel.Text = hardCurrency.ToString();
 			}
 		}
 	}
@@ -467,28 +467,28 @@ public class StoreController : MonoBehaviour
 	{
 		if (_playerProfile != null)
 		{
-			ItemCardController component = itemObject.gameObject.GetComponent<ItemCardController>();
+			ItemCardController card = itemObject.gameObject.GetComponent<ItemCardController>();
 			// _success switches cards to their success presentation on the next refresh; Equip,
 			// BuyResult and CancelBuyRespecTome reset it.
 			if (_success)
 			{
-				component.FillDataSuccess(_storeItemList.ElementAt(itemIndex), _playerProfile);
+				card.FillDataSuccess(_storeItemList.ElementAt(itemIndex), _playerProfile);
 			}
 			else
 			{
-				component.FillData(_storeItemList.ElementAt(itemIndex), _playerProfile);
+				card.FillData(_storeItemList.ElementAt(itemIndex), _playerProfile);
 			}
-			component.EventBuy = BuyItem;
-			component.EventNotEnoughCurrency = NotEnoughCurrency;
-			component.EventEquip = Equip;
-			component.EventDetailPopup = DetailPopup;
+			card.EventBuy = BuyItem;
+			card.EventNotEnoughCurrency = NotEnoughCurrency;
+			card.EventEquip = Equip;
+			card.EventDetailPopup = DetailPopup;
 		}
 	}
 
 	private void FreeCardData(IUIListObject itemObject, int itemIndex)
 	{
-		ItemCardController component = itemObject.gameObject.GetComponent<ItemCardController>();
-		component.FreeData();
+		ItemCardController card = itemObject.gameObject.GetComponent<ItemCardController>();
+		card.FreeData();
 	}
 
 	private void BuyItem(StoreData storeData)
@@ -594,19 +594,19 @@ public class StoreController : MonoBehaviour
 			{
 				ItemSubscription itemSubscription = (ItemSubscription)storeItemData.ItemData;
 				_compareWindow = WindowManager.Instance.CreateWindow(_detailWindowPrefab);
-				ItemDetailController component = _compareWindow.GetComponent<ItemDetailController>();
-				component.Init(storeItemData, _playerProfile);
-				component.EventBuy += BuyItem;
-				component.EventCloseCompare = OnCloseCompareWindow;
+				ItemDetailController detailWindow = _compareWindow.GetComponent<ItemDetailController>();
+				detailWindow.Init(storeItemData, _playerProfile);
+				detailWindow.EventBuy += BuyItem;
+				detailWindow.EventCloseCompare = OnCloseCompareWindow;
 			}
 			else
 			{
 				_compareWindow = WindowManager.Instance.CreateWindow(_compareWindowPrefab);
-				ItemCompareController component2 = _compareWindow.GetComponent<ItemCompareController>();
-				component2.Init(equippedItem, storeItemData, _playerProfile);
-				component2.StoreCard.EventBuy += BuyItem;
-				component2.StoreCard.EventNotEnoughCurrency += NotEnoughCurrency;
-				component2.EventCloseCompare = OnCloseCompareWindow;
+				ItemCompareController compareWindow = _compareWindow.GetComponent<ItemCompareController>();
+				compareWindow.Init(equippedItem, storeItemData, _playerProfile);
+				compareWindow.StoreCard.EventBuy += BuyItem;
+				compareWindow.StoreCard.EventNotEnoughCurrency += NotEnoughCurrency;
+				compareWindow.EventCloseCompare = OnCloseCompareWindow;
 			}
 			_compareWindowVisible = true;
 		}
@@ -698,21 +698,21 @@ public class StoreController : MonoBehaviour
 
 	public void ScrollToItem(string itemName)
 	{
-		int num = 0;
-		bool flag = false;
+		int index = 0;
+		bool found = false;
 		foreach (StoreData storeItem in _storeItemList)
 		{
 			ItemData itemData = storeItem.ItemData;
 			if ((bool)itemData && itemData.Id == itemName)
 			{
-				flag = true;
+				found = true;
 				break;
 			}
-			num++;
+			index++;
 		}
-		if (flag)
+		if (found)
 		{
-			_list.ScrollToItemIndex(num, 4f);
+			_list.ScrollToItemIndex(index, 4f);
 		}
 		else
 		{
@@ -823,45 +823,45 @@ public class StoreController : MonoBehaviour
 		{
 			return;
 		}
-		IEnumerable<StoreData> enumerable = from i in storeDatabase
+		IEnumerable<StoreData> sets = from i in storeDatabase
 			where i.VisibleOnStore && ItemData.GetItemType(i.ItemData) == ItemData.ItemType.Set
 			orderby i.Order
 			select i;
-		List<StoreData> list = new List<StoreData>();
-		foreach (StoreData item in enumerable)
+		List<StoreData> ownedSets = new List<StoreData>();
+		foreach (StoreData set in sets)
 		{
-			ItemSet itemSet = (ItemSet)item.ItemData;
-			bool flag = false;
+			ItemSet itemSet = (ItemSet)set.ItemData;
+			bool ownsElement = false;
 			foreach (ItemData element in itemSet.Elements)
 			{
 				if (ItemData.GetItemType(element) == ItemData.ItemType.Equippable && _playerProfile.PlayerInventory.GetItemAmount(element) > 0)
 				{
-					flag = true;
+					ownsElement = true;
 				}
 			}
-			if (flag)
+			if (ownsElement)
 			{
-				list.Add(item);
+				ownedSets.Add(set);
 			}
 		}
-		foreach (StoreData item2 in list)
+		foreach (StoreData ownedSet in ownedSets)
 		{
-			_storeItemList.Remove(item2);
+			_storeItemList.Remove(ownedSet);
 		}
 	}
 
 	private void ProcessVisibilityList(StoreDatabase database)
 	{
 		List<TimedItemVisibility> itemVisibilityList = _playerProfile.GetItemVisibilityList();
-		foreach (TimedItemVisibility item in itemVisibilityList)
+		foreach (TimedItemVisibility visibility in itemVisibilityList)
 		{
-			foreach (StoreData item2 in database)
+			foreach (StoreData storeData in database)
 			{
 				// A visibility override applies only where both the item id and the store entry id
 				// match.
-				if (item.ItemId == item2.ItemData.Id && item2.Id == item.StoreDataId)
+				if (visibility.ItemId == storeData.ItemData.Id && storeData.Id == visibility.StoreDataId)
 				{
-					item2.VisibleOnStore = item.Visible;
+					storeData.VisibleOnStore = visibility.Visible;
 				}
 			}
 		}
@@ -877,50 +877,50 @@ public class StoreController : MonoBehaviour
 	{
 		List<TimedItemGift> giftsList = _playerProfile.GetGiftsList();
 		List<string> listOfOneTimeConsumables = _playerProfile.PlayerInventory.GetListOfOneTimeConsumables();
-		int num = 0;
-		foreach (TimedItemGift item in giftsList)
+		int giftsShown = 0;
+		foreach (TimedItemGift gift in giftsList)
 		{
-			foreach (StoreData item2 in database)
+			foreach (StoreData storeData in database)
 			{
-				if (item.ItemId != item2.ItemData.Id || !(item2.Id == _giftId))
+				if (gift.ItemId != storeData.ItemData.Id || !(storeData.Id == _giftId))
 				{
 					continue;
 				}
-				item2.AddIdSuffix(item.Id);
-				string text = item.ItemId + StoreData.OneTimeSeparator + item2.Id;
-				bool flag = ItemData.GetItemType(item2.ItemData) == ItemData.ItemType.Equippable && _playerProfile.PlayerInventory.GetItemAmount(item2.ItemData) > 0;
-				foreach (string item3 in listOfOneTimeConsumables)
+				storeData.AddIdSuffix(gift.Id);
+				string oneTimeId = gift.ItemId + StoreData.OneTimeSeparator + storeData.Id;
+				bool alreadyTaken = ItemData.GetItemType(storeData.ItemData) == ItemData.ItemType.Equippable && _playerProfile.PlayerInventory.GetItemAmount(storeData.ItemData) > 0;
+				foreach (string takenId in listOfOneTimeConsumables)
 				{
-					if (text == item3)
+					if (oneTimeId == takenId)
 					{
-						flag = true;
+						alreadyTaken = true;
 					}
 				}
-				item2.VisibleOnStore = !flag;
-				item2.OneTimeConsumable = !flag;
-				if (flag)
+				storeData.VisibleOnStore = !alreadyTaken;
+				storeData.OneTimeConsumable = !alreadyTaken;
+				if (alreadyTaken)
 				{
-					item2.RestoreGiftId();
+					storeData.RestoreGiftId();
 				}
 				else
 				{
-					num++;
+					giftsShown++;
 				}
 			}
 		}
 		_storeCategoryDataList.Categories.Last().TagPrefab = null;
-		if (num <= 0)
+		if (giftsShown <= 0)
 		{
 			return;
 		}
 		_hasGifts = true;
 		_storeCategoryDataList.Categories.Last().TagPrefab = _giftTagPrefab;
 		// While any gift is available, filler items are hidden.
-		foreach (StoreData item4 in database)
+		foreach (StoreData storeData in database)
 		{
-			if (ItemData.GetItemType(item4.ItemData) == ItemData.ItemType.Filler)
+			if (ItemData.GetItemType(storeData.ItemData) == ItemData.ItemType.Filler)
 			{
-				item4.VisibleOnStore = false;
+				storeData.VisibleOnStore = false;
 			}
 		}
 	}
