@@ -51,7 +51,7 @@ public class FilterController : MonoBehaviour {
 		
 		for(int i=0; i<categoryDatas.GetLength(0); i++)
 		{
-			GameObject f = Instantiate(_filterPrefab) as GameObject;
+			GameObject f = Instantiate(_filterPrefab);
 			StoreFilterHandle handler = f.GetComponent<StoreFilterHandle>();
 			
 			f.name = categoryDatas[i].CategoryId;

@@ -188,7 +188,7 @@ public class StoreController : MonoBehaviour
 		_showBankPlayHaven = true;
 		// Clears any input blocker left enabled by ShowOffers, so the store always opens accepting
 		// input.
-		if ((bool)_storeInputBlocker)
+		if (_storeInputBlocker)
 		{
 			_storeInputBlocker.enabled = false;
 		}
@@ -287,7 +287,7 @@ public class StoreController : MonoBehaviour
 		}
 		if (offerTag != null)
 		{
-			offerTag = UnityEngine.Object.Instantiate(offerTag) as GameObject;
+			offerTag = UnityEngine.Object.Instantiate(offerTag);
 			Utils.SetParent(offerTag.transform, _storeNewOfferAnchor);
 			_btnOffer = offerTag.GetComponent<ButtonOffer>();
 			_btnOffer.HitArea.AddInputDelegate(OnOfferTap);
@@ -703,7 +703,7 @@ public class StoreController : MonoBehaviour
 		foreach (StoreData storeItem in _storeItemList)
 		{
 			ItemData itemData = storeItem.ItemData;
-			if ((bool)itemData && itemData.Id == itemName)
+			if (itemData && itemData.Id == itemName)
 			{
 				found = true;
 				break;
@@ -779,7 +779,7 @@ public class StoreController : MonoBehaviour
 	public void ShowOffers()
 	{
 		TapjoyAndroid.showOffers();
-		if ((bool)_storeInputBlocker)
+		if (_storeInputBlocker)
 		{
 			_storeInputBlocker.enabled = true;
 		}
@@ -927,7 +927,7 @@ public class StoreController : MonoBehaviour
 
 	private void DisableStoreInputBlocker()
 	{
-		if ((bool)_storeInputBlocker)
+		if (_storeInputBlocker)
 		{
 			_storeInputBlocker.enabled = false;
 		}
@@ -935,7 +935,7 @@ public class StoreController : MonoBehaviour
 
 	private void OnApplicationPause(bool pause)
 	{
-		if (Application.platform == RuntimePlatform.IPhonePlayer && (bool)_storeInputBlocker)
+		if (Application.platform == RuntimePlatform.IPhonePlayer && _storeInputBlocker)
 		{
 			_storeInputBlocker.enabled = false;
 		}
