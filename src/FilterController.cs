@@ -41,7 +41,6 @@ public class FilterController : MonoBehaviour {
 	{
 		float timeDelayOffset = 0;
 		float timeDuration = 0.01f;
-		float posZ = 0;
 		float posY = 0;
 		float posZOffset = 0.1f;
 		

@@ -592,7 +592,6 @@ public class StoreController : MonoBehaviour
 		{
 			if (ItemData.GetItemType(storeItemData.ItemData) == ItemData.ItemType.Subscription)
 			{
-				ItemSubscription itemSubscription = (ItemSubscription)storeItemData.ItemData;
 				_compareWindow = WindowManager.Instance.CreateWindow(_detailWindowPrefab);
 				ItemDetailController detailWindow = _compareWindow.GetComponent<ItemDetailController>();
 				detailWindow.Init(storeItemData, _playerProfile);
