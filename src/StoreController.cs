@@ -256,7 +256,7 @@ public class StoreController : MonoBehaviour
 	/// </summary>
 	public void DecideOffer()
 	{
-		if (!(_storeNewOfferTag != null) || !(_storeNewOfferAnchor != null))
+		if (_storeNewOfferTag == null || _storeNewOfferAnchor == null)
 		{
 			return;
 		}
@@ -881,7 +881,7 @@ public class StoreController : MonoBehaviour
 		{
 			foreach (StoreData storeData in database)
 			{
-				if (gift.ItemId != storeData.ItemData.Id || !(storeData.Id == _giftId))
+				if (gift.ItemId != storeData.ItemData.Id || storeData.Id != _giftId)
 				{
 					continue;
 				}
