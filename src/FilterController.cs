@@ -46,7 +46,7 @@ public class FilterController : MonoBehaviour {
 		
 		// Dismiss delays run in reverse, so the last button leaves first. With 4 categories they
 		// are 0.03, 0.02, 0.01 and 0.
-		float filterButtonstartX = timeDuration*(categoryDatas.GetLength(0)-1);
+		float dismissDelay = timeDuration*(categoryDatas.GetLength(0)-1);
 		
 		for(int i=0; i<categoryDatas.GetLength(0); i++)
 		{
@@ -77,14 +77,14 @@ public class FilterController : MonoBehaviour {
 			// increase by 0.01 per button.
 			SetBringInTransition(handler.Panel, timeDelayOffset, timeDuration, posZOffset, posY, posY - handler.FilterButton.height);
 			
-			SetDismissTransition(handler.Panel, filterButtonstartX, timeDuration, posZOffset, posY, posY - handler.FilterButton.height);
+			SetDismissTransition(handler.Panel, dismissDelay, timeDuration, posZOffset, posY, posY - handler.FilterButton.height);
 			
 			handler.FilterButton.Data = categoryDatas[i].CategoryId;
 			handler.FilterButton.AddInputDelegate(OnFilterInput);
 			
 			posY -= handler.FilterButton.height;
 			timeDelayOffset+=timeDuration;
-			filterButtonstartX-=timeDuration;
+			dismissDelay-=timeDuration;
 			posZOffset+=0.05f;
 			
 			if (i == (categoryDatas.GetLength(0)-1))

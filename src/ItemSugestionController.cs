@@ -211,7 +211,7 @@ public static class ItemSugestionController
 			ItemSet set = data.ItemData as ItemSet;
 			if(set)
 			{
-				bool isAPotionPack = false;
+				bool hasNonPotion = false;
 				// A set is offered only when every element is a potion; the first non-potion
 				// element stops the scan and excludes the set.
 				for(int i=0;i<set.Elements.Length;i++)
@@ -219,10 +219,10 @@ public static class ItemSugestionController
 					ItemPotion potion = set.Elements[i] as ItemPotion;
 					if(potion == null)
 					{
-						isAPotionPack = true;break;
+						hasNonPotion = true;break;
 					}
 				}
-				if(!isAPotionPack)
+				if(!hasNonPotion)
 				{
 					for(int k=0;k<set.StoreData.Count();k++)
 					{
