@@ -16,42 +16,42 @@ public static class ItemSugestionController
 	
 	private static ItemEquippable FindBestItemOnStore(ref ArrayList selectedCandidates)
 	{
-		ItemEquippable temp = null;
-		foreach(StoreData l in selectedCandidates)
+		ItemEquippable best = null;
+		foreach(StoreData candidate in selectedCandidates)
 		{
-			ItemEquippable item = l.ItemData as ItemEquippable;
+			ItemEquippable item = candidate.ItemData as ItemEquippable;
 			// Uses >= so that when scores tie, the later candidate wins.
-			if(temp == null || item.GetScore() >= temp.GetScore())
+			if(best == null || item.GetScore() >= best.GetScore())
 			{
-				temp = item;
+				best = item;
 			}
 		}
-		return temp;
+		return best;
 	}
 		
 	private static ItemEquippable FindBestItemOwnedByPlayer(ArrayList ownedItens)
 	{
-		ItemEquippable temp = null;
-		foreach(ItemInventory c in ownedItens)
+		ItemEquippable best = null;
+		foreach(ItemInventory owned in ownedItens)
 		{
-			ItemEquippable item = c.ItemData as ItemEquippable;
-			if(temp == null || item.GetScore() >= temp.GetScore())
+			ItemEquippable item = owned.ItemData as ItemEquippable;
+			if(best == null || item.GetScore() >= best.GetScore())
 			{
-				temp = item;
+				best = item;
 			}					
 		}
-		return temp;
+		return best;
 	}
 	
 	private static ArrayList  ExtractStoreInformation(IEnumerable<StoreData> queryStore, ItemEquippable.EquipType type)
 	{
 		ArrayList selectedCandidates = new ArrayList();
-		foreach(StoreData vassalData in queryStore)
+		foreach(StoreData storeData in queryStore)
 		{
-			ItemEquippable itemVassal = vassalData.ItemData as ItemEquippable;
-			if(itemVassal && (ItemEquippable.GetEquipType(itemVassal)) == type)
+			ItemEquippable equippable = storeData.ItemData as ItemEquippable;
+			if(equippable && (ItemEquippable.GetEquipType(equippable)) == type)
 			{
-				selectedCandidates.Add(vassalData);
+				selectedCandidates.Add(storeData);
 			}
 		}
 		return selectedCandidates;
@@ -60,16 +60,16 @@ public static class ItemSugestionController
 	private static ArrayList ExtractPlayerInformation(PlayerProfile playerProfile, ItemEquippable.EquipType type)
 	{
 		// Skips inventory slots whose item data is empty before filtering by slot type.
-		var vassals = playerProfile.PlayerInventory.Where(i=> i.ItemData);
+		var ownedItems = playerProfile.PlayerInventory.Where(i=> i.ItemData);
 		ArrayList selectedCandidates = new ArrayList();
 		
-		foreach(ItemInventory vassalData in vassals)
+		foreach(ItemInventory owned in ownedItems)
 		{
-			ItemEquippable itemVassal = vassalData.ItemData as ItemEquippable;
+			ItemEquippable equippable = owned.ItemData as ItemEquippable;
 			
-			if(itemVassal && (ItemEquippable.GetEquipType(itemVassal)) == type)
+			if(equippable && (ItemEquippable.GetEquipType(equippable)) == type)
 			{
-				selectedCandidates.Add(vassalData);
+				selectedCandidates.Add(owned);
 			}
 		}
 		return selectedCandidates;
@@ -83,9 +83,9 @@ public static class ItemSugestionController
 	private static ItemEquippable FindRecomendedItem(ArrayList selectedCandidates, ItemEquippable recomendedItem, ItemEquippable bestItemOwned)
 	{
 		
-		foreach(StoreData l in selectedCandidates)
+		foreach(StoreData candidate in selectedCandidates)
 		{
-			ItemEquippable item = l.ItemData as ItemEquippable;
+			ItemEquippable item = candidate.ItemData as ItemEquippable;
 			bool available = false;
 			// A candidate counts only if at least one of its store entries is visible on the mini
 			// store, even when the full store is being built.
@@ -171,16 +171,16 @@ public static class ItemSugestionController
 	{
 		// Suggestions are gathered in a separate list first so that duplicates across slot types
 		// are merged before anything is appended to the caller's list.
-		ArrayList temp = new ArrayList();
-		GetSuggestedItemOfType(ref temp, playerProfile, ItemEquippable.EquipType.Weapon, fullStore);
-		GetSuggestedItemOfType(ref temp, playerProfile, ItemEquippable.EquipType.Armor, fullStore);
-		GetSuggestedItemOfType(ref temp, playerProfile, ItemEquippable.EquipType.Shield, fullStore);
-		GetSuggestedItemOfType(ref temp, playerProfile, ItemEquippable.EquipType.Helmet, fullStore);
-		foreach(StoreData _data in temp)
+		ArrayList suggestions = new ArrayList();
+		GetSuggestedItemOfType(ref suggestions, playerProfile, ItemEquippable.EquipType.Weapon, fullStore);
+		GetSuggestedItemOfType(ref suggestions, playerProfile, ItemEquippable.EquipType.Armor, fullStore);
+		GetSuggestedItemOfType(ref suggestions, playerProfile, ItemEquippable.EquipType.Shield, fullStore);
+		GetSuggestedItemOfType(ref suggestions, playerProfile, ItemEquippable.EquipType.Helmet, fullStore);
+		foreach(StoreData suggestion in suggestions)
 		{
-			result.Add(_data);
+			result.Add(suggestion);
 		}
-		temp.Clear();
+		suggestions.Clear();
 	}
 	
 	public static void GetPotionSugestion(ref ArrayList result, PlayerPotionSystem.PotionTypes type, bool fullStore)
