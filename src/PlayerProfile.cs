@@ -138,11 +138,11 @@ public class PlayerProfile
 
 	public bool gwalletIsChanged()
 	{
-		int hc = 0;
-		GWallet.GetBalance(out hc);
-		if (hc == _currentHardCurrency4Gwallet)
+		int balance = 0;
+		GWallet.GetBalance(out balance);
+		if (balance == _currentHardCurrency4Gwallet)
 			return false;
-		_currentHardCurrency4Gwallet = hc;
+		_currentHardCurrency4Gwallet = balance;
 		return true;
 	}
 
@@ -346,9 +346,9 @@ public class PlayerProfile
 	/// </summary>
 	public bool AddPointsHP(int hp)
 	{
-		int s = (_spentPointsHP + hp + (int)_initialStats.BaseHp) * StatsProportion.Hp;
+		int newHp = (_spentPointsHP + hp + (int)_initialStats.BaseHp) * StatsProportion.Hp;
 		
-		if (s <= _hpMax)
+		if (newHp <= _hpMax)
 		{
 			_spentPointsHP = _spentPointsHP + hp;
 			UpdatePlayerStats();
@@ -360,9 +360,9 @@ public class PlayerProfile
 	
 	public bool AddPointsAttack(int attack)
 	{
-		int s = (_spentPointsAttack + attack + (int)_initialStats.BaseAttackPower) * StatsProportion.AttackPower;
+		int newAttack = (_spentPointsAttack + attack + (int)_initialStats.BaseAttackPower) * StatsProportion.AttackPower;
 		
-		if (s <= _attackMax)
+		if (newAttack <= _attackMax)
 		{
 			_spentPointsAttack = _spentPointsAttack + attack;
 			UpdatePlayerStats();
@@ -374,9 +374,9 @@ public class PlayerProfile
 	
 	public bool AddPointsStamina(int stamina)
 	{
-		int s = (_spentPointsStamina + stamina + (int)_initialStats.BaseStamina) * StatsProportion.Stamina;
+		int newStamina = (_spentPointsStamina + stamina + (int)_initialStats.BaseStamina) * StatsProportion.Stamina;
 		
-		if (s <= _staminaMax)
+		if (newStamina <= _staminaMax)
 		{
 			_spentPointsStamina = _spentPointsStamina + stamina;
 			UpdatePlayerStats();
@@ -391,9 +391,9 @@ public class PlayerProfile
 	/// </summary>
 	public bool AddPointsStatPoints(int statPoints)
 	{
-		int s = _statPointsBuffer + statPoints;
+		int newBuffer = _statPointsBuffer + statPoints;
 		
-		if (s <= _statsMax)
+		if (newBuffer <= _statsMax)
 		{
 			_statPointsBuffer = _statPointsBuffer + statPoints;
 			return true;
@@ -448,19 +448,19 @@ public class PlayerProfile
 	/// </summary>
 	public FansBonus GetFansBonus()
 	{
-		FansBonus b = new FansBonus();
+		FansBonus bonus = new FansBonus();
 		
 		if (GameCenterControl.Instance.GameFriendsCount >= 1)
 		{
 			int count = Math.Min(GameCenterControl.Instance.GameFriendsCount, _fansBonusTable.Table.Length);
 			for (int i=0; i<count; i++)
 			{
-				b.BonusXp += _fansBonusTable.Table[i].BonusXp;
-				b.BonusSc += _fansBonusTable.Table[i].BonusSc;
+				bonus.BonusXp += _fansBonusTable.Table[i].BonusXp;
+				bonus.BonusSc += _fansBonusTable.Table[i].BonusSc;
 			}
 		}
 		
-		return b;
+		return bonus;
 	}
 	
 	private void ResetPlayerStats()
