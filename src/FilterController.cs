@@ -50,14 +50,14 @@ public class FilterController : MonoBehaviour {
 		
 		for(int i=0; i<categoryDatas.GetLength(0); i++)
 		{
-			GameObject f = Instantiate(_filterPrefab);
-			StoreFilterHandle handler = f.GetComponent<StoreFilterHandle>();
+			GameObject filterObject = Instantiate(_filterPrefab);
+			StoreFilterHandle handler = filterObject.GetComponent<StoreFilterHandle>();
 			
-			f.name = categoryDatas[i].CategoryId;
+			filterObject.name = categoryDatas[i].CategoryId;
 			
 			handler.SetInfo(categoryDatas[i]);
 			
-			Utils.SetParent(f.transform, _filterAnchor.transform);
+			Utils.SetParent(filterObject.transform, _filterAnchor.transform);
 			
 			_filters.Add(handler);
 			
@@ -65,13 +65,13 @@ public class FilterController : MonoBehaviour {
 			// offset.
 			if (i==0)
 			{
-				posY = f.transform.localPosition.y;
-				posZOffset += f.transform.localPosition.z;
+				posY = filterObject.transform.localPosition.y;
+				posZOffset += filterObject.transform.localPosition.z;
 			}
 						
 			// Each later button sits 0.05 further back in Z, so overlapping panels draw in a
 			// consistent order.
-			f.transform.localPosition = new Vector3(0, 0, posZOffset);
+			filterObject.transform.localPosition = new Vector3(0, 0, posZOffset);
 			
 			// Each button slides down by its own height from the one above it. Bring-in delays
 			// increase by 0.01 per button.
