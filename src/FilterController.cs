@@ -41,24 +41,23 @@ public class FilterController : MonoBehaviour {
 	{
 		float timeDelayOffset = 0;
 		float timeDuration = 0.01f;
-		float posZ = 0;
 		float posY = 0;
 		float posZOffset = 0.1f;
 		
 		// Dismiss delays run in reverse, so the last button leaves first. With 4 categories they
 		// are 0.03, 0.02, 0.01 and 0.
-		float filterButtonstartX = timeDuration*(categoryDatas.GetLength(0)-1);
+		float dismissDelay = timeDuration*(categoryDatas.GetLength(0)-1);
 		
 		for(int i=0; i<categoryDatas.GetLength(0); i++)
 		{
-			GameObject f = Instantiate(_filterPrefab) as GameObject;
-			StoreFilterHandle handler = f.GetComponent<StoreFilterHandle>();
+			GameObject filterObject = Instantiate(_filterPrefab);
+			StoreFilterHandle handler = filterObject.GetComponent<StoreFilterHandle>();
 			
-			f.name = categoryDatas[i].CategoryId;
+			filterObject.name = categoryDatas[i].CategoryId;
 			
 			handler.SetInfo(categoryDatas[i]);
 			
-			Utils.SetParent(f.transform, _filterAnchor.transform);
+			Utils.SetParent(filterObject.transform, _filterAnchor.transform);
 			
 			_filters.Add(handler);
 			
@@ -66,26 +65,26 @@ public class FilterController : MonoBehaviour {
 			// offset.
 			if (i==0)
 			{
-				posY = f.transform.localPosition.y;
-				posZOffset += f.transform.localPosition.z;
+				posY = filterObject.transform.localPosition.y;
+				posZOffset += filterObject.transform.localPosition.z;
 			}
 						
 			// Each later button sits 0.05 further back in Z, so overlapping panels draw in a
 			// consistent order.
-			f.transform.localPosition = new Vector3(0, 0, posZOffset);
+			filterObject.transform.localPosition = new Vector3(0, 0, posZOffset);
 			
 			// Each button slides down by its own height from the one above it. Bring-in delays
 			// increase by 0.01 per button.
 			SetBringInTransition(handler.Panel, timeDelayOffset, timeDuration, posZOffset, posY, posY - handler.FilterButton.height);
 			
-			SetDismissTransition(handler.Panel, filterButtonstartX, timeDuration, posZOffset, posY, posY - handler.FilterButton.height);
+			SetDismissTransition(handler.Panel, dismissDelay, timeDuration, posZOffset, posY, posY - handler.FilterButton.height);
 			
 			handler.FilterButton.Data = categoryDatas[i].CategoryId;
 			handler.FilterButton.AddInputDelegate(OnFilterInput);
 			
 			posY -= handler.FilterButton.height;
 			timeDelayOffset+=timeDuration;
-			filterButtonstartX-=timeDuration;
+			dismissDelay-=timeDuration;
 			posZOffset+=0.05f;
 			
 			if (i == (categoryDatas.GetLength(0)-1))
