@@ -13,7 +13,7 @@ public partial class LeagueManager
     /// </summary>
     void Awake()
     {
-        _combatPlayedKey = new SaveObject();
+        _combatPlayedKeys = new SaveObject();
         _currentTournament = _leagues[0].TournamentSets[0].Tournaments[0];
         foreach (LeagueData league in _leagues)
         {

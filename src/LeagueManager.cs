@@ -34,7 +34,7 @@ public partial class LeagueManager : MonoBehaviour
 
     private TournamentData _currentTournament;
 
-    private SaveObject _combatPlayedKey = null;
+    private SaveObject _combatPlayedKeys = null;
 
     #region properties
 
@@ -325,8 +325,8 @@ public partial class LeagueManager : MonoBehaviour
     {
         // The key looks like "L0S1T2T0C1": league, set, tournament, tier, combat.
         // VerifyCombatFirstPlay builds the same format.
-        string index = string.Format("L{0}S{1}T{2}T{3}C{4}", _currentLeagueIndex, _currentTournamentSetIndex, _currentTournamentIndex, _currentTierIndex, _currentCombatIndex);
-        _combatPlayedKey[index] = index;
+        string combatKey = string.Format("L{0}S{1}T{2}T{3}C{4}", _currentLeagueIndex, _currentTournamentSetIndex, _currentTournamentIndex, _currentTierIndex, _currentCombatIndex);
+        _combatPlayedKeys[combatKey] = combatKey;
 
         if (invictus)
         {
@@ -388,9 +388,9 @@ public partial class LeagueManager : MonoBehaviour
     /// </summary>
     private bool VerifyCombatFirstPlay()
     {
-        string index = string.Format("L{0}S{1}T{2}T{3}C{4}", _currentLeagueIndex, _currentTournamentSetIndex, _currentTournamentIndex, _currentTierIndex, _currentCombatIndex);
-        string combatPlayed = (string)(_combatPlayedKey[index]);
-        return combatPlayed != index;
+        string combatKey = string.Format("L{0}S{1}T{2}T{3}C{4}", _currentLeagueIndex, _currentTournamentSetIndex, _currentTournamentIndex, _currentTierIndex, _currentCombatIndex);
+        string combatPlayed = (string)(_combatPlayedKeys[combatKey]);
+        return combatPlayed != combatKey;
     }
 
     /// <summary>
@@ -422,14 +422,14 @@ public partial class LeagueManager : MonoBehaviour
             }
             else
             {
-                int div = _currentTournamentIndex / 4;
-                int groupIndex = div * 4;
+                int groupIndex = _currentTournamentIndex / 4;
+                int groupStart = groupIndex * 4;
                 bool unlock = true;
                 for (int i = 1; i < 4; i++)
                 {
-                    if (groupIndex + i < tournaments.Length)
+                    if (groupStart + i < tournaments.Length)
                     {
-                        if (!tournaments[groupIndex + i].Won)
+                        if (!tournaments[groupStart + i].Won)
                         {
                             unlock = false;
                             break;
@@ -444,7 +444,7 @@ public partial class LeagueManager : MonoBehaviour
 
                 if (unlock)
                 {
-                    int tournamentToUnlock = groupIndex + 4;
+                    int tournamentToUnlock = groupStart + 4;
                     if (tournamentToUnlock < tournaments.Length)
                     {
                         tournaments[tournamentToUnlock].Locked = false;
@@ -541,10 +541,10 @@ public partial class LeagueManager : MonoBehaviour
     /// <summary>
     /// Fails when the save holds no combat-played entry.
     /// </summary>
-    private bool LoadCombatPlayed(SaveObject saveObject, SaveDocument rdoc)
+    private bool LoadCombatPlayed(SaveObject saveObject, SaveDocument document)
     {
-        _combatPlayedKey = (SaveObject)saveObject[SAVE_TAG_COMBAT_PLAYED];
-        if (_combatPlayedKey != null)
+        _combatPlayedKeys = (SaveObject)saveObject[SAVE_TAG_COMBAT_PLAYED];
+        if (_combatPlayedKeys != null)
         {
             return true;
         }
@@ -556,7 +556,7 @@ public partial class LeagueManager : MonoBehaviour
     /// Tournaments the save does not cover keep those defaults. A save with more leagues, sets or
     /// tournaments than the data is rejected, while fewer is accepted.
     /// </summary>
-    private bool LoadLeaguesInfo(SaveObject saveObject, SaveDocument rdoc)
+    private bool LoadLeaguesInfo(SaveObject saveObject, SaveDocument document)
     {
         for (int i = 0; i < _leagues.Length; i++)
         {
@@ -674,7 +674,7 @@ public partial class LeagueManager : MonoBehaviour
         saveObject[SAVE_TAG_CURRENT_INVICTUS] = _currentInvictus;
         saveObject[SAVE_TAG_COMBATS] = combatsArray;
         saveObject[SAVE_TAG_LEAGUES] = leaguesArray;
-        saveObject[SAVE_TAG_COMBAT_PLAYED] = _combatPlayedKey;
+        saveObject[SAVE_TAG_COMBAT_PLAYED] = _combatPlayedKeys;
     }
 
     /// <summary>
