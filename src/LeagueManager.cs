@@ -3,8 +3,7 @@ using UnityEngine;
 public partial class LeagueManager : MonoBehaviour
 {
     /// <summary>
-    /// Tournaments are paged and unlocked in groups of this size. VerifyTournamentUnlock writes the
-    /// literal 4 for the same grouping, so changing this constant changes paging but not unlocking.
+    /// Tournaments are paged and unlocked in groups of this size.
     /// </summary>
     private const int _tournamentGroupSize = 4;
     private const string SAVE_TAG_UNFINISHED_TOURNAMENT = "TournamentUnfinished";
@@ -406,9 +405,9 @@ public partial class LeagueManager : MonoBehaviour
 
         if (_currentTournamentIndex < (tournaments.Length - 1))
         {
-            if (_currentTournamentIndex % 4 == 0)
+            if (_currentTournamentIndex % _tournamentGroupSize == 0)
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < _tournamentGroupSize; i++)
                 {
                     if (_currentTournamentIndex + i < tournaments.Length)
                     {
@@ -422,10 +421,10 @@ public partial class LeagueManager : MonoBehaviour
             }
             else
             {
-                int groupIndex = _currentTournamentIndex / 4;
-                int groupStart = groupIndex * 4;
+                int groupIndex = _currentTournamentIndex / _tournamentGroupSize;
+                int groupStart = groupIndex * _tournamentGroupSize;
                 bool unlock = true;
-                for (int i = 1; i < 4; i++)
+                for (int i = 1; i < _tournamentGroupSize; i++)
                 {
                     if (groupStart + i < tournaments.Length)
                     {
@@ -444,7 +443,7 @@ public partial class LeagueManager : MonoBehaviour
 
                 if (unlock)
                 {
-                    int tournamentToUnlock = groupStart + 4;
+                    int tournamentToUnlock = groupStart + _tournamentGroupSize;
                     if (tournamentToUnlock < tournaments.Length)
                     {
                         tournaments[tournamentToUnlock].Locked = false;
