@@ -204,7 +204,7 @@ public partial class LeagueManager : MonoBehaviour
     /// </summary>
     public int GetCurrentTournamentGroupIndex()
     {
-        float groupIndex = (float)_currentTournamentIndex / (float)_tournamentGroupSize;
+        float groupIndex = (float)_currentTournamentIndex / _tournamentGroupSize;
 
         return Mathf.FloorToInt(groupIndex);
     }
@@ -215,9 +215,9 @@ public partial class LeagueManager : MonoBehaviour
     /// </summary>
     public int GetCurrentTournamentTotalGroups()
     {
-        float totalTournaments = (float)GetCurrentTournamentSet().Tournaments.Length;
+        float totalTournaments = GetCurrentTournamentSet().Tournaments.Length;
 
-        float totalGroups = totalTournaments / (float)_tournamentGroupSize;
+        float totalGroups = totalTournaments / _tournamentGroupSize;
 
         return Mathf.CeilToInt(totalGroups);
     }

@@ -326,7 +326,7 @@ public class TutorialManager : MonoBehaviour
 
         // Must be checked before the reset below, because the reset loses CurrentState. A win here
         // saves a second time.
-        if (victory && (object)_fsm.CurrentState == (object)_stateCombat02)
+        if (victory && _fsm.CurrentState == _stateCombat02)
         {
             _finishedCombatBeforeStoreTutorial = true;
             _gameManager.SaveImmediately();
