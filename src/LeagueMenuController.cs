@@ -54,7 +54,7 @@ public class LeagueMenuController : MonoBehaviour {
 	private BuyHelper _buyHelper;
 	private PlayerProfile _playerProfile;
 
-	private TournamentButton _pressTButton;
+	private TournamentButton _pressedButton;
 	private UIScrollList _leaguePageScroll;
 	private GameObject[] _background;
 	public OnTournamentSelection OnTournamentSelectionDelegate;
@@ -228,12 +228,12 @@ public class LeagueMenuController : MonoBehaviour {
 					
 					// Regular set rows hold 4 buttons and elite rows 5; tournament 6 of the
 					// regular set is column 1 on the second row.
-					int iTournamentIndex = (iSets == 0) ? (iTournaments % MAXIMUM_NUMBER_OF_REGULAR_COLUMNS) : (iTournaments % MAXIMUM_NUMBER_OF_ELITE_COLUMNS);
-					string buttonName = "Button" + (iTournamentIndex+1);
+					int column = (iSets == 0) ? (iTournaments % MAXIMUM_NUMBER_OF_REGULAR_COLUMNS) : (iTournaments % MAXIMUM_NUMBER_OF_ELITE_COLUMNS);
+					string buttonName = "Button" + (column+1);
 					
 					// A new row prefab starts at each column zero; later buttons in that row are
 					// found under it by name Button1..ButtonN.
-					if (iTournamentIndex == 0) {
+					if (column == 0) {
 						if (iSets == 0) {
 							line = Instantiate(_tournamentLine) as GameObject;
 						} else {
@@ -263,7 +263,7 @@ public class LeagueMenuController : MonoBehaviour {
 					
 					if (iSets == 0) {
 						// populates and adds the TilePageContainer into the main ContainingScrollList
-						if ((iTournamentIndex == MAXIMUM_NUMBER_OF_REGULAR_COLUMNS - 1) || (iTournaments == (numberOfTournaments-1))) {
+						if ((column == MAXIMUM_NUMBER_OF_REGULAR_COLUMNS - 1) || (iTournaments == (numberOfTournaments-1))) {
 							// The bar shows Complete only when all 4 buttons of a regular row are
 							// won; a short last row never reaches 4.
 							if(won == 4) {
@@ -274,7 +274,7 @@ public class LeagueMenuController : MonoBehaviour {
 						}
 					} else {
 						// populates and adds the TilePageContainer into the main ContainingScrollList
-						if ((iTournamentIndex == MAXIMUM_NUMBER_OF_ELITE_COLUMNS-1) || (iTournaments == (numberOfTournaments-1))) {
+						if ((column == MAXIMUM_NUMBER_OF_ELITE_COLUMNS-1) || (iTournaments == (numberOfTournaments-1))) {
 							won = 0;
 							scrollList.AddItem(line);
 						}
@@ -330,16 +330,16 @@ public class LeagueMenuController : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Only changes the renderer when its state must flip: test1 hides a visible arrow, test2 shows
-	/// a hidden one.
+	/// Only changes the renderer when its state must flip: hide turns a visible arrow off, show
+	/// turns a hidden one on.
 	/// </summary>
-	private void DisableArrow(Renderer arrowRenderer, bool test1, bool test2) {
+	private void DisableArrow(Renderer arrowRenderer, bool hide, bool show) {
 		if (arrowRenderer.enabled) {
-			if (test1) {
+			if (hide) {
 				arrowRenderer.enabled = false;
 			}
 		} else {
-			if (test2 ) {
+			if (show ) {
 				arrowRenderer.enabled = true;
 			}
 		}
@@ -463,10 +463,10 @@ public class LeagueMenuController : MonoBehaviour {
 		if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP) {
 			// The pressed button is kept so the elite window's confirm callback can report the
 			// same selection later.
-			_pressTButton = ptr.targetObj.gameObject.GetComponent<TournamentButton>();
+			_pressedButton = ptr.targetObj.gameObject.GetComponent<TournamentButton>();
 			
 			GameObject eliteWindow = WindowManager.Instance.CreateWindow( _eliteTournamentWindowPrefab );
-			TournamentData eliteSelected = _leagueData[_pressTButton.LeagueIndex].TournamentSets[_pressTButton.SetIndex].Tournaments[_pressTButton.TournamentIndex];
+			TournamentData eliteSelected = _leagueData[_pressedButton.LeagueIndex].TournamentSets[_pressedButton.SetIndex].Tournaments[_pressedButton.TournamentIndex];
 			
 			EliteTournamentController eliteController = eliteWindow.GetComponent<EliteTournamentController>();
 			eliteController.GoToEliteTournament = GoToCurrentSelectedTournament;
@@ -478,7 +478,7 @@ public class LeagueMenuController : MonoBehaviour {
 	
 	private void GoToCurrentSelectedTournament() {
 		// Unlike OnTournamentPressed, this calls the delegate with no null check.
-		OnTournamentSelectionDelegate(_pressTButton.TournamentIndex, _pressTButton.LeagueIndex, _pressTButton.SetIndex);
+		OnTournamentSelectionDelegate(_pressedButton.TournamentIndex, _pressedButton.LeagueIndex, _pressedButton.SetIndex);
 	}
 	
 	/// <summary>
@@ -493,11 +493,11 @@ public class LeagueMenuController : MonoBehaviour {
 		
 		string res;
 		if( num <= 5000 ) {
-	        int a = num / 1000;
-	        int b = (num % 1000) / 100;
-	        int c = (num % 100) / 10;
-	        int d = num % 10;
-	        res = string.Empty + numeral4[a] + numeral3[b] + numeral2[c] + numeral1[d];
+	        int thousands = num / 1000;
+	        int hundreds = (num % 1000) / 100;
+	        int tens = (num % 100) / 10;
+	        int units = num % 10;
+	        res = string.Empty + numeral4[thousands] + numeral3[hundreds] + numeral2[tens] + numeral1[units];
 	    } else {
 	        res = "Please enter a smaller number\n";
 	    }
