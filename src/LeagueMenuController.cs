@@ -215,8 +215,6 @@ public class LeagueMenuController : MonoBehaviour {
 				// Find the scroll list under the set anchor by its generic name with the set number at the end.
 				UIScrollList scrollList = (UIScrollList)_pages[iLeagueIndex].transform.Find("SetAnchor/Set" + (iSets + 1)).GetComponent(typeof(UIScrollList));
 				
-				Transform initialButtonTransform;
-				
 				// Set the set label to the incoming string value from LeagueData
 				Transform setLabel = _pages[iLeagueIndex].transform.Find("SetAnchor/Set" + (iSets+1) + "Label");
 				setLabel.GetComponent<SpriteText>().Text = leagueData.TournamentSets[iSets].TournamentSetName;
@@ -251,9 +249,7 @@ public class LeagueMenuController : MonoBehaviour {
 						}
 					}
 					
-					initialButtonTransform = line.transform;
-					
-					Transform buttonTransform = initialButtonTransform.Find(buttonName);
+					Transform buttonTransform = line.transform.Find(buttonName);
 					
 					TournamentData tournament = leagueData.TournamentSets[iSets].Tournaments[iTournaments];
 					
