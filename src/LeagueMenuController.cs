@@ -262,7 +262,7 @@ public class LeagueMenuController : MonoBehaviour {
 						if ((column == MAXIMUM_NUMBER_OF_REGULAR_COLUMNS - 1) || (iTournaments == (numberOfTournaments-1))) {
 							// The bar shows Complete only when all 4 buttons of a regular row are
 							// won; a short last row never reaches 4.
-							if(won == 4) {
+							if(won == MAXIMUM_NUMBER_OF_REGULAR_COLUMNS) {
 								waveBar.GetComponent<PackedSprite>().PlayAnim("Complete");
 							}
 							won = 0;
