@@ -383,8 +383,8 @@ public class EnemySelectionController : MonoBehaviour
         _enemyData = _tier.Combats[0].EnemyData; // Only one is allow on non championship
         
         // Model spawn
-        Transform enemyModelGO = Instantiate(_tier.Arena.EnemySelectionSpawner) as Transform;
-        _enemyModel = enemyModelGO.gameObject.AddComponent<ModelSpawner>();
+        Transform enemySpawner = Instantiate(_tier.Arena.EnemySelectionSpawner) as Transform;
+        _enemyModel = enemySpawner.gameObject.AddComponent<ModelSpawner>();
         _enemyModel.InitEnemy(_enemyData.EnemyVisual);
         EnemySoundController soundController = (EnemySoundController)_enemyModel.ModelInstance.gameObject.AddComponent(typeof(EnemySoundController));
         soundController.SetVoiceOverBank(_enemyData.EnemyFightStyle.EnemySounds.VoiceOverSoundBank);
@@ -481,11 +481,11 @@ public class EnemySelectionController : MonoBehaviour
             // above the ratio wins, so _threat must be in ascending order of limit. Example:
             // scores 800 and 1000 give 0.8. With limits 0.5, 1.0 and 1.5, the second label is
             // used.
-            float threadPercentage = currentScore / enemyScore;
+            float threatRatio = currentScore / enemyScore;
 
             for (int i = 0; i < _threat.Length; i++)
             {
-                if (threadPercentage < _threat[i].Limit)
+                if (threatRatio < _threat[i].Limit)
                 {
                     currentLabel = _threat[i].Label;
                     break;
@@ -508,54 +508,54 @@ public class EnemySelectionController : MonoBehaviour
         _playerProfile.PlayerConfig.Stats.Stamina = _playerProfile.PlayerConfig.Stats.BaseStamina;
         _playerProfile.PlayerConfig.Stats.AttackPower = _playerProfile.PlayerConfig.Stats.BaseAttackPower;
 
-        GameObject[] _buttons = { _buttonHpPotion.Button, _buttonAttackPowerPotion.Button, _buttonStaminaPotion.Button };
-        GameObject[] _buttonsText = { _buttonHpPotion.ButtonText, _buttonAttackPowerPotion.ButtonText, _buttonStaminaPotion.ButtonText };
-        GameObject[] _buttonsNotAvailable = { _buttonHpPotion.ButtonEmpty, _buttonAttackPowerPotion.ButtonEmpty, _buttonStaminaPotion.ButtonEmpty };
-        GameObject[] _txtGetMore = { _buttonHpPotion.TxtGetMore, _buttonAttackPowerPotion.TxtGetMore, _buttonStaminaPotion.TxtGetMore };
-        int[] _amounts = { _itemHealthPotion.Amount, _itemAttackPotion.Amount, _itemStaminaPotion.Amount };
-        GameObject[] _txtsCount = { _buttonHpPotion.TxtCount, _buttonAttackPowerPotion.TxtCount, _buttonStaminaPotion.TxtCount };
-        GameObject[] _txtsPlus = { _buttonHpPotion.TxtPlus, _buttonAttackPowerPotion.TxtPlus, _buttonStaminaPotion.TxtPlus };
+        GameObject[] buttons = { _buttonHpPotion.Button, _buttonAttackPowerPotion.Button, _buttonStaminaPotion.Button };
+        GameObject[] buttonsText = { _buttonHpPotion.ButtonText, _buttonAttackPowerPotion.ButtonText, _buttonStaminaPotion.ButtonText };
+        GameObject[] buttonsNotAvailable = { _buttonHpPotion.ButtonEmpty, _buttonAttackPowerPotion.ButtonEmpty, _buttonStaminaPotion.ButtonEmpty };
+        GameObject[] txtGetMore = { _buttonHpPotion.TxtGetMore, _buttonAttackPowerPotion.TxtGetMore, _buttonStaminaPotion.TxtGetMore };
+        int[] amounts = { _itemHealthPotion.Amount, _itemAttackPotion.Amount, _itemStaminaPotion.Amount };
+        GameObject[] txtsCount = { _buttonHpPotion.TxtCount, _buttonAttackPowerPotion.TxtCount, _buttonStaminaPotion.TxtCount };
+        GameObject[] txtsPlus = { _buttonHpPotion.TxtPlus, _buttonAttackPowerPotion.TxtPlus, _buttonStaminaPotion.TxtPlus };
 
 		_potionAmountLabel = LocaleManager.GetString(_potionAmountLabel);
 
-        for (int i = 0; i < _amounts.Length; i++)
+        for (int i = 0; i < amounts.Length; i++)
         {
-            _txtGetMore[i].GetComponent<SpriteText>().Text = _getMoreLabel;
+            txtGetMore[i].GetComponent<SpriteText>().Text = _getMoreLabel;
             // The count text is capped at the display maximum. Example: 150 potions shows "99"
             // with the plus marker turned on.
-            _txtsCount[i].GetComponent<SpriteText>().Text = Mathf.Min(_potionMax, _amounts[i]).ToString();
-            if (_amounts[i] > _potionMax)
+            txtsCount[i].GetComponent<SpriteText>().Text = Mathf.Min(_potionMax, amounts[i]).ToString();
+            if (amounts[i] > _potionMax)
             {
-                _txtsPlus[i].renderer.enabled = true;
+                txtsPlus[i].renderer.enabled = true;
             }
             else
             {
-                _txtsPlus[i].renderer.enabled = false;
+                txtsPlus[i].renderer.enabled = false;
             }
 
             // Three states per slot. With stock, the usable button shows. Empty but buyable, the
             // empty button and store text show. Empty and not buyable, only the empty button
             // shows, without text.
-            if (_amounts[i] > 0)
+            if (amounts[i] > 0)
             {
-                _txtGetMore[i].renderer.enabled = false;
-                _buttons[i].GetComponent<UIButton>().Hide(false);
-                _buttonsNotAvailable[i].GetComponent<UIButton>().Hide(true);
-                _buttonsText[i].GetComponent<UIButton>().Hide(true);
+                txtGetMore[i].renderer.enabled = false;
+                buttons[i].GetComponent<UIButton>().Hide(false);
+                buttonsNotAvailable[i].GetComponent<UIButton>().Hide(true);
+                buttonsText[i].GetComponent<UIButton>().Hide(true);
             }
             else if (_canBuyMorePotions)
             {
-                _txtGetMore[i].renderer.enabled = true;
-                _buttons[i].GetComponent<UIButton>().Hide(true);
-                _buttonsNotAvailable[i].GetComponent<UIButton>().Hide(false);
-                _buttonsText[i].GetComponent<UIButton>().Hide(false);
+                txtGetMore[i].renderer.enabled = true;
+                buttons[i].GetComponent<UIButton>().Hide(true);
+                buttonsNotAvailable[i].GetComponent<UIButton>().Hide(false);
+                buttonsText[i].GetComponent<UIButton>().Hide(false);
             }
             else
             {
-                _txtGetMore[i].renderer.enabled = false;
-                _buttons[i].GetComponent<UIButton>().Hide(true);
-                _buttonsNotAvailable[i].GetComponent<UIButton>().Hide(false);
-                _buttonsText[i].GetComponent<UIButton>().Hide(true);
+                txtGetMore[i].renderer.enabled = false;
+                buttons[i].GetComponent<UIButton>().Hide(true);
+                buttonsNotAvailable[i].GetComponent<UIButton>().Hide(false);
+                buttonsText[i].GetComponent<UIButton>().Hide(true);
             }
 
             // To hide the potion effects on init
