@@ -240,7 +240,7 @@ public class EnemySelectionController : MonoBehaviour
 
     // Flags
     private bool _isInitialized;
-    private bool _addsShown;
+    private bool _adDelayOver;
     private float _adManagerTime;
     private float _adManagerDelay = 2.85f;
     private bool _canBuyMorePotions = true;
@@ -355,7 +355,7 @@ public class EnemySelectionController : MonoBehaviour
 
         _optionsButton.GetComponent<UIButton>().AddInputDelegate(OnOption);
 
-        _addsShown = false;
+        _adDelayOver = false;
 
     }
 
@@ -635,7 +635,7 @@ public class EnemySelectionController : MonoBehaviour
         {
             // Opening options also ends the ad delay. The main camera is turned off while the
             // panel is open.
-            _addsShown = true;
+            _adDelayOver = true;
             _optionsPanel.SetActiveRecursively(true);
             _mainCamera = Camera.mainCamera;
             _mainCamera.enabled = false;
@@ -670,12 +670,12 @@ public class EnemySelectionController : MonoBehaviour
         // Fight selection and the health-potion store link stay blocked until this delay has
         // passed. The delay is 2.85 seconds counted from Setup, or shorter if the options panel
         // was opened.
-        if (!_addsShown)
+        if (!_adDelayOver)
         {
             _adManagerTime += Time.deltaTime;
             if (_adManagerTime > _adManagerDelay)
             {
-                _addsShown = true;
+                _adDelayOver = true;
             }
         }
     }
@@ -683,7 +683,7 @@ public class EnemySelectionController : MonoBehaviour
     void SelectCombat(ref POINTER_INFO inf)
     {
         // A tap is ignored until the ad delay has expired.
-        if (inf.evt != POINTER_INFO.INPUT_EVENT.TAP || !_addsShown)
+        if (inf.evt != POINTER_INFO.INPUT_EVENT.TAP || !_adDelayOver)
             return;
 
         // Buttons are disabled in the same tap so a second tap cannot start another taunt or a
@@ -873,7 +873,7 @@ public class EnemySelectionController : MonoBehaviour
     {
         // The health slot also waits for the ad delay. The attack and stamina slots check only the
         // tap and whether buying is allowed.
-        if (inf.evt != POINTER_INFO.INPUT_EVENT.TAP || !_addsShown || !_canBuyMorePotions)
+        if (inf.evt != POINTER_INFO.INPUT_EVENT.TAP || !_adDelayOver || !_canBuyMorePotions)
             return;
 
         if (EventGoToCategoryInStore != null)
