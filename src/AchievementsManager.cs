@@ -70,33 +70,33 @@ public class AchievementsManager : MonoBehaviour
     public void Save(SaveObject saveObject, SaveDocument document)
     {
         SaveArray achievUnlockeds = new SaveArray();
-        foreach (bool boo in _unlockedAchievs)
+        foreach (bool unlocked in _unlockedAchievs)
         {
-            achievUnlockeds.Add(boo);
+            achievUnlockeds.Add(unlocked);
         }
         saveObject[SAVE_TAG_ACHIEV_UNLOCKEDS] = achievUnlockeds;
 
 
         SaveArray weaponWins = new SaveArray();
-        foreach (bool boo in _weaponUsedToWin)
+        foreach (bool used in _weaponUsedToWin)
         {
-            weaponWins.Add(boo);
+            weaponWins.Add(used);
         }
         saveObject[SAVE_TAG_WEAPON_USED_WIN] = weaponWins;
 
 
         SaveArray fightStyles = new SaveArray();
-        foreach (bool boo in _fightStyleWonBarbarianAxe)
+        foreach (bool won in _fightStyleWonBarbarianAxe)
         {
-            fightStyles.Add(boo);
+            fightStyles.Add(won);
         }
         saveObject[SAVE_TAG_FS_WON_BARABARIAN] = fightStyles;
 
 
         SaveArray fightWins = new SaveArray();
-        foreach (string str in _combatsWonHelmets)
+        foreach (string helmetId in _combatsWonHelmets)
         {
-            fightWins.Add(str);
+            fightWins.Add(helmetId);
         }
         saveObject[SAVE_TAG_COMBATS_WON_HELMETS] = fightWins;
 
@@ -122,27 +122,27 @@ public class AchievementsManager : MonoBehaviour
         _combatsWonHelmets.Clear();
 
         SaveArray achievUnlockeds = (SaveArray)saveObject[SAVE_TAG_ACHIEV_UNLOCKEDS];
-        foreach (SaveValue boo in achievUnlockeds)
+        foreach (SaveValue unlocked in achievUnlockeds)
         {
-            _unlockedAchievs.Add((bool)boo);
+            _unlockedAchievs.Add((bool)unlocked);
         }
 
         SaveArray weaponWins = (SaveArray)saveObject[SAVE_TAG_WEAPON_USED_WIN];
-        foreach (SaveValue boo in weaponWins)
+        foreach (SaveValue used in weaponWins)
         {
-            _weaponUsedToWin.Add((bool)boo);
+            _weaponUsedToWin.Add((bool)used);
         }
 
         SaveArray fightStyles = (SaveArray)saveObject[SAVE_TAG_FS_WON_BARABARIAN];
-        foreach (SaveValue boo in fightStyles)
+        foreach (SaveValue won in fightStyles)
         {
-            _fightStyleWonBarbarianAxe.Add((bool)boo);
+            _fightStyleWonBarbarianAxe.Add((bool)won);
         }
 
         SaveArray fightWins = (SaveArray)saveObject[SAVE_TAG_COMBATS_WON_HELMETS];
-        foreach (SaveValue str in fightWins)
+        foreach (SaveValue helmetId in fightWins)
         {
-            _combatsWonHelmets.Add((string)str);
+            _combatsWonHelmets.Add((string)helmetId);
         }
 
         _combatVictories = (int)saveObject[SAVE_TAG_COMBAT_VICTORIES];
@@ -207,10 +207,10 @@ public class AchievementsManager : MonoBehaviour
 
     int GetAchievementId(string name)
     {
-        foreach (AchievementData aD in _achievementsTable)
+        foreach (AchievementData achievement in _achievementsTable)
         {
-            if (aD.Name == name)
-                return aD.UniqueId;
+            if (achievement.Name == name)
+                return achievement.UniqueId;
         }
         Debug.LogWarning("Achievement " + name + " not found!");
         return -1;
@@ -218,10 +218,10 @@ public class AchievementsManager : MonoBehaviour
 
     string GetAchievementGameCenterId(string name)
     {
-        foreach (AchievementData aD in _achievementsTable)
+        foreach (AchievementData achievement in _achievementsTable)
         {
-            if (aD.Name == name)
-                return aD.GameCenterId;
+            if (achievement.Name == name)
+                return achievement.GameCenterId;
         }
         Debug.LogWarning("Achievement " + name + " not found!");
         return null;
@@ -240,10 +240,10 @@ public class AchievementsManager : MonoBehaviour
 
     AchievementData GetAchievementData(string name)
     {
-        foreach (AchievementData aD in _achievementsTable)
+        foreach (AchievementData achievement in _achievementsTable)
         {
-            if (aD.Name == name)
-                return aD;
+            if (achievement.Name == name)
+                return achievement;
         }
         Debug.LogWarning("Achievement " + name + " not found!");
         return null;
@@ -307,10 +307,10 @@ public class AchievementsManager : MonoBehaviour
 
     int GetLeaderboardId(string name)
     {
-        foreach (LeaderboardData lD in _leaderboardTable)
+        foreach (LeaderboardData leaderboard in _leaderboardTable)
         {
-            if (lD.Name == name)
-                return lD.UniqueId;
+            if (leaderboard.Name == name)
+                return leaderboard.UniqueId;
         }
         Debug.LogWarning("Leaderboard " + name + " not found!");
         return -1;
@@ -318,10 +318,10 @@ public class AchievementsManager : MonoBehaviour
 
     string GetLeaderboardGameCenterId(string name)
     {
-        foreach (LeaderboardData lD in _leaderboardTable)
+        foreach (LeaderboardData leaderboard in _leaderboardTable)
         {
-            if (lD.Name == name)
-                return lD.GameCenterId;
+            if (leaderboard.Name == name)
+                return leaderboard.GameCenterId;
         }
         Debug.LogWarning("Leaderboard " + name + " not found!");
         return null;
@@ -469,19 +469,19 @@ public class AchievementsManager : MonoBehaviour
             }
 
             //WON AGAINST EVERY FIGHT STYLE WITH THE BARBARIAN GREAT AXE
-            int fsWins = 0;
+            int fightStylesWon = 0;
             for (int i = 0; i < _fightStyleWonBarbarianAxe.Count; i++)
             {
                 if (_fightStyleWonBarbarianAxe[i])
                 {
-                    fsWins++;
+                    fightStylesWon++;
                 }
             }
 
-            UpdateAchievement("achievGoreForEverybody", fsWins, 3);
+            UpdateAchievement("achievGoreForEverybody", fightStylesWon, 3);
 
             //WON WITH DIFFERENT HELMETS
-            int winsInTournamentWinHead = 0;
+            int helmetsWonWith = 0;
 
             ItemHelmet helmet = _playerProfile.GetItemEquipped(ItemEquippable.EquipType.Helmet) as ItemHelmet;
             // A new helmet takes the first empty slot. The count is the slots filled: the distinct
@@ -501,40 +501,40 @@ public class AchievementsManager : MonoBehaviour
             {
                 if (!string.IsNullOrEmpty(_combatsWonHelmets[i]))
                 {
-                    winsInTournamentWinHead++;
+                    helmetsWonWith++;
                 }
             }
 
-            UpdateAchievement("achievImLosingMyHead", winsInTournamentWinHead, 5);
+            UpdateAchievement("achievImLosingMyHead", helmetsWonWith, 5);
 
             //USED ALL SPECIALS DURING SAME COMBAT
-            int sAttacks = 0;
+            int specialAttacksUsed = 0;
             for (int i = 0; i < _specialAttack.Length; i++)
             {
                 if (_specialAttack[i])
                 {
-                    sAttacks++;
+                    specialAttacksUsed++;
                 }
             }
 
             // Every flag is cleared only by ResetCombatValues, so it must run between fights for
             // this to mean "same combat".
-            if (sAttacks == 3)
+            if (specialAttacksUsed == 3)
             {
                 UnlockAchievement("achievMarsIncarnation");
             }
 
             //WON USING ALL LAST ATTACKS DURING SAME COMBAT
-            int lAttacks = 0;
+            int lastAttacksUsed = 0;
             for (int i = 0; i < _lastAttack.Length; i++)
             {
                 if (_lastAttack[i])
                 {
-                    lAttacks++;
+                    lastAttacksUsed++;
                 }
             }
 
-            if (lAttacks == 3)
+            if (lastAttacksUsed == 3)
             {
                 UnlockAchievement("achievComboFrenzy");
             }
@@ -545,7 +545,7 @@ public class AchievementsManager : MonoBehaviour
     {
         if (_leagueManager.GetCurrentTournament().Won)
         {
-            int intTournament = _leagueManager.CurrentTournamentIndex;
+            int tournament = _leagueManager.CurrentTournamentIndex;
             int league = _leagueManager.CurrentLeagueIndex;
             bool invictus = _leagueManager.GetCurrentTournament().Invictus;
             bool imperial = _leagueManager.CurrentTournamentSetIndex == 1;
@@ -555,7 +555,7 @@ public class AchievementsManager : MonoBehaviour
                 return;
 
             //WON FIRST TOURNAMENT
-            if (intTournament == 0)
+            if (tournament == 0)
             {
                 UnlockAchievement("achievAndTheWinnerIs");
             }
