@@ -11,7 +11,7 @@ public class AchievementsManager : MonoBehaviour
 {
     private const string SAVE_TAG_ACHIEV_UNLOCKEDS = "UnlockedAchievs";
     private const string SAVE_TAG_WEAPON_USED_WIN = "WeaponUsedToWin";
-    private const string SAVE_TAG_FS_WON_BARABARIAN = "FightStyleWonBarbarianAxe";
+    private const string SAVE_TAG_FS_WON_BARBARIAN = "FightStyleWonBarbarianAxe";
     private const string SAVE_TAG_COMBATS_WON_HELMETS = "FightsWonHelmets";
     private const string SAVE_TAG_COMBAT_VICTORIES = "CombatVictories";
     private const string SAVE_TAG_COMBAT_INVICTUS_VICTORIES = "CombatInvictusVictories";
@@ -90,7 +90,7 @@ public class AchievementsManager : MonoBehaviour
         {
             fightStyles.Add(won);
         }
-        saveObject[SAVE_TAG_FS_WON_BARABARIAN] = fightStyles;
+        saveObject[SAVE_TAG_FS_WON_BARBARIAN] = fightStyles;
 
 
         SaveArray fightWins = new SaveArray();
@@ -133,7 +133,7 @@ public class AchievementsManager : MonoBehaviour
             _weaponUsedToWin.Add((bool)used);
         }
 
-        SaveArray fightStyles = (SaveArray)saveObject[SAVE_TAG_FS_WON_BARABARIAN];
+        SaveArray fightStyles = (SaveArray)saveObject[SAVE_TAG_FS_WON_BARBARIAN];
         foreach (SaveValue won in fightStyles)
         {
             _fightStyleWonBarbarianAxe.Add((bool)won);
