@@ -338,16 +338,16 @@ public class TimedEventManager : MonoBehaviour
 
     public List<TimedItemGift> GetValidItemGift()
     {
-        List<TimedItemGift> messages = new List<TimedItemGift>();
-        FillValidCommandList(TimedEventCommand.CommandType.GIFT, ref messages);
-        return messages;
+        List<TimedItemGift> gifts = new List<TimedItemGift>();
+        FillValidCommandList(TimedEventCommand.CommandType.GIFT, ref gifts);
+        return gifts;
     }
 
     public List<TimedItemVisibility> GetValidItemVisibility()
     {
-        List<TimedItemVisibility> messages = new List<TimedItemVisibility>();
-        FillValidCommandList(TimedEventCommand.CommandType.ITEM_VISIBILITY, ref messages);
-        return messages;
+        List<TimedItemVisibility> visibilities = new List<TimedItemVisibility>();
+        FillValidCommandList(TimedEventCommand.CommandType.ITEM_VISIBILITY, ref visibilities);
+        return visibilities;
     }
 
     /// <summary>
@@ -357,10 +357,10 @@ public class TimedEventManager : MonoBehaviour
     /// </summary>
     public float GetValidXpMultiplier()
     {
-        List<TimedGlobalParam> messages = new List<TimedGlobalParam>();
-        FillValidCommandList(TimedEventCommand.CommandType.GLOBAL_MULTIPLYER, ref messages);
+        List<TimedGlobalParam> globalParams = new List<TimedGlobalParam>();
+        FillValidCommandList(TimedEventCommand.CommandType.GLOBAL_MULTIPLYER, ref globalParams);
 
-        foreach (TimedGlobalParam globalParam in messages)
+        foreach (TimedGlobalParam globalParam in globalParams)
         {
             if (globalParam.Param.ToUpper() == "XP")
             {
@@ -373,10 +373,10 @@ public class TimedEventManager : MonoBehaviour
 
     public float GetValidHcMultiplier()
     {
-        List<TimedGlobalParam> messages = new List<TimedGlobalParam>();
-        FillValidCommandList(TimedEventCommand.CommandType.GLOBAL_MULTIPLYER, ref messages);
+        List<TimedGlobalParam> globalParams = new List<TimedGlobalParam>();
+        FillValidCommandList(TimedEventCommand.CommandType.GLOBAL_MULTIPLYER, ref globalParams);
 
-        foreach (TimedGlobalParam globalParam in messages)
+        foreach (TimedGlobalParam globalParam in globalParams)
         {
             if (globalParam.Param.ToUpper() == "HC")
             {
@@ -389,10 +389,10 @@ public class TimedEventManager : MonoBehaviour
 
     public float GetValidScMultiplier()
     {
-        List<TimedGlobalParam> messages = new List<TimedGlobalParam>();
-        FillValidCommandList(TimedEventCommand.CommandType.GLOBAL_MULTIPLYER, ref messages);
+        List<TimedGlobalParam> globalParams = new List<TimedGlobalParam>();
+        FillValidCommandList(TimedEventCommand.CommandType.GLOBAL_MULTIPLYER, ref globalParams);
 
-        foreach (TimedGlobalParam globalParam in messages)
+        foreach (TimedGlobalParam globalParam in globalParams)
         {
             if (globalParam.Param.ToUpper() == "SC")
             {
@@ -405,10 +405,10 @@ public class TimedEventManager : MonoBehaviour
 
     public float GetValidSkillMultiplier()
     {
-        List<TimedGlobalParam> messages = new List<TimedGlobalParam>();
-        FillValidCommandList(TimedEventCommand.CommandType.GLOBAL_MULTIPLYER, ref messages);
+        List<TimedGlobalParam> globalParams = new List<TimedGlobalParam>();
+        FillValidCommandList(TimedEventCommand.CommandType.GLOBAL_MULTIPLYER, ref globalParams);
 
-        foreach (TimedGlobalParam globalParam in messages)
+        foreach (TimedGlobalParam globalParam in globalParams)
         {
             if (globalParam.Param.ToUpper() == "SK")
             {
