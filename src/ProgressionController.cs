@@ -19,16 +19,16 @@ public class ProgressionController : MonoBehaviour {
 				Destroy(icon);
 			}
 		}
-		int num = tournament.Tiers.Length;
-		_icons = new GameObject[num];
-		for(int i = 0; i < num; i++)
+		int tierCount = tournament.Tiers.Length;
+		_icons = new GameObject[tierCount];
+		for(int i = 0; i < tierCount; i++)
 		{
 			_icons[i] = Instantiate(_iconProgPrefab) as GameObject;
 			Vector3 pos = transform.position;
 			float width = _icons[i].GetComponent<PackedSprite>().width * _icons[i].transform.localScale.x;
 			// Icons are centred on this transform: with width 10 and 3 tiers, totalWidth is 20 and
 			// x positions are -10, 0 and 10 from it.
-			float totalWidth = (width * num) - width;
+			float totalWidth = (width * tierCount) - width;
 			float offsetX = totalWidth/2;
 			pos.x += (i * width) - offsetX;
 			_icons[i].transform.position = pos;

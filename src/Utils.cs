@@ -9,14 +9,14 @@ public static class Utils {
     /// </summary>
     public static void Tint(GameObject obj, Color tint)
         {
-            MeshFilter tempMeshfilter = obj.GetComponent<MeshFilter>();
-            Color[] colours = new Color[tempMeshfilter.mesh.vertexCount];
+            MeshFilter meshFilter = obj.GetComponent<MeshFilter>();
+            Color[] colours = new Color[meshFilter.mesh.vertexCount];
 
             for (int i = 0; i < colours.Length; i++)
             {
                 colours[i] = tint;
             }
-            tempMeshfilter.mesh.colors = colours;
+            meshFilter.mesh.colors = colours;
         }
 		
 	/// <summary>
