@@ -235,14 +235,14 @@ public class SaveStream : Stream
 			{
 				_S[i] = (byte)i;
 			}
-			int T;
+			int temp;
 			int j = 0;
 			for (int i = 0; i < RC4_TABLE_SIZE; ++i)
 			{
 				j = (j + key[i % keyLength] + _S[i]) & RC4_TABLE_MASK;
-				T = _S[i];
+				temp = _S[i];
 				_S[i] = _S[j];
-				_S[j] = (byte)T;
+				_S[j] = (byte)temp;
 			}
 			Reset();
 		}
@@ -254,12 +254,12 @@ public class SaveStream : Stream
 
 		private byte GetNextMask()
 		{
-			int T;
+			int temp;
 			_x = (_x + 1) & RC4_TABLE_MASK;
 			_y = (_y + _S[_x]) & RC4_TABLE_MASK;
-			T = _S[_x];
+			temp = _S[_x];
 			_S[_x] = _S[_y];
-			_S[_y] = (byte)T;
+			_S[_y] = (byte)temp;
 			return _S[(_S[_x] + _S[_y]) & RC4_TABLE_MASK];
 		}
 
