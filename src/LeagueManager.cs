@@ -333,7 +333,7 @@ public partial class LeagueManager : MonoBehaviour
         }
         else
         {
-            _currentTournament.Tiers[_currentTierIndex].Combats[_currentCombatIndex].Status = TournamentData.CombatData.CombatStatus.FINISHED;;
+            _currentTournament.Tiers[_currentTierIndex].Combats[_currentCombatIndex].Status = TournamentData.CombatData.CombatStatus.FINISHED;
         }
 
         // Cleared on every victory, so these flags are true only right after the victory that
