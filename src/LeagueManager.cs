@@ -3,8 +3,7 @@ using UnityEngine;
 public partial class LeagueManager : MonoBehaviour
 {
     /// <summary>
-    /// Tournaments are paged and unlocked in groups of this size. VerifyTournamentUnlock writes the
-    /// literal 4 for the same grouping, so changing this constant changes paging but not unlocking.
+    /// Tournaments are paged and unlocked in groups of this size.
     /// </summary>
     private const int _tournamentGroupSize = 4;
     private const string SAVE_TAG_UNFINISHED_TOURNAMENT = "TournamentUnfinished";
@@ -34,7 +33,7 @@ public partial class LeagueManager : MonoBehaviour
 
     private TournamentData _currentTournament;
 
-    private SaveObject _combatPlayedKey = null;
+    private SaveObject _combatPlayedKeys = null;
 
     #region properties
 
@@ -205,7 +204,7 @@ public partial class LeagueManager : MonoBehaviour
     /// </summary>
     public int GetCurrentTournamentGroupIndex()
     {
-        float groupIndex = (float)_currentTournamentIndex / (float)_tournamentGroupSize;
+        float groupIndex = (float)_currentTournamentIndex / _tournamentGroupSize;
 
         return Mathf.FloorToInt(groupIndex);
     }
@@ -216,9 +215,9 @@ public partial class LeagueManager : MonoBehaviour
     /// </summary>
     public int GetCurrentTournamentTotalGroups()
     {
-        float totalTournaments = (float)GetCurrentTournamentSet().Tournaments.Length;
+        float totalTournaments = GetCurrentTournamentSet().Tournaments.Length;
 
-        float totalGroups = totalTournaments / (float)_tournamentGroupSize;
+        float totalGroups = totalTournaments / _tournamentGroupSize;
 
         return Mathf.CeilToInt(totalGroups);
     }
@@ -325,8 +324,8 @@ public partial class LeagueManager : MonoBehaviour
     {
         // The key looks like "L0S1T2T0C1": league, set, tournament, tier, combat.
         // VerifyCombatFirstPlay builds the same format.
-        string index = string.Format("L{0}S{1}T{2}T{3}C{4}", _currentLeagueIndex, _currentTournamentSetIndex, _currentTournamentIndex, _currentTierIndex, _currentCombatIndex);
-        _combatPlayedKey[index] = index;
+        string combatKey = string.Format("L{0}S{1}T{2}T{3}C{4}", _currentLeagueIndex, _currentTournamentSetIndex, _currentTournamentIndex, _currentTierIndex, _currentCombatIndex);
+        _combatPlayedKeys[combatKey] = combatKey;
 
         if (invictus)
         {
@@ -334,7 +333,7 @@ public partial class LeagueManager : MonoBehaviour
         }
         else
         {
-            _currentTournament.Tiers[_currentTierIndex].Combats[_currentCombatIndex].Status = TournamentData.CombatData.CombatStatus.FINISHED;;
+            _currentTournament.Tiers[_currentTierIndex].Combats[_currentCombatIndex].Status = TournamentData.CombatData.CombatStatus.FINISHED;
         }
 
         // Cleared on every victory, so these flags are true only right after the victory that
@@ -388,9 +387,9 @@ public partial class LeagueManager : MonoBehaviour
     /// </summary>
     private bool VerifyCombatFirstPlay()
     {
-        string index = string.Format("L{0}S{1}T{2}T{3}C{4}", _currentLeagueIndex, _currentTournamentSetIndex, _currentTournamentIndex, _currentTierIndex, _currentCombatIndex);
-        string combatPlayed = (string)(_combatPlayedKey[index]);
-        return combatPlayed != index;
+        string combatKey = string.Format("L{0}S{1}T{2}T{3}C{4}", _currentLeagueIndex, _currentTournamentSetIndex, _currentTournamentIndex, _currentTierIndex, _currentCombatIndex);
+        string combatPlayed = (string)(_combatPlayedKeys[combatKey]);
+        return combatPlayed != combatKey;
     }
 
     /// <summary>
@@ -406,9 +405,9 @@ public partial class LeagueManager : MonoBehaviour
 
         if (_currentTournamentIndex < (tournaments.Length - 1))
         {
-            if (_currentTournamentIndex % 4 == 0)
+            if (_currentTournamentIndex % _tournamentGroupSize == 0)
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < _tournamentGroupSize; i++)
                 {
                     if (_currentTournamentIndex + i < tournaments.Length)
                     {
@@ -422,14 +421,14 @@ public partial class LeagueManager : MonoBehaviour
             }
             else
             {
-                int div = _currentTournamentIndex / 4;
-                int groupIndex = div * 4;
+                int groupIndex = _currentTournamentIndex / _tournamentGroupSize;
+                int groupStart = groupIndex * _tournamentGroupSize;
                 bool unlock = true;
-                for (int i = 1; i < 4; i++)
+                for (int i = 1; i < _tournamentGroupSize; i++)
                 {
-                    if (groupIndex + i < tournaments.Length)
+                    if (groupStart + i < tournaments.Length)
                     {
-                        if (!tournaments[groupIndex + i].Won)
+                        if (!tournaments[groupStart + i].Won)
                         {
                             unlock = false;
                             break;
@@ -444,7 +443,7 @@ public partial class LeagueManager : MonoBehaviour
 
                 if (unlock)
                 {
-                    int tournamentToUnlock = groupIndex + 4;
+                    int tournamentToUnlock = groupStart + _tournamentGroupSize;
                     if (tournamentToUnlock < tournaments.Length)
                     {
                         tournaments[tournamentToUnlock].Locked = false;
@@ -541,10 +540,10 @@ public partial class LeagueManager : MonoBehaviour
     /// <summary>
     /// Fails when the save holds no combat-played entry.
     /// </summary>
-    private bool LoadCombatPlayed(SaveObject saveObject, SaveDocument rdoc)
+    private bool LoadCombatPlayed(SaveObject saveObject, SaveDocument document)
     {
-        _combatPlayedKey = (SaveObject)saveObject[SAVE_TAG_COMBAT_PLAYED];
-        if (_combatPlayedKey != null)
+        _combatPlayedKeys = (SaveObject)saveObject[SAVE_TAG_COMBAT_PLAYED];
+        if (_combatPlayedKeys != null)
         {
             return true;
         }
@@ -556,7 +555,7 @@ public partial class LeagueManager : MonoBehaviour
     /// Tournaments the save does not cover keep those defaults. A save with more leagues, sets or
     /// tournaments than the data is rejected, while fewer is accepted.
     /// </summary>
-    private bool LoadLeaguesInfo(SaveObject saveObject, SaveDocument rdoc)
+    private bool LoadLeaguesInfo(SaveObject saveObject, SaveDocument document)
     {
         for (int i = 0; i < _leagues.Length; i++)
         {
@@ -674,7 +673,7 @@ public partial class LeagueManager : MonoBehaviour
         saveObject[SAVE_TAG_CURRENT_INVICTUS] = _currentInvictus;
         saveObject[SAVE_TAG_COMBATS] = combatsArray;
         saveObject[SAVE_TAG_LEAGUES] = leaguesArray;
-        saveObject[SAVE_TAG_COMBAT_PLAYED] = _combatPlayedKey;
+        saveObject[SAVE_TAG_COMBAT_PLAYED] = _combatPlayedKeys;
     }
 
     /// <summary>
