@@ -50,7 +50,7 @@ public class FilterController : MonoBehaviour {
 		
 		for(int i=0; i<categoryDatas.GetLength(0); i++)
 		{
-			GameObject filterObject = Instantiate(_filterPrefab);
+			GameObject filterObject = Instantiate(_filterPrefab) as GameObject;
 			StoreFilterHandle handler = filterObject.GetComponent<StoreFilterHandle>();
 			
 			filterObject.name = categoryDatas[i].CategoryId;

@@ -147,7 +147,7 @@ public class ItemCardController : MonoBehaviour
 		GameObject thumb = itemData == null ? null : itemData.ThumbImagePrefab;
 		if (thumb != null)
 		{
-			_icon = Instantiate(thumb);
+			_icon = Instantiate(thumb) as GameObject;
 			_icon.transform.parent = _iconAnchor;
 			_icon.transform.localPosition = Vector3.zero;
 		}

@@ -41,14 +41,14 @@ public class ItemCompareController : MonoBehaviour
 	{
 		FlurryManager.Instance.StoreItemCompare (equippedItem, storeItem);
 		
-		GameObject equippedCardInst = GameObject.Instantiate(_cardPrefab);
+		GameObject equippedCardInst = GameObject.Instantiate(_cardPrefab) as GameObject;
 		// Each card is parented to its pivot and its transform reset, so it lands exactly on the
 		// pivot.
 		equippedCardInst.transform.parent = _equippedCardPivot;
 		_equippedCard = equippedCardInst.GetComponent<ItemCardController>();
 		Utils.ResetXform(_equippedCard.transform);
 		
-		GameObject storeCardInst = GameObject.Instantiate(_cardPrefab);
+		GameObject storeCardInst = GameObject.Instantiate(_cardPrefab) as GameObject;
 		storeCardInst.transform.parent = _storeCardPivot;
 		_storeCard = storeCardInst.GetComponent<ItemCardController>();
 		Utils.ResetXform(_storeCard.transform);

@@ -91,7 +91,7 @@ public class PlayerInventory : IEnumerable<ItemInventory>
         // Example: item "Sword" with store "S1" gets id "Sword" + separator + "S1".
         string itemId = storeData.ItemData.Id + StoreData.OneTimeSeparator + storeData.Id;
         
-        ItemData itemInstance = UnityEngine.Object.Instantiate( storeData.ItemData );
+        ItemData itemInstance = (ItemData) UnityEngine.Object.Instantiate( storeData.ItemData );
 
         itemInstance.Id = itemId;
             

@@ -43,7 +43,7 @@ public class SimplifiedCardController : MonoBehaviour
 		// Without a thumbnail prefab the card shows no icon.
 		if(item.ThumbImagePrefab)
 		{
-			_itemIcon = Instantiate(item.ThumbImagePrefab); 
+			_itemIcon = Instantiate(item.ThumbImagePrefab) as GameObject; 
 			_itemIcon.transform.position = _iconPosition.transform.position;
 			_itemIcon.transform.parent = _iconPosition.transform;
 		}

@@ -206,7 +206,7 @@ public class StatsController : MonoBehaviour
 		// The offer tag is optional; when absent _btnOffer stays null and OnOfferTap must never be
 		// reached.
 		if(_statsNewOfferTag != null){
-			GameObject go = Instantiate(_statsNewOfferTag);
+			GameObject go = Instantiate(_statsNewOfferTag) as GameObject;
 			Utils.SetParent(go.transform,_statsNewOfferAnchor);
 			_btnOffer = go.GetComponent<ButtonOffer>();
 			_btnOffer.HitArea.AddInputDelegate(OnOfferTap);
@@ -225,7 +225,7 @@ public class StatsController : MonoBehaviour
         _playerProfile = playerProfile;
         _tournamentFinished = tournamentFinished;
 		
-        GameObject backgroundInstance = Instantiate(background);
+        GameObject backgroundInstance = Instantiate(background) as GameObject;
         Utils.ResetXform(backgroundInstance.transform);
         Transform playerSpawnPoint = GameObject.Find("PlayerSpawner").transform;
         GameObject.Find("BlackScreen").transform.renderer.enabled = true;

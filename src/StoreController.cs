@@ -287,7 +287,7 @@ public class StoreController : MonoBehaviour
 		}
 		if (offerTag != null)
 		{
-			offerTag = UnityEngine.Object.Instantiate(offerTag);
+			offerTag = UnityEngine.Object.Instantiate(offerTag) as GameObject;
 			Utils.SetParent(offerTag.transform, _storeNewOfferAnchor);
 			_btnOffer = offerTag.GetComponent<ButtonOffer>();
 			_btnOffer.HitArea.AddInputDelegate(OnOfferTap);

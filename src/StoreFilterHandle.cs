@@ -47,7 +47,7 @@ public class StoreFilterHandle : MonoBehaviour {
 	{
 		if (categoryData.IconPrefab != null)
 		{
-        	GameObject go = Instantiate(categoryData.IconPrefab);
+        	GameObject go = Instantiate(categoryData.IconPrefab) as GameObject;
         	Utils.SetParent(go.transform, _filterIconAnchor.transform);
 		}
 		
@@ -55,7 +55,7 @@ public class StoreFilterHandle : MonoBehaviour {
 		{
 			// skip adding the tag for sales for subscribers
 			if ((GWallet.IsSubscriptionAvailable() && GWallet.isSubscriber() != 0) || categoryData.CategoryId != "Bank") {
-	        	GameObject go = Instantiate(categoryData.TagPrefab);
+	        	GameObject go = Instantiate(categoryData.TagPrefab) as GameObject;
 	        	Utils.SetParent(go.transform, _filterTagAnchor.transform);
 				
 				// Stays null when no tag is made, and FilterController skips such filters when
