@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The fight's other moves (issue 5): skipping the stage intro, block, dodge, parry, special
+/// The fight's other moves: skipping the stage intro, block, dodge, parry, special
 /// attacks, potions and the enemy's second stage, each through the HUD buttons and swipes.
 /// </summary>
 public class CombatDefenceTests : FightTestBase

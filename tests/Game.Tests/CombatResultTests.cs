@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The windows after a fight (issue 5): the victory's count-up, level-up, tournament end and reward
+/// The windows after a fight: the victory's count-up, level-up, tournament end and reward
 /// boost; the defeat's restart, tournament quit and suggested item. (LeagueTests play Continue after
 /// a win and a defeat, and the quits' end of the run.) A first win pays 68 XP
 /// and 102 SC (40 and 60 of the fight, 28 and 42 from the crowd); a loss pays 20 and 30.

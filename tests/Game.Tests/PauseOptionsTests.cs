@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The pause menu (issue 5): restart, surrender and the mini-store (LeagueTests quit the tournament
+/// The pause menu: restart, surrender and the mini-store (LeagueTests quit the tournament
 /// from it); and the options screen it opens (OptionsController), whose toggles SettingsManager keeps.
 /// </summary>
 public class PauseOptionsTests : FightTestBase
